@@ -1,0 +1,8 @@
+namespace OBRIVIA.Backend.Base
+{
+    public abstract class BaseRequest : BaseMessage
+    {
+        protected BaseRequest() : base()     {     }
+    }
+
+}

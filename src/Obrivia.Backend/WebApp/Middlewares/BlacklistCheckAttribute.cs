@@ -1,0 +1,67 @@
+namespace OBRIVIA.Backend
+{
+    using OBRIVIA.Environment;
+    using OBRIVIA.Exceptions;
+    using OBRIVIA.Web;
+    using Microsoft.AspNetCore.Http;
+    using Microsoft.AspNetCore.Mvc;
+    using Microsoft.AspNetCore.Mvc.Controllers;
+    using Microsoft.AspNetCore.Mvc.Filters;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    /// <summary>
+    /// Check if the User Session matches with bad app areas.
+    /// </summary>
+    /// <seealso cref="Microsoft.AspNetCore.Mvc.Filters.ActionFilterAttribute" />
+    public class BlacklistCheckAttribute : ActionFilterAttribute
+    {
+        /// <summary>
+        /// Blacklist firewall
+        /// </summary>
+        /// <param name="FilterContext"></param>
+        public override void OnActionExecuting(ActionExecutingContext FilterContext)
+        {
+            // Resolve HttpContext
+            HttpContext Context = FilterContext.HttpContext;
+            HttpRequest Request = Context.Request;
+            // Extract parameters
+            IDictionary<string, object> ActionParameters = this.GetActionParameters(FilterContext);
+
+            // Priority 1: Blacklist Check
+            BlackList security = new BlackList("BlackList");
+            if (!security.Check(Request.Method, ActionParameters))
+            {
+                // Blacklist error is detected
+                Sentinel.logBlackListErrors(Request.Method, ActionParameters, Sentinel.eErrorSeverity.ESCritical, GlobalVars.ConfToken.UserSecurity.UserName, GlobalVars.ConfToken.UserSecurity.UserId, security.LastError);
+                throw new LocalizedException("Security Check. Operation not allowed", LocalizedException.SeverityTypes.CriticalError);
+
+            }
+
+            // Priority 2: Wishlist Check
+            BlackList wishlist = new BlackList("GreyList");
+            if (!wishlist.Check(Request.Method, ActionParameters))
+            {
+                // Greylist error is detected
+                Sentinel.logBlackListErrors(Request.Method, ActionParameters, Sentinel.eErrorSeverity.ESWarning, GlobalVars.ConfToken.UserSecurity.UserName, GlobalVars.ConfToken.UserSecurity.UserId, wishlist.LastError);
+            }
+        }
+
+        /// <summary>
+        /// Gets Action Parameters
+        /// </summary>
+        /// <param name="context"></param>
+        /// <returns></returns>
+        private IDictionary<string, object> GetActionParameters(ActionExecutingContext context)
+        {
+            Dictionary<string, object> result = (context.ActionDescriptor as ControllerActionDescriptor)?.MethodInfo.GetParameters()
+                .Where(pi => context.ActionArguments.ContainsKey(pi.Name))
+                .ToDictionary(k => k.Name, v => context.ActionArguments[v.Name]);
+            return result;
+        }
+
+
+    }
+}

@@ -1,0 +1,34 @@
+using Microsoft.AspNetCore.Mvc;
+using OBRIVIA.UI;
+using OBRIVIA.ObjectConfig;
+using OBRIVIA.Web;
+using OBRIVIA.Web.Utilities;
+using PostSharp.Patterns.Diagnostics;
+using OBRIVIA.Backend.Models;
+using OBRIVIA.Backend.Models.ui.EasyLineControllerModel;
+using OBRIVIA.Exceptions;
+using OBRIVIA.Localization;
+
+namespace OBRIVIA.Backend.Controllers.ui
+{
+    [Route("api/backend/[controller]/[action]")]
+    [ApiController]
+    public class EasyLineController : FLXController
+    {
+        [HttpPost]
+        [Compress]
+        [BlacklistCheck]
+        public ActionResult GetHTML(GetHTML getHTML)
+        {
+            try
+            {
+                EasyLine.GetHTMLModel r = EasyLine.GetHTML(getHTML.ObjectName, getHTML.ObjectWhere, getHTML.ModuleName, getHTML.PageName);
+                return Json(r);
+            }
+            catch (LocalizedException e)
+            {
+                return Json(AjaxError.AjaxGenericException("Error getting easy line HTML", e, Response));
+            }
+        }
+    }
+}
