@@ -11,7 +11,6 @@ using OBRIVIA.Backend.Services;
 using OBRIVIA.Backend.Services.Maintenance;
 using OBRIVIA.Context;
 using OBRIVIA.Data;
-using OBRIVIA.flxGlobals;
 using OBRIVIA.Identity;
 using OBRIVIA.Interfaces.Embedded;
 using OBRIVIA.Models.Identity;
@@ -61,10 +60,11 @@ namespace OBRIVIA.Backend
                 if (!string.IsNullOrEmpty(kestrelUrl))
                 {
                     var uri = new Uri(kestrelUrl);
+                    options.Configure();
                     options.ListenAnyIP(uri.Port);
                 }
             });
-            builder.Services.AddDbContext<AppIdentityDbContext>(options => options.UseSqlServer(builder.Configuration.GetConnectionString("ConfConnectionString")));
+            builder.Services.AddDbContext<AppIdentityDbContext>(options => options.UseNpgsql(builder.Configuration.GetConnectionString("ConfConnectionString")));
             builder.Services.AddIdentity<ApplicationUser, IdentityRole>()
                 .AddEntityFrameworkStores<AppIdentityDbContext>()
                 .AddDefaultTokenProviders()

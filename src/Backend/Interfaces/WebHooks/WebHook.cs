@@ -1,10 +1,7 @@
 namespace OBRIVIA.Frontend.Services.WebHooks
 {
     using OBRIVIA.Backend.Interfaces;
-    using OBRIVIA.Environment;
     using OBRIVIA.Localization;
-    using OBRIVIA.Serialization;
-    using OBRIVIA.Web.Repository;
 
 /// <summary>
 /// Web service hooks intended for the management of incoming calls to the server.

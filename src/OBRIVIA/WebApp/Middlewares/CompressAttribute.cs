@@ -1,6 +1,5 @@
 namespace OBRIVIA.Backend
 {
-    using OBRIVIA.Compression;
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.AspNetCore.Mvc.Filters;

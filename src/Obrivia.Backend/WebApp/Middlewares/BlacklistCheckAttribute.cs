@@ -1,6 +1,5 @@
 namespace OBRIVIA.Backend
 {
-    using OBRIVIA.Environment;
     using OBRIVIA.Exceptions;
     using OBRIVIA.Web;
     using Microsoft.AspNetCore.Http;
