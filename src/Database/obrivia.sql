@@ -17,6 +17,12 @@ CREATE TABLE dbo.Modules (ModuleName varchar(100) PRIMARY KEY, TypeId varchar(50
 CREATE TABLE dbo.Pages (PageName varchar(100) PRIMARY KEY, ObjectName varchar(100), TypeId varchar(50), Title varchar(200));
 CREATE TABLE dbo.PageModules (PageName varchar(100) NOT NULL, ModuleName varchar(100) NOT NULL, Position varchar(50), OrderNum integer NOT NULL DEFAULT 0, PRIMARY KEY (PageName, ModuleName));
 CREATE TABLE dbo.Processes (ProcessName varchar(100) PRIMARY KEY, Descrip varchar(200), TypeId varchar(50) NOT NULL DEFAULT 'sql', ObjectName varchar(100), SQL text, ClassName varchar(300), MethodName varchar(100));
+CREATE TABLE dbo.ProcessParams (ProcessName varchar(100) NOT NULL, ParamName varchar(100) NOT NULL, Descrip varchar(200), Type varchar(50) NOT NULL DEFAULT 'text',
+    Required integer NOT NULL DEFAULT 0, DefaultValue text, OrderNum integer NOT NULL DEFAULT 0, PRIMARY KEY (ProcessName, ParamName));
+CREATE TABLE dbo.ObjectRelations (RelationName varchar(100) PRIMARY KEY, ParentObjectName varchar(100) NOT NULL, ChildObjectName varchar(100) NOT NULL,
+    ParentKey varchar(100) NOT NULL, ChildKey varchar(100) NOT NULL, Descrip varchar(200));
+-- Saved searches of an object: a where condition; UserId null for everyone's.
+CREATE TABLE dbo.SavedFilters (FilterId serial PRIMARY KEY, ObjectName varchar(100) NOT NULL, FilterName varchar(200) NOT NULL, UserId varchar(100), FilterSQL text NOT NULL);
 CREATE TABLE dbo.Translations (CultureId varchar(20) NOT NULL, Text varchar(500) NOT NULL, Translation text NOT NULL, PRIMARY KEY (CultureId, Text));
 CREATE TABLE dbo.BlackList (ListName varchar(50) NOT NULL, Pattern varchar(500) NOT NULL, PRIMARY KEY (ListName, Pattern));
 CREATE TABLE dbo.Logs (LogId serial PRIMARY KEY, LogDate timestamp NOT NULL DEFAULT now(), LogType varchar(50), Source varchar(200), Message text, UserName varchar(256), UserId varchar(100));

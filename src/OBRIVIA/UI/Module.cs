@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using OBRIVIA.Data;
@@ -62,6 +63,22 @@ namespace OBRIVIA.UI
             string objectName = this["ObjectName"];
             using var dataManager = new DataManager(string.IsNullOrEmpty(objectName) ? "DataConnectionString" : EntityCollection.GetDefinition(objectName)["ConnStringId"]?.ToString());
             return dataManager.Rows(sql);
+        }
+
+        /// <summary>
+        /// The SQL condition of a saved search (dbo.SavedFilters) and of filter values ({"Field": value}, equalities ANDed); empty when neither.
+        /// </summary>
+        public static string FilterWhere(string searchId, object filterValues)
+        {
+            var conditions = new List<string>();
+            if (!string.IsNullOrWhiteSpace(searchId))
+                conditions.Add("(" + (SQLUtilities.GetValueSQL("SELECT FilterSQL FROM dbo.SavedFilters WHERE FilterId = @searchId", parameters: new { searchId })?.ToString()
+                    ?? throw new LocalizedException($"Search {searchId} not found")) + ")");
+            string json = filterValues as string ?? (filterValues == null ? null : JsonSerializer.Serialize(filterValues));
+            if (!string.IsNullOrWhiteSpace(json) && JsonNode.Parse(json) is JsonObject values)
+                foreach (var pair in values.Where(v => Regex.IsMatch(v.Key, @"^\w+$") && v.Value != null && v.Value.ToString() != ""))
+                    conditions.Add($"{pair.Key} = '{pair.Value.ToString().Replace("'", "''")}'");
+            return string.Join(" AND ", conditions);
         }
     }
 }
