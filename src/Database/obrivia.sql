@@ -130,7 +130,7 @@ INSERT INTO dbo.Customers (Name, City, Email) VALUES ('Acme', 'Barcelona', 'info
 INSERT INTO dbo.BlackList VALUES ('BlackList', '(?i)\bdrop\s+table\b'), ('BlackList', '(?i)<script'), ('GreyList', '(?i)\bunion\s+select\b');
 INSERT INTO dbo.Translations VALUES ('es-ES', 'Error getting data', 'Error obteniendo datos');
 INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
-    '<XtraReportsLayoutSerializer Name="CustomerList"><ComponentStorage><Item1 ObjectType="DevExpress.DataAccess.ObjectBinding.ObjectDataSource" Name="objectDataSource1" DataSource="OBRIVIA.Backend.IApplicationInfoProvider, Obrivia.Backend" /></ComponentStorage></XtraReportsLayoutSerializer>'),
+    '<XtraReportsLayoutSerializer Name="CustomerList"><ComponentStorage><Item1 ObjectType="DevExpress.DataAccess.ObjectBinding.ObjectDataSource" Name="objectDataSource1" DataSource="Microsoft.Extensions.Configuration.IConfiguration, Microsoft.Extensions.Configuration.Abstractions" /></ComponentStorage></XtraReportsLayoutSerializer>'),
     ('Invoice', 'Invoice', 'crystal', NULL);
 
 -- == issue 3: Web API, processes, security, user storage, web hooks, cron jobs ==

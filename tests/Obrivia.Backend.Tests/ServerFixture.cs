@@ -35,11 +35,7 @@ namespace Obrivia.Backend.Tests
             ConnectionString = $"{server};Database={database};Search Path=dbo";
             Sql(File.ReadAllText(Path.Combine(Root, "src/Database/obrivia.sql")));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            BaseUrl = $"http://127.0.0.1:{port}";
+            BaseUrl = $"http://127.0.0.1:{FreePort()}";
             string configuration = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
             var start = new ProcessStartInfo("dotnet", Path.Combine(Root, $"src/bin/{configuration}/net10.0/Obrivia.Backend.dll")) { WorkingDirectory = WorkDir };
             start.Environment["ConnectionStrings__ConfConnectionString"] = ConnectionString;
@@ -93,6 +89,15 @@ namespace Obrivia.Backend.Tests
         {
             process.Kill(true);
             process.WaitForExit();
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static string FindRoot()

@@ -1,0 +1,119 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Http.Headers;
+using System.Text;
+using Xunit;
+
+namespace Obrivia.Backend.Tests
+{
+    [Collection("server")]
+    public class CoreTests
+    {
+        private readonly ServerFixture fixture;
+
+        public CoreTests(ServerFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public void StartsWritesItsConfigurationAndServesSwaggerAndScalar()
+        {
+            Assert.True(File.Exists(Path.Combine(fixture.WorkDir, "conf/appsettings.json")));
+            Assert.Contains("Obrivia Backend Controllers", fixture.Client.GetStringAsync("/swagger/v1/swagger.json").Result);
+            Assert.Equal(HttpStatusCode.OK, fixture.Client.GetAsync("/scalar").Result.StatusCode);
+        }
+
+        [Fact]
+        public void SignsInRefreshesAndRefusesWrongPasswordAndOldRefreshToken()
+        {
+            var token = fixture.SignIn("admin");
+            Assert.Equal(3600, (int)token["expires_in"]);
+            var renewed = Refresh(token["refresh_token"].ToString());
+            Assert.Equal(HttpStatusCode.OK, renewed.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Refresh(token["refresh_token"].ToString()).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Status(token["access_token"].ToString()));
+            Assert.Equal(401, (int)fixture.SignIn("admin", "wrong")["status"]);
+        }
+
+        [Fact]
+        public void BearerTokenOpensBackendActionsAndNoneOrUnknownIsRefused()
+        {
+            Assert.Equal(HttpStatusCode.OK, Status(fixture.SignIn("demo")["access_token"].ToString()));
+            Assert.Equal(HttpStatusCode.Unauthorized, Status(null));
+            Assert.Equal(HttpStatusCode.Unauthorized, Status("eyJhbGciOiJIUzI1NiJ9.e30.x"));
+        }
+
+        [Fact]
+        public void TokenIsForbiddenWhileWebApiIsDisabled()
+        {
+            fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPI_Enabled'");
+            try
+            {
+                Assert.Equal(403, (int)fixture.SignIn("admin")["status"]);
+            }
+            finally
+            {
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPI_Enabled'");
+            }
+        }
+
+        [Fact]
+        public void MaintenanceStatusFollowsTheFeedsNewestVersion()
+        {
+            var listener = new HttpListener();
+            string feed = $"http://127.0.0.1:{ServerFixture.FreePort()}/";
+            listener.Prefixes.Add(feed);
+            listener.Start();
+            string versions = "[\"0.9.0\",\"1.0.0.0\"]";
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    string body = context.Request.Url.AbsolutePath.EndsWith("/v3/index.json")
+                        ? $"{{\"resources\":[{{\"@id\":\"{feed}flat/\",\"@type\":\"PackageBaseAddress/3.0.0\"}}]}}"
+                        : $"{{\"versions\":{versions}}}";
+                    context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
+                    context.Response.Close();
+                }
+            });
+            fixture.Sql($"UPDATE dbo.DbConnectionStrings SET NugetUrl = '{feed}v3/index.json' WHERE ConnStringId = 'ConfConnectionString'");
+            try
+            {
+                Assert.False((bool)fixture.Post("api/backend/Maintenance/GetStatus")["Enabled"]);
+                versions = "[\"1.0.0.0\",\"1.2.0\",\"2.0.0-beta\"]";
+                Assert.True((bool)fixture.Post("api/backend/Maintenance/GetStatus")["Enabled"]);
+            }
+            finally
+            {
+                fixture.Sql("UPDATE dbo.DbConnectionStrings SET NugetUrl = NULL");
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void ReportHostExampleListsReportsWithLayoutsAndInjectedDataSources()
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(ServerFixture.Root, "examples/Reports/bin/Debug/net10.0/Reports.dll"))
+            {
+                WorkingDirectory = fixture.WorkDir,
+                RedirectStandardOutput = true
+            };
+            start.Environment["ConnectionStrings__ConfConnectionString"] = fixture.ConnectionString;
+            var process = Process.Start(start);
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Contains("report CustomerList: Customer list, layout 328 bytes", output);
+            Assert.Contains("data source objectDataSource1: Microsoft.Extensions.Configuration.ConfigurationRoot", output);
+            Assert.DoesNotContain("Invoice", output);
+        }
+
+        private HttpStatusCode Status(string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, fixture.BaseUrl + "/api/backend/Maintenance/GetStatus");
+            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return new HttpClient().SendAsync(request).Result.StatusCode;
+        }
+
+        private HttpResponseMessage Refresh(string refreshToken)
+            => new HttpClient().PostAsync(fixture.BaseUrl + "/refresh_token", new FormUrlEncodedContent(new Dictionary<string, string> { ["refresh_token"] = refreshToken })).Result;
+    }
+}
