@@ -134,6 +134,20 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
     ('Invoice', 'Invoice', 'crystal', NULL);
 
 -- == issue 3: Web API, processes, security, user storage, web hooks, cron jobs ==
+-- A process may chain to the next one.
+ALTER TABLE dbo.Processes ADD COLUMN NextProcessName varchar(100);
+-- Permissions: a right (SecurityItem, e.g. CanView, CanInsert, CanUpdate, CanDelete, CanExecute) of a role or user (SecurityId) on an object, process, report, page or module.
+CREATE TABLE dbo.Security (SecurityType varchar(20) NOT NULL, SecurityKey varchar(100) NOT NULL, SecurityKey2 varchar(100) NOT NULL DEFAULT '', SecurityKey3 varchar(100) NOT NULL DEFAULT '',
+    SecurityId varchar(100) NOT NULL, SecurityItem varchar(50) NOT NULL, SecurityItemValue integer NOT NULL DEFAULT 1,
+    PRIMARY KEY (SecurityType, SecurityKey, SecurityKey2, SecurityKey3, SecurityId, SecurityItem));
+CREATE TABLE dbo.UserStorage (UserId varchar(100) NOT NULL, StorageKey varchar(200) NOT NULL, StorageValue text, PRIMARY KEY (UserId, StorageKey));
+CREATE TABLE dbo.WebHooks (WebHookId varchar(100) PRIMARY KEY, Descrip varchar(200), ProcessName varchar(100) NOT NULL, RequiresAuthorization integer NOT NULL DEFAULT 1);
+CREATE TABLE dbo.WebApiLog (LogId serial PRIMARY KEY, Path varchar(500), Method varchar(10), Arguments text, UserName varchar(256), StartTimeStamp timestamp NOT NULL DEFAULT now(),
+    EndTimeStamp timestamp, StatusCode integer, Exception text);
+INSERT INTO dbo.Objects VALUES ('sysWebApiLog', 'Web API log', 'dbo.WebApiLog', 'LogId', 'ConfConnectionString');
+INSERT INTO dbo.Processes (ProcessName, Descrip, TypeId, ObjectName, SQL) VALUES
+    ('PurgeWebApiLog', 'Purge the web API log older than 30 days', 'sql', 'sysWebApiLog', 'DELETE FROM dbo.WebApiLog WHERE StartTimeStamp < now() - interval ''30 days''');
+INSERT INTO dbo.CronJobs VALUES ('PurgeWebApiLog', '0/10 * * * * ?', 'PurgeWebApiLog', 1);
 
 -- == issue 4: pages, navigation, menus, notices ==
 

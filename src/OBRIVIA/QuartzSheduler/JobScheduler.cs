@@ -29,6 +29,22 @@ namespace OBRIVIA.QuartzSheduler
     /// </summary>
     public class CronJob : IJob
     {
-        public Task Execute(IJobExecutionContext context) => Task.CompletedTask;
+        /// <summary>
+        /// Runs the job's process (dbo.CronJobs.ProcessName); a failure is logged.
+        /// </summary>
+        public Task Execute(IJobExecutionContext context)
+        {
+            string cronJobId = context.JobDetail.JobDataMap.GetString("CronJobId");
+            try
+            {
+                string processName = OBRIVIA.Utilities.SQL.SQLUtilities.GetValueSQL("SELECT ProcessName FROM dbo.CronJobs WHERE CronJobId = @cronJobId", parameters: new { cronJobId })?.ToString();
+                OBRIVIA.UI.Process.ExecProcessChain(processName, null, null, null, null);
+            }
+            catch (Exception ex)
+            {
+                OBRIVIA.Utilities.General.Util.LogError(ex.Message, "CronJob " + cronJobId);
+            }
+            return Task.CompletedTask;
+        }
     }
 }

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using OBRIVIA.Utilities.SQL;
+using OBRIVIA.Web;
+
+namespace OBRIVIA.UI
+{
+    /// <summary>
+    /// The permissions of dbo.Security: a right (SecurityItem) of a role or user (SecurityId) on an object, process, report, page or module.
+    /// </summary>
+    public static class Security
+    {
+        /// <summary>
+        /// Sets one permission; administrators only.
+        /// </summary>
+        public static bool SetSecurity(string securityType, string securityKey, string securityKey2, string securityItem, bool securityItemValue, string securityId, string securityKey3)
+        {
+            CheckAdministrator();
+            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Security VALUES (@securityType, @securityKey, @securityKey2, @securityKey3, @securityId, @securityItem, @value) "
+                + "ON CONFLICT (SecurityType, SecurityKey, SecurityKey2, SecurityKey3, SecurityId, SecurityItem) DO UPDATE SET SecurityItemValue = @value",
+                parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "", securityId, securityItem, value = securityItemValue ? 1 : 0 });
+            return true;
+        }
+
+        /// <summary>
+        /// The stored permissions for the keys; administrators only.
+        /// </summary>
+        public static List<Dictionary<string, object>> GetObjectKey(string securityType, string securityKey, string securityKey2, string securityKey3)
+        {
+            CheckAdministrator();
+            return SQLUtilities.GetRows("SELECT SecurityId, SecurityItem, SecurityItemValue FROM dbo.Security WHERE SecurityType = @securityType AND SecurityKey = @securityKey "
+                + "AND SecurityKey2 = @securityKey2 AND SecurityKey3 = @securityKey3 ORDER BY SecurityId, SecurityItem",
+                parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "" });
+        }
+
+        /// <summary>
+        /// Whether the current user has a right on a key: administrators always; else the user's own permission, or its role's.
+        /// </summary>
+        public static bool HasRight(string securityType, string securityKey, string securityItem)
+        {
+            var user = GlobalVars.ConfToken.UserSecurity;
+            return user.IsAdministrator || Convert.ToInt32(SQLUtilities.GetValueSQL("SELECT SecurityItemValue FROM dbo.Security WHERE SecurityType = @securityType AND SecurityKey = @securityKey "
+                + "AND SecurityItem = @securityItem AND SecurityId IN (@userId, @roleId) ORDER BY SecurityId = @userId DESC LIMIT 1",
+                parameters: new { securityType, securityKey, securityItem, userId = user.UserId ?? "", roleId = user.RoleId ?? "" }) ?? 0) == 1;
+        }
+
+        private static void CheckAdministrator()
+        {
+            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators manage permissions");
+        }
+    }
+}
