@@ -120,7 +120,7 @@ namespace OBRIVIA.UI
         public static UserSecurity GetCurrentContext() => GlobalVars.ConfToken.UserSecurity;
 
         /// <summary>
-        /// Logs the arguments that match the black list (critical) or the grey list (warning), as the UI's Sentinel does.
+        /// Logs the arguments that match the black list (critical) or the grey list (warning), as the UI's Sentinel does; a black list hit stops the call.
         /// </summary>
         public static void LogBlackListErrors(string method, IDictionary<string, object> arguments)
         {
@@ -128,7 +128,9 @@ namespace OBRIVIA.UI
             foreach (var (listName, severity) in new[] { ("BlackList", Sentinel.eErrorSeverity.ESCritical), ("GreyList", Sentinel.eErrorSeverity.ESWarning) })
             {
                 var list = new BlackList(listName);
-                if (!list.Check(method, arguments)) Sentinel.logBlackListErrors(method, arguments, severity, user.UserName, user.UserId, list.LastError);
+                if (list.Check(method, arguments)) continue;
+                Sentinel.logBlackListErrors(method, arguments, severity, user.UserName, user.UserId, list.LastError);
+                if (severity == Sentinel.eErrorSeverity.ESCritical) throw new UnauthorizedAccessException("Security Check. Operation not allowed");
             }
         }
 
