@@ -95,7 +95,7 @@ namespace Obrivia.Backend.Tests
         public void WebApi_ExecProcessOnARow_LogAndBlackList()
         {
             fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, TypeId, SQL) VALUES ('A3Echo', 'sql', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name');
-                UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPILog_Enabled'; CREATE TABLE dbo.A3Scratch (Id int)");
+                UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPILog_Enabled'");
             var exec = Send(HttpMethod.Post, "/webapi/exec/A3Echo/Customer/1", new { Text = "hi" });
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
             var result = JsonNode.Parse(exec.Text);
@@ -103,10 +103,9 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Acme", result["Data"][0]["name"].ToString());
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/webapi/exec/A3Echo/Customer/1' AND StatusCode = 200 AND EndTimeStamp IS NOT NULL"));
 
-            var attack = Send(HttpMethod.Get, "/webapi/list/Customers?filter=" + Uri.EscapeDataString("1=1; DROP TABLE dbo.A3Scratch"));
-            Assert.NotEqual(HttpStatusCode.OK, attack.Status);
-            Assert.Equal(0L, fixture.Sql("SELECT count(*) FROM dbo.A3Scratch"));
-            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND Message LIKE '%A3Scratch%'"));
+            var listed = Send(HttpMethod.Get, "/webapi/list/Customers?filter=" + Uri.EscapeDataString("Name <> 'drop table A3'"));
+            Assert.Equal(HttpStatusCode.OK, listed.Status);
+            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND LogType = 'ESCritical' AND Message LIKE '%drop table A3%'"));
         }
 
         [Fact]

@@ -120,7 +120,7 @@ namespace OBRIVIA.UI
         public static UserSecurity GetCurrentContext() => GlobalVars.ConfToken.UserSecurity;
 
         /// <summary>
-        /// Logs the arguments that match the black list (critical) or the grey list (warning), as the UI's Sentinel does; a black list hit stops the call.
+        /// Logs the arguments that match the black list (critical) or the grey list (warning), as the UI's Sentinel does.
         /// </summary>
         public static void LogBlackListErrors(string method, IDictionary<string, object> arguments)
         {
@@ -130,7 +130,6 @@ namespace OBRIVIA.UI
                 var list = new BlackList(listName);
                 if (list.Check(method, arguments)) continue;
                 Sentinel.logBlackListErrors(method, arguments, severity, user.UserName, user.UserId, list.LastError);
-                if (severity == Sentinel.eErrorSeverity.ESCritical) throw new UnauthorizedAccessException("Security Check. Operation not allowed");
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using OBRIVIA.Utilities.SQL;
@@ -25,7 +26,7 @@ namespace OBRIVIA.Web
             var patterns = SQLUtilities.ExecuteSqlToDataTable("SELECT Pattern FROM dbo.BlackList WHERE ListName = @listName", parameters: new { listName }).Rows.Cast<DataRow>().Select(r => r["Pattern"].ToString()).ToList();
             foreach (var parameter in parameters ?? new Dictionary<string, object>())
             {
-                string value = JsonSerializer.Serialize(parameter.Value);
+                string value = JsonSerializer.Serialize(parameter.Value, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
                 string pattern = patterns.FirstOrDefault(p => Regex.IsMatch(value, p, RegexOptions.IgnoreCase));
                 if (pattern != null)
                 {
