@@ -140,6 +140,30 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 5: lists, search, edit forms, views, master tables ==
 
 -- == issue 6: data modules ==
+-- Named chart settings; the kinds of timeline items; notes of customers (timeline and relations).
+CREATE TABLE dbo.ChartSettings (ChartSettingName varchar(100) PRIMARY KEY, Settings text NOT NULL);
+CREATE TABLE dbo.TimelineItems (ItemType varchar(50) PRIMARY KEY, Descrip varchar(200), Icon varchar(100), Color varchar(20), OrderNum integer NOT NULL DEFAULT 0);
+CREATE TABLE dbo.CustomerNotes (NoteId serial PRIMARY KEY, CustomerId integer NOT NULL, NoteDate timestamp NOT NULL DEFAULT now(), ItemType varchar(50), Note text);
+ALTER TABLE dbo.Customers ADD COLUMN Latitude numeric(9,6), ADD COLUMN Longitude numeric(9,6);
+UPDATE dbo.Customers c SET Latitude = v.lat, Longitude = v.lng FROM (VALUES ('Barcelona', 41.3874, 2.1686), ('Madrid', 40.4168, -3.7038), ('Valencia', 39.4699, -0.3763)) AS v(city, lat, lng) WHERE c.City = v.city;
+INSERT INTO dbo.Settings VALUES ('ReleaseFeedUrl', 'http://127.0.0.1:8090/releases.xml');
+INSERT INTO dbo.Objects VALUES ('CustomerNote', 'Customer note', 'dbo.CustomerNotes', 'NoteId', 'DataConnectionString');
+INSERT INTO dbo.ObjectRelations VALUES ('CustomerNotes', 'Customer', 'CustomerNote', 'CustomerId', 'CustomerId', 'Notes');
+INSERT INTO dbo.CustomerNotes (CustomerId, NoteDate, ItemType, Note) VALUES (1, '2026-01-10', 'call', 'First call'), (1, '2026-02-01', 'mail', 'Offer sent'), (2, '2026-03-05', 'note', 'Visit planned');
+INSERT INTO dbo.ChartSettings VALUES ('Bars', '{"type":"bar"}'), ('Lines', '{"type":"line","fill":false}');
+INSERT INTO dbo.TimelineItems VALUES ('note', 'Note', 'flx-icon icon-note', '#3a87ad', 1), ('call', 'Call', 'flx-icon icon-phone', '#5cb85c', 2), ('mail', 'Mail', 'flx-icon icon-mail', '#f0ad4e', 3);
+INSERT INTO dbo.Modules VALUES ('CustomerCard', 'html', 'Customer', 'Customer', NULL, '<h3>{{Name}}</h3><p>{{City}}</p>', NULL),
+    ('CustomersByCity', 'chart', 'Customers', 'Customers by city', 'SELECT City, count(*) AS "Customers" FROM dbo.Customers GROUP BY City ORDER BY City', NULL, '{"ChartSettingName":"Bars"}'),
+    ('NotesFunnel', 'funnel', 'Customers', 'Notes by kind', 'SELECT ItemType, count(*) FROM dbo.CustomerNotes GROUP BY ItemType ORDER BY 2 DESC, 1', NULL, NULL),
+    ('NotesSparkLine', 'sparkline', 'Customers', 'Notes a month', 'SELECT count(*) FROM dbo.CustomerNotes GROUP BY date_trunc(''month'', NoteDate) ORDER BY date_trunc(''month'', NoteDate)', NULL, NULL),
+    ('NotesEasyLine', 'easyline', 'Customers', 'Notes a month', 'SELECT to_char(NoteDate, ''YYYY-MM''), count(*) FROM dbo.CustomerNotes GROUP BY 1 ORDER BY 1', NULL, NULL),
+    ('CustomersWithEmail', 'easypie', 'Customers', 'Customers with e-mail', 'SELECT count(Email) AS Value, count(*) AS Total FROM dbo.Customers', '{{Value}} of {{Total}}', NULL),
+    ('CustomersMap', 'map', 'Customers', 'Customers', 'SELECT Latitude, Longitude, Name AS Title, City FROM dbo.Customers ORDER BY CustomerId', '<b>{{Title}}</b> {{City}}', NULL),
+    ('ProductNews', 'rss', NULL, 'News', NULL, '<a href="{{link}}">{{title}}</a>', '{"Url":"http://127.0.0.1:8090/news.xml"}'),
+    ('CustomerList', 'sqlfeed', 'Customers', 'Customers', 'SELECT Name, City FROM dbo.Customers WHERE Name <> ''{{Name}}'' ORDER BY Name', '<li>{{Name}} ({{City}})</li>', NULL),
+    ('CustomerTimeline', 'timeline', 'Customer', 'Activity', 'SELECT NoteDate AS Date, ItemType, Note FROM dbo.CustomerNotes WHERE CustomerId::text = ''{{CustomerId}}'' ORDER BY NoteDate DESC', '{{Note}}', NULL),
+    ('CustomerNetwork', 'network', 'Customer', 'Network', NULL, NULL, '{"Customer":"{{Name}}","CustomerNote":"{{Note}}"}'),
+    ('CustomerRelations', 'objectrelations', 'Customer', 'Related', NULL, '<a>{{Descrip}} ({{Count}})</a>', '{"list":"<li>{{Descrip}}: {{Count}}</li>"}');
 
 -- == issue 7: boards and calendars ==
 

@@ -3,11 +3,9 @@ using OBRIVIA.Backend.Models;
 using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
 using OBRIVIA.UI;
-using OBRIVIA.Utilities.Events;
 using OBRIVIA.Utilities.General;
 using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.Backend.Models.ui;
-using OBRIVIA.Utilities.UI;
 using JustLogIt.Aspects;
 using Newtonsoft.Json.Linq;
 

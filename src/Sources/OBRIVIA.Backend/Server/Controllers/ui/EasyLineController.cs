@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.UI;
-using OBRIVIA.ObjectConfig;
 using OBRIVIA.Web;
-using OBRIVIA.Web.Utilities;
 using PostSharp.Patterns.Diagnostics;
 using OBRIVIA.Backend.Models;
 using OBRIVIA.Backend.Models.ui.EasyLineControllerModel;

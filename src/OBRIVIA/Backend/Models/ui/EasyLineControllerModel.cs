@@ -1,0 +1,4 @@
+namespace OBRIVIA.Backend.Models.ui.EasyLineControllerModel
+{
+    public class GetHTML : DataModuleRequest { }
+}

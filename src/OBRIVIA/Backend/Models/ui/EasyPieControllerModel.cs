@@ -1,0 +1,4 @@
+namespace OBRIVIA.Backend.Models.ui.EasyPieControllerModel
+{
+    public class GetHTML : DataModuleRequest { }
+}

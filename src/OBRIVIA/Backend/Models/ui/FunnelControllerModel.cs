@@ -1,0 +1,7 @@
+namespace OBRIVIA.Backend.Models.ui
+{
+    public class FunnelControllerModel
+    {
+        public class GetHTML : ChartControllerModel.GetHTML { }
+    }
+}

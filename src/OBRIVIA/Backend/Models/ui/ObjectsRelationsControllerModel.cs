@@ -1,0 +1,7 @@
+namespace OBRIVIA.Backend.Models.ui.ObjectsRelationsControllerModel
+{
+    public class GetHTML : DataModuleRequest
+    {
+        public string Mode { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace OBRIVIA.Backend.Models.ui.OrgChartControllerModel
+{
+    public class GetNodes : DataModuleRequest { }
+}

@@ -1,0 +1,7 @@
+namespace OBRIVIA.Backend.Models.ui
+{
+    public class SparkLineControllerModel
+    {
+        public class GetHTML : DataModuleRequest { }
+    }
+}
