@@ -13,7 +13,7 @@ namespace OBRIVIA.UI
         public static object GetHTML(string objectName, string objectWhere, string moduleName, string pageName, Dictionary<string, object> defaults)
         {
             var data = new ModuleData(objectName, objectWhere, moduleName);
-            return new { data.Title, Html = data.Render(data.Row.Count == 0 && defaults != null ? defaults : data.Row) };
+            return new { data.Title, Html = data.Render(data.Row.Count == 0 && defaults != null ? new Dictionary<string, object>(defaults, StringComparer.OrdinalIgnoreCase) : data.Row) };
         }
     }
 }
