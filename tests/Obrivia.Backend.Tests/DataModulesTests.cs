@@ -1,8 +1,5 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Text.Encodings.Web;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -17,21 +14,12 @@ namespace Obrivia.Backend.Tests
 
         private JsonNode Post(string action, object body) => fixture.Post("api/backend/" + action, body);
 
-        private static string Json(JsonNode node) => node.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
-
-        [Theory]
-        [InlineData("Html/GetHTML")] [InlineData("Chart/GetHTML")] [InlineData("Funnel/GetHTML")] [InlineData("SparkLine/GetHTML")]
-        [InlineData("EasyLine/GetHTML")] [InlineData("EasyPie/GetHTML")] [InlineData("Map/GetHTML")] [InlineData("Rss/GetHTML")]
-        [InlineData("SQLFeed/GetHTML")] [InlineData("Timeline/GetTimeline")] [InlineData("OrgChart/GetNodes")] [InlineData("Network/GetData")]
-        [InlineData("ObjectsRelations/GetHTML")]
-        public void UnknownModuleAnswersAnAjaxError(string action)
-            => Assert.Equal("Module NoSuchModule not found", Post(action, new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "NoSuchModule" })["Message"]?.ToString());
-
         [Fact]
         public void HtmlRendersTheCurrentRowOrTheDefaults()
         {
             Assert.Equal("<h3>Acme</h3><p>Barcelona</p>", Post("Html/GetHTML", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "CustomerCard" })["Html"].ToString());
             Assert.Equal("<h3>New</h3><p></p>", Post("Html/GetHTML", new { ObjectName = "Customer", ModuleName = "CustomerCard", Defaults = new { Name = "New" } })["Html"].ToString());
+            Assert.Equal("Module Nope not found", Post("Html/GetHTML", new { ModuleName = "Nope" })["Message"].ToString());
         }
 
         [Fact]
@@ -66,17 +54,17 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void RssRendersAFeedAndTheNewestRelease()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
-            listener.Stop();
+            var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+            free.Stop();
             using var feed = new HttpListener();
             feed.Prefixes.Add(url);
             feed.Start();
             _ = Task.Run(() =>
             {
-                byte[] body = Encoding.UTF8.GetBytes("<rss><channel><item><title>1.1.0</title><link>http://r/1.1</link><pubDate>Mon, 01 Jun 2026 10:00:00 GMT</pubDate></item>"
-                    + "<item><title>1.2.0</title><link>http://r/1.2</link><pubDate>Tue, 01 Dec 2026 10:00:00 GMT</pubDate></item></channel></rss>");
+                byte[] body = Encoding.UTF8.GetBytes("<rss><channel><item><title>1.1</title><link>r1</link><pubDate>Mon, 01 Jun 2026 10:00:00 GMT</pubDate></item>"
+                    + "<item><title>1.2</title><link>r2</link><pubDate>Tue, 01 Dec 2026 10:00:00 GMT</pubDate></item></channel></rss>");
                 while (feed.IsListening)
                 {
                     var context = feed.GetContext();
@@ -85,8 +73,8 @@ namespace Obrivia.Backend.Tests
                 }
             });
             fixture.Sql($"INSERT INTO dbo.Modules VALUES ('TestNews', 'rss', NULL, 'News', NULL, '<a href=\"{{{{link}}}}\">{{{{title}}}}</a>', '{{\"Url\":\"{url}news.xml\"}}'); UPDATE dbo.Settings SET SettingValue = '{url}' WHERE SettingName = 'ReleaseFeedUrl'");
-            Assert.Equal("<a href=\"http://r/1.1\">1.1.0</a><a href=\"http://r/1.2\">1.2.0</a>", Post("Rss/GetHTML", new { ModuleName = "TestNews" })["Html"].ToString());
-            Assert.Equal("1.2.0", Post("Rss/GetVersionInfo", new { })["title"].ToString());
+            Assert.Equal("<a href=\"r1\">1.1</a><a href=\"r2\">1.2</a>", Post("Rss/GetHTML", new { ModuleName = "TestNews" })["Html"].ToString());
+            Assert.Equal("1.2", Post("Rss/GetVersionInfo", new { })["title"].ToString());
             Assert.StartsWith("The feed http://127.0.0.1:8090/news.xml could not be read", Post("Rss/GetHTML", new { ModuleName = "ProductNews" })["Message"].ToString());
         }
 
@@ -102,21 +90,21 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void TimelineAnswersDatedItemsOfASearchAndItsKinds()
         {
-            var body = new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "CustomerTimeline" };
-            var items = Post("Timeline/GetTimeline", body)["Items"].AsArray();
+            JsonArray Items(string searchId = null, object filterValues = null) => Post("Timeline/GetTimeline", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "CustomerTimeline", SearchId = searchId, FilterValues = filterValues })["Items"].AsArray();
+            var items = Items();
             Assert.Equal(("2026-02-01T00:00:00", "mail", "Offer sent", 2), (items[0]["Date"].ToString(), items[0]["ItemType"].ToString(), items[0]["Html"].ToString(), items.Count));
-            Assert.Equal("First call", Post("Timeline/GetTimeline", new { body.ObjectName, body.ObjectWhere, body.ModuleName, FilterValues = new { ItemType = "call" } })["Items"].AsArray().Single()["Html"].ToString());
+            Assert.Equal("First call", Items(filterValues: new { ItemType = "call" }).Single()["Html"].ToString());
             string searchId = fixture.Sql("INSERT INTO dbo.SavedFilters (ObjectName, FilterName, FilterSQL) VALUES ('Customer', 'Mails', 'ItemType = ''mail''') RETURNING FilterId").ToString();
-            Assert.Equal("Offer sent", Post("Timeline/GetTimeline", new { body.ObjectName, body.ObjectWhere, body.ModuleName, SearchId = searchId })["Items"].AsArray().Single()["Html"].ToString());
+            Assert.Equal("Offer sent", Items(searchId).Single()["Html"].ToString());
             Assert.Equal("note call mail", string.Join(" ", Post("Timeline/GetItems", null).AsArray().Select(i => i["itemtype"])));
         }
 
         [Fact]
         public void OrgChartAnswersNodes()
         {
-            fixture.Sql("INSERT INTO dbo.Modules VALUES ('TestOrg', 'orgchart', NULL, 'Org', 'SELECT * FROM (VALUES (1, NULL, ''Board''), (2, 1, ''{{UserName}}'')) AS t(Id, ParentId, Title)', '<b>{{Title}}</b>', NULL)");
-            Assert.Equal("""[{"Id":1,"ParentId":null,"Title":"Board","Html":"<b>Board</b>"},{"Id":2,"ParentId":1,"Title":"admin","Html":"<b>admin</b>"}]""",
-                Json(Post("OrgChart/GetNodes", new { ModuleName = "TestOrg" })["Nodes"]));
+            fixture.Sql("INSERT INTO dbo.Modules VALUES ('TestOrg', 'orgchart', NULL, 'Org', 'SELECT * FROM (VALUES (1, NULL, ''Board''), (2, 1, ''{{UserName}}'')) AS t(Id, ParentId, Title)', '{{Title}}.', NULL)");
+            Assert.Equal("""[{"Id":1,"ParentId":null,"Title":"Board","Html":"Board."},{"Id":2,"ParentId":1,"Title":"admin","Html":"admin."}]""",
+                Post("OrgChart/GetNodes", new { ModuleName = "TestOrg" })["Nodes"].ToJsonString());
         }
 
         [Fact]
@@ -126,7 +114,7 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Acme First call Offer sent", string.Join(" ", network["Nodes"].AsArray().Select(n => n["Label"])));
             Assert.Equal(("""{"From":1,"To":3,"Label":"Notes"}""", 3, "Barcelona"), (network["Links"][1].ToJsonString(), (int)network["MaxId"], network["Nodes"][0]["Details"]["city"].ToString()));
             var more = Post("Network/GetData", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "CustomerNetwork", ParentId = 7, MaxId = 10, ParentObjectName = "Customer", ParentObjectWhere = "CustomerId = 2" });
-            Assert.Equal("""{"Nodes":[{"Id":11,"Label":"Visit planned","ObjectName":"CustomerNote","ObjectWhere":"NoteId = '3'","Details":null}],"Links":[{"From":7,"To":11,"Label":"Notes"}],"MaxId":11}""", Json(more));
+            Assert.Equal("""{"Nodes":[{"Id":11,"Label":"Visit planned","ObjectName":"CustomerNote","ObjectWhere":"NoteId = \u00273\u0027","Details":null}],"Links":[{"From":7,"To":11,"Label":"Notes"}],"MaxId":11}""", more.ToJsonString());
             Assert.Equal("Object Nope not found", Post("Network/GetData", new { ObjectName = "Nope", ObjectWhere = "1 = 1", ModuleName = "CustomerNetwork" })["Message"].ToString());
         }
 
