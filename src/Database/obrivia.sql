@@ -140,12 +140,12 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 5: lists, search, edit forms, views, master tables ==
 
 -- == issue 6: data modules ==
--- Named chart settings; the kinds of timeline items; notes of customers (timeline and relations).
+-- Named chart settings; the kinds of timeline items; notes of customers (timeline and relations); positions of cities (map).
 CREATE TABLE dbo.ChartSettings (ChartSettingName varchar(100) PRIMARY KEY, Settings text NOT NULL);
 CREATE TABLE dbo.TimelineItems (ItemType varchar(50) PRIMARY KEY, Descrip varchar(200), Icon varchar(100), Color varchar(20), OrderNum integer NOT NULL DEFAULT 0);
 CREATE TABLE dbo.CustomerNotes (NoteId serial PRIMARY KEY, CustomerId integer NOT NULL, NoteDate timestamp NOT NULL DEFAULT now(), ItemType varchar(50), Note text);
-ALTER TABLE dbo.Customers ADD COLUMN Latitude numeric(9,6), ADD COLUMN Longitude numeric(9,6);
-UPDATE dbo.Customers c SET Latitude = v.lat, Longitude = v.lng FROM (VALUES ('Barcelona', 41.3874, 2.1686), ('Madrid', 40.4168, -3.7038), ('Valencia', 39.4699, -0.3763)) AS v(city, lat, lng) WHERE c.City = v.city;
+CREATE TABLE dbo.Cities (City varchar(100) PRIMARY KEY, Latitude numeric(9,6) NOT NULL, Longitude numeric(9,6) NOT NULL);
+INSERT INTO dbo.Cities VALUES ('Barcelona', 41.3874, 2.1686), ('Madrid', 40.4168, -3.7038), ('Valencia', 39.4699, -0.3763);
 INSERT INTO dbo.Settings VALUES ('ReleaseFeedUrl', 'http://127.0.0.1:8090/releases.xml');
 INSERT INTO dbo.Objects VALUES ('CustomerNote', 'Customer note', 'dbo.CustomerNotes', 'NoteId', 'DataConnectionString');
 INSERT INTO dbo.ObjectRelations VALUES ('CustomerNotes', 'Customer', 'CustomerNote', 'CustomerId', 'CustomerId', 'Notes');
@@ -158,7 +158,7 @@ INSERT INTO dbo.Modules VALUES ('CustomerCard', 'html', 'Customer', 'Customer', 
     ('NotesSparkLine', 'sparkline', 'Customers', 'Notes a month', 'SELECT count(*) FROM dbo.CustomerNotes GROUP BY date_trunc(''month'', NoteDate) ORDER BY date_trunc(''month'', NoteDate)', NULL, NULL),
     ('NotesEasyLine', 'easyline', 'Customers', 'Notes a month', 'SELECT to_char(NoteDate, ''YYYY-MM''), count(*) FROM dbo.CustomerNotes GROUP BY 1 ORDER BY 1', NULL, NULL),
     ('CustomersWithEmail', 'easypie', 'Customers', 'Customers with e-mail', 'SELECT count(Email) AS Value, count(*) AS Total FROM dbo.Customers', '{{Value}} of {{Total}}', NULL),
-    ('CustomersMap', 'map', 'Customers', 'Customers', 'SELECT Latitude, Longitude, Name AS Title, City FROM dbo.Customers ORDER BY CustomerId', '<b>{{Title}}</b> {{City}}', NULL),
+    ('CustomersMap', 'map', 'Customers', 'Customers', 'SELECT Latitude, Longitude, Name AS Title, c.City FROM dbo.Customers c JOIN dbo.Cities USING (City) ORDER BY CustomerId', '<b>{{Title}}</b> {{City}}', NULL),
     ('ProductNews', 'rss', NULL, 'News', NULL, '<a href="{{link}}">{{title}}</a>', '{"Url":"http://127.0.0.1:8090/news.xml"}'),
     ('CustomerList', 'sqlfeed', 'Customers', 'Customers', 'SELECT Name, City FROM dbo.Customers WHERE Name <> ''{{Name}}'' ORDER BY Name', '<li>{{Name}} ({{City}})</li>', NULL),
     ('CustomerTimeline', 'timeline', 'Customer', 'Activity', 'SELECT NoteDate AS Date, ItemType, Note FROM dbo.CustomerNotes WHERE CustomerId::text = ''{{CustomerId}}'' ORDER BY NoteDate DESC', '{{Note}}', NULL),
