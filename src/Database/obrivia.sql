@@ -142,6 +142,21 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 6: data modules ==
 
 -- == issue 7: boards and calendars ==
+-- Holidays of the year views (ModuleName null: every view's).
+CREATE TABLE dbo.Holidays (HolidayId serial PRIMARY KEY, ModuleName varchar(100), HolidayDate date NOT NULL, Descrip varchar(200));
+INSERT INTO dbo.Holidays (HolidayDate, Descrip) VALUES ('2026-01-01', 'New Year''s Day'), ('2026-12-25', 'Christmas Day');
+-- Tasks of the customers on a kanban, a scheduler (and year view) and a planner.
+CREATE TABLE dbo.Tasks (TaskId serial PRIMARY KEY, Title varchar(200) NOT NULL, Status varchar(20) NOT NULL DEFAULT 'todo', CustomerId integer,
+    StartDate timestamp, EndDate timestamp, AllDay integer NOT NULL DEFAULT 0, UserId varchar(100));
+INSERT INTO dbo.Objects VALUES ('Task', 'Task', 'dbo.Tasks', 'TaskId', 'DataConnectionString'), ('Tasks', 'Tasks', 'dbo.Tasks', 'TaskId', 'DataConnectionString');
+INSERT INTO dbo.Tasks (Title, Status, CustomerId, StartDate, EndDate, AllDay) VALUES ('Call Acme', 'todo', 1, '2026-12-07 10:00', '2026-12-07 11:00', 0),
+    ('Visit Globex', 'doing', 2, '2026-12-09 09:00', NULL, 0), ('Send offer', 'done', 3, '2026-12-10', NULL, 1), ('Plan 2027', 'todo', NULL, NULL, NULL, 0);
+INSERT INTO dbo.Modules (ModuleName, TypeId, ObjectName, Title, SQL, Template, Settings) VALUES
+    ('TasksKanban', 'kanban', 'Tasks', 'Tasks', 'SELECT * FROM dbo.Tasks ORDER BY StartDate', '{{Title}}',
+        '{"ColumnField": "Status", "Columns": [{"Id": "todo", "Title": "To do"}, {"Id": "doing", "Title": "Doing"}, {"Id": "done", "Title": "Done"}]}'),
+    ('TasksScheduler', 'scheduler', 'Tasks', 'Tasks', NULL, '{{Title}}', '{"StartDate": "StartDate", "EndDate": "EndDate", "Duration": "60", "AllDayField": "AllDay", "Color": "#3a87ad"}'),
+    ('TasksPlanner', 'planner', 'Tasks', 'Tasks by customer', 'SELECT CustomerId, Name FROM dbo.Customers ORDER BY Name', '{{Title}}',
+        '{"DateField": "StartDate", "GroupField": "CustomerId", "OrderBy": "StartDate"}');
 
 -- == issue 8: files, images, documents, uploads, downloads ==
 
