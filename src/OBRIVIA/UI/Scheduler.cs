@@ -11,12 +11,12 @@ namespace OBRIVIA.UI
     public static class Scheduler
     {
         /// <summary>
-        /// A scheduler module's title and template, filled from the user.
+        /// A scheduler module's title and event template.
         /// </summary>
         public static object GetSchedulerTemplate(string moduleName)
         {
             var module = new Module(moduleName);
-            return new { Title = module["Title"], Template = Module.Fill(module["Template"], null) };
+            return new { Title = module["Title"], Template = module["Template"] };
         }
 
         /// <summary>
@@ -43,13 +43,18 @@ namespace OBRIVIA.UI
                 => Convert.ToDateTime(row[date]).Date + (Value(row, time) is object t ? TimeSpan.Parse(t.ToString()) : Convert.ToDateTime(row[date]).TimeOfDay);
             return Board.Cards(rows, objectName, descripTemplate, keys).Select(row =>
             {
-                row["Start"] = At(row, startDate, startTime);
-                row["End"] = Value(row, endDate) != null ? At(row, endDate, endTime) : ((DateTime)row["Start"]).AddMinutes(Convert.ToDouble(Value(row, duration) ?? 0));
-                row["AllDay"] = Value(row, allDayField) is object allDay && Convert.ToBoolean(allDay);
-                row["Color"] = Value(row, color);
-                row["TextColor"] = Value(row, textColor);
-                row["UserId"] = Value(row, userIdField);
-                return row;
+                DateTime from = At(row, startDate, startTime);
+                var item = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+                {
+                    ["Start"] = from,
+                    ["End"] = Value(row, endDate) != null ? At(row, endDate, endTime) : from.AddMinutes(Convert.ToDouble(Value(row, duration) ?? 0)),
+                    ["AllDay"] = Value(row, allDayField) is object allDay && Convert.ToBoolean(allDay),
+                    ["Color"] = Value(row, color),
+                    ["TextColor"] = Value(row, textColor),
+                    ["UserId"] = Value(row, userIdField)
+                };
+                foreach (var pair in row) item.TryAdd(pair.Key, pair.Value);
+                return item;
             }).ToList();
         }
     }
