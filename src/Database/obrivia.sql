@@ -144,6 +144,25 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 7: boards and calendars ==
 
 -- == issue 8: files, images, documents, uploads, downloads ==
+-- Files live under the folder the setting FilesFolder names; a download token (DownloadController) gives one of them.
+CREATE TABLE dbo.Downloads (Token varchar(50) PRIMARY KEY, Path text NOT NULL, Name varchar(260), ExpiredDate timestamp, DeleteAfterDownload boolean NOT NULL DEFAULT false);
+CREATE TABLE dbo.ImageClassifications (ImageClassId varchar(50) PRIMARY KEY, Descrip varchar(200));
+-- An object's images, ImageSet 'images' (ImageManager) or 'recognition' (ImageRecognitionManager); file <FilesFolder>/<ImageSet>/<ObjectName>/<ObjectId>/<Name>.
+CREATE TABLE dbo.Images (ImageId serial PRIMARY KEY, ImageSet varchar(20) NOT NULL, ObjectName varchar(100) NOT NULL, ObjectId varchar(100) NOT NULL, Name varchar(260) NOT NULL,
+    Descrip varchar(500), ImageClassId varchar(50), MainImage boolean NOT NULL DEFAULT false, OrderNumber integer NOT NULL DEFAULT 0, Token varchar(50), CreatedBy varchar(100), CreatedDate timestamp NOT NULL DEFAULT now());
+-- Documents (their file through Token, or a cloud link), the objects they belong to, their categories (ObjectName null: every object's).
+CREATE TABLE dbo.DocumentCategories (CategoryId varchar(50) PRIMARY KEY, Descrip varchar(200), ObjectName varchar(100));
+CREATE TABLE dbo.Documents (DocGuid varchar(50) PRIMARY KEY, Name varchar(260) NOT NULL, Descrip text, DocumentType varchar(100), CategoryId varchar(50), Token varchar(50),
+    CloudId varchar(200), CloudLink text, DownloadLink text, CreatedBy varchar(100), CreatedDate timestamp NOT NULL DEFAULT now());
+CREATE TABLE dbo.DocumentObjects (DocGuid varchar(50) NOT NULL REFERENCES dbo.Documents ON DELETE CASCADE, ObjectName varchar(100) NOT NULL, ObjectId varchar(100) NOT NULL,
+    PRIMARY KEY (DocGuid, ObjectName, ObjectId));
+-- Each user's cloud-drive token, from the token endpoint the setting DriveTokenUrl names.
+CREATE TABLE dbo.DriveTokens (UserId varchar(100) PRIMARY KEY, AccessToken text NOT NULL, RefreshToken text, Expires timestamp NOT NULL);
+INSERT INTO dbo.Settings VALUES ('FilesFolder', 'files'), ('DriveTokenUrl', 'http://127.0.0.1:7120/token');
+INSERT INTO dbo.ImageClassifications VALUES ('general', 'General'), ('product', 'Product');
+INSERT INTO dbo.DocumentCategories VALUES ('general', 'General', NULL), ('contract', 'Contracts', 'Customer');
+-- An upload module: the folder (inside FilesFolder) it writes to and the extensions it takes.
+INSERT INTO dbo.Modules (ModuleName, TypeId, Title, Settings) VALUES ('CustomerUploads', 'upload', 'Uploads', '{"Folder": "uploads", "Extensions": "pdf,png,txt"}');
 
 -- == issue 9: chatter, mail, AI assistant, tests runner ==
 

@@ -7,6 +7,7 @@ using OBRIVIA.Data;
 using OBRIVIA.Models.ui;
 using OBRIVIA.Utilities.SQL;
 using OBRIVIA.Web;
+using SkiaSharp;
 
 namespace OBRIVIA.Utilities.General
 {
@@ -38,6 +39,19 @@ namespace OBRIVIA.Utilities.General
         }
 
         public static bool IsBlank(object value) => value == null || value == DBNull.Value || string.IsNullOrWhiteSpace(value.ToString());
+
+        /// <summary>
+        /// A PNG thumbnail of an image file within width x height (200 x 200 when not given), in proportion; null when the file is no image.
+        /// </summary>
+        public static byte[] GetMiniature(string path, int width, int height)
+        {
+            using var bitmap = SKBitmap.Decode(path);
+            if (bitmap == null) return null;
+            float scale = Math.Min(1f, Math.Min((width > 0 ? width : 200f) / bitmap.Width, (height > 0 ? height : 200f) / bitmap.Height));
+            using var resized = bitmap.Resize(new SKImageInfo(Math.Max(1, (int)(bitmap.Width * scale)), Math.Max(1, (int)(bitmap.Height * scale))), new SKSamplingOptions(SKFilterMode.Linear));
+            using var image = SKImage.FromBitmap(resized);
+            return image.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        }
 
         /// <summary>
         /// The data models of dbo.DbConnectionStrings for a connection id, with whether their NuGet feed has a newer version.

@@ -1,9 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.UI;
 using PostSharp.Patterns.Diagnostics;
-using OBRIVIA.ObjectConfig;
 using OBRIVIA.Web;
-using OBRIVIA.Web.Utilities;
 using OBRIVIA.Models.ui.DocumentManagerControllerModel;
 using OBRIVIA.Localization;
 using OBRIVIA.Exceptions;

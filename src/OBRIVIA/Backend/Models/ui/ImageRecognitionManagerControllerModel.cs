@@ -1,0 +1,17 @@
+using Images = flxInterfaces.Models.ui.ImageManagerControllerModel;
+
+namespace OBRIVIA.Backend.Models.ui
+{
+    /// <summary>
+    /// The image-recognition requests: those of the image manager.
+    /// </summary>
+    public class ImageRecognitionManagerControllerModel
+    {
+        public class GetImages : Images.GetImages { }
+        public class SetImage : Images.SetImage { }
+        public class RemoveImage : Images.RemoveImage { }
+        public class UpdateImage : Images.UpdateImage { }
+        public class RemoveAllImages : Images.RemoveAllImages { }
+        public class DownloadAllImages : Images.DownloadAllImages { }
+    }
+}
