@@ -167,7 +167,15 @@ namespace OBRIVIA.UI
         {
             string url = Config.AppSettings["DriveTokenUrl"]?.Value ?? throw new LocalizedException("No cloud drive set up");
             using var client = new HttpClient();
-            var response = client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value })).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value })).GetAwaiter().GetResult();
+            }
+            catch (HttpRequestException e)
+            {
+                throw new LocalizedException("The cloud drive does not answer", inner: e);
+            }
             if (!response.IsSuccessStatusCode) throw new LocalizedException("The drive refused the authorisation");
             var json = JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
             var model = new GetDriveTokenModel { AccessToken = json["access_token"].ToString(), Expires = DateTime.Now.AddSeconds((double)json["expires_in"]) };
