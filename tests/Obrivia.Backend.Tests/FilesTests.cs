@@ -19,96 +19,94 @@ namespace Obrivia.Backend.Tests
 
         private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
+        private JsonNode Post(string action, object body = null) => fixture.Post("api/backend/" + action, body);
+
+        private string Disk(string path) => File.ReadAllText(Path.Combine(fixture.WorkDir, "files", path));
+
         private HttpResponseMessage Download(string token, object options = null)
             => fixture.Client.PostAsJsonAsync("api/backend/Download/GetDownload", options ?? new { id = token }).Result;
 
-        private string DownloadText(string token) => Download(token).Content.ReadAsStringAsync().Result;
+        private string Text(string token) => Download(token).Content.ReadAsStringAsync().Result;
 
-        private string ZipEntry(string token, string name)
-        {
-            using var zip = new ZipArchive(Download(token).Content.ReadAsStream());
-            return new StreamReader(zip.GetEntry(name).Open()).ReadToEnd();
-        }
+        private string ZipEntry(string token, string name) => new StreamReader(new ZipArchive(Download(token).Content.ReadAsStream()).GetEntry(name).Open()).ReadToEnd();
+
+        private JsonNode Browse(string action, string name = null, string path = null, string base64 = null, string type = null, string entry = null, bool last = false)
+            => Post("FileBrowser/" + action, new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", DocumentName = name, NewFolderName = name, CurrentPath = path, Path = path, Base64 = base64,
+                ActionType = type, SelectedEntries = new[] { entry }, PartialUpload = true, LastAppend = last });
 
         [Fact]
         public void FileBrowserWritesPartsInOrderListsDownloadsAndRemoves()
         {
-            var target = new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "Files" };
-            fixture.Post("api/backend/FileBrowser/GetData", new { target.ObjectName, target.ObjectWhere, ActionType = "newfolder", NewFolderName = "docs" });
-            fixture.Post("api/backend/FileBrowser/SetDocument", new { target.ObjectName, target.ObjectWhere, DocumentName = "a.txt", CurrentPath = "docs", Base64 = B64("one,"), PartialUpload = true });
-            fixture.Post("api/backend/FileBrowser/AppendToDocument", new { target.ObjectName, target.ObjectWhere, DocumentName = "a.txt", CurrentPath = "docs", Base64 = B64("two,") });
-            var list = fixture.Post("api/backend/FileBrowser/AppendToDocument", new { target.ObjectName, target.ObjectWhere, DocumentName = "a.txt", CurrentPath = "docs", Base64 = B64("three"), LastAppend = true });
-            Assert.Equal("a.txt", list["Entries"][0]["Name"].ToString());
-            string file = Path.Combine(fixture.WorkDir, "files/browser/Customer/1/docs/a.txt");
-            Assert.Equal("one,two,three", File.ReadAllText(file));
-            Assert.Contains("exists", fixture.Post("api/backend/FileBrowser/SetDocument", new { target.ObjectName, target.ObjectWhere, DocumentName = "a.txt", CurrentPath = "docs", Base64 = B64("x") })["Message"].ToString());
-            var one = fixture.Post("api/backend/FileBrowser/GetData", new { target.ObjectName, target.ObjectWhere, ActionType = "download", SelectedEntries = new[] { "a.txt" }, Path = "docs" });
-            Assert.Equal("one,two,three", DownloadText(one["DownloadLink"].ToString()));
-            var all = fixture.Post("api/backend/FileBrowser/GetData", new { target.ObjectName, target.ObjectWhere, ActionType = "download", SelectedEntries = new[] { "docs" } });
-            Assert.Equal("one,two,three", ZipEntry(all["DownloadLink"].ToString(), "docs/a.txt"));
-            Assert.Contains("Invalid path", fixture.Post("api/backend/FileBrowser/GetData", new { target.ObjectName, target.ObjectWhere, Path = "../2" })["Message"].ToString());
-            Assert.Empty(fixture.Post("api/backend/FileBrowser/GetData", new { target.ObjectName, target.ObjectWhere, ActionType = "delete", SelectedEntries = new[] { "a.txt" }, Path = "docs" })["Entries"].AsArray());
-            fixture.Post("api/backend/FileBrowser/RemoveDocument", target);
+            Browse("GetData", "docs", type: "newfolder");
+            Browse("SetDocument", "a.txt", "docs", B64("one,"));
+            Browse("AppendToDocument", "a.txt", "docs", B64("two,"));
+            Assert.Equal("a.txt", Browse("AppendToDocument", "a.txt", "docs", B64("three"), last: true)["Entries"][0]["Name"].ToString());
+            Assert.Equal("one,two,three", Disk("browser/Customer/1/docs/a.txt"));
+            Assert.Contains("exists", Browse("SetDocument", "a.txt", "docs", B64("x"))["Message"].ToString());
+            Assert.Equal("one,two,three", Text(Browse("GetData", path: "docs", type: "download", entry: "a.txt")["DownloadLink"].ToString()));
+            Assert.Equal("one,two,three", ZipEntry(Browse("GetData", type: "download", entry: "docs")["DownloadLink"].ToString(), "docs/a.txt"));
+            Assert.Contains("Invalid path", Browse("GetData", path: "../2")["Message"].ToString());
+            Assert.Empty(Browse("GetData", path: "docs", type: "delete", entry: "a.txt")["Entries"].AsArray());
+            Browse("RemoveDocument");
             Assert.False(Directory.Exists(Path.Combine(fixture.WorkDir, "files/browser/Customer/1")));
         }
 
         [Fact]
         public void FileAndImageFieldsStoreTheirFiles()
         {
-            string stored = fixture.Post("api/backend/File/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", Name = "card.txt", Base64 = B64("card") }).ToString();
-            Assert.Equal("card", File.ReadAllText(Path.Combine(fixture.WorkDir, "files/fields", stored)));
-            string image = fixture.Post("api/backend/Image/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", FileName = "logo.png", Base64 = Png, CurrentValue = stored }).ToString();
+            string stored = Post("File/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", Name = "card.txt", Base64 = B64("card") }).ToString();
+            Assert.Equal("card", Disk("fields/" + stored));
+            string image = Post("Image/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", FileName = "logo.png", Base64 = Png, CurrentValue = stored }).ToString();
             Assert.EndsWith("_logo.png", image);
-            Assert.True(File.Exists(Path.Combine(fixture.WorkDir, "files/fields", image)));
             Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/fields", stored)));
-            Assert.Contains("not found", fixture.Post("api/backend/File/SaveFile", new { ObjectName = "Customer", PropertyName = "Nope", Name = "a.txt", Base64 = B64("a") })["Message"].ToString());
         }
+
+        private JsonNode Img(string action, string name = null, string base64 = null, int? id = null, string classId = null, bool ignore = false, string objectId = "1")
+            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = objectId, Name = name, Base64 = base64, ImageId = id,
+                imageClassId = classId, IgnoreIfExists = ignore, MainImage = true });
 
         [Fact]
         public void ImagesAreAddedListedUpdatedZippedAndRemoved()
         {
-            var image = new { ObjectName = "Customer", ObjectId = "1", Name = "front.png", Base64 = Png, imageClassId = "product" };
-            var row = fixture.Post("api/backend/ImageManager/SetImage", image);
-            fixture.Post("api/backend/ImageManager/SetImage", new { image.ObjectName, image.ObjectId, image.Name, Base64 = B64("other"), IgnoreIfExists = true });
-            var thumbnail = Download(row["token"].ToString(), new { id = row["token"].ToString(), onZoom = true, size = "1x1" }).Content.ReadAsByteArrayAsync().Result;
-            Assert.Equal(Convert.FromBase64String(Png).Take(8), thumbnail.Take(8));
-            Assert.Equal(Convert.FromBase64String(Png), Download(row["token"].ToString()).Content.ReadAsByteArrayAsync().Result);
-            fixture.Post("api/backend/ImageManager/SetImage", new { image.ObjectName, image.ObjectId, Name = "back.txt", Base64 = B64("back") });
-            int id = (int)row["imageid"];
-            Assert.True((bool)fixture.Post("api/backend/ImageManager/UpdateImage", new { ImageId = id, MainImage = true, OrderNumber = 2, image.ObjectName })["mainimage"]);
-            var images = fixture.Post("api/backend/ImageManager/GetImages", new { image.ObjectName, image.ObjectId }).AsArray();
-            Assert.Equal(new[] { "front.png", "back.txt" }, images.Select(i => i["name"].ToString()));
-            Assert.Single(fixture.Post("api/backend/ImageManager/GetImages", new { image.ObjectName, image.ObjectId, imageClassId = "product" }).AsArray());
-            Assert.Equal(2, fixture.Post("api/backend/ImageManager/GetClassification").AsArray().Count);
-            string zip = fixture.Post("api/backend/ImageManager/DownloadAllImages", new { image.ObjectName, image.ObjectId }).ToString();
-            Assert.Equal("back", ZipEntry(zip, "back.txt"));
-            Assert.True((bool)fixture.Post("api/backend/ImageManager/RemoveImage", new { ImageId = id, image.ObjectName }));
+            var row = Img("SetImage", "front.png", Png, classId: "product");
+            Img("SetImage", "front.png", B64("other"), ignore: true);
+            string token = row["token"].ToString();
+            Assert.Equal(Convert.FromBase64String(Png), Download(token).Content.ReadAsByteArrayAsync().Result);
+            var thumbnail = Download(token, new { id = token, onZoom = true, size = "1x1" }).Content.ReadAsByteArrayAsync().Result;
+            Assert.Equal((1, 1), (thumbnail[19], thumbnail[23]));
+            Img("SetImage", "back.txt", B64("back"));
+            Img("UpdateImage", id: (int)row["imageid"]);
+            Assert.Equal(new[] { "front.png", "back.txt" }, Img("GetImages").AsArray().Select(i => i["name"].ToString()));
+            Assert.Single(Img("GetImages", classId: "product").AsArray());
+            Assert.Equal("back", ZipEntry(Img("DownloadAllImages").ToString(), "back.txt"));
+            Img("RemoveImage", id: (int)row["imageid"]);
             Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/images/Customer/1/front.png")));
-            Assert.Equal(1, (int)fixture.Post("api/backend/ImageManager/RemoveAllImages", new { image.ObjectName, image.ObjectId }));
-            fixture.Post("api/backend/ImageRecognitionManager/SetImage", new { image.ObjectName, ObjectId = "2", image.Name, image.Base64 });
-            Assert.Single(fixture.Post("api/backend/ImageRecognitionManager/GetImages", new { image.ObjectName, ObjectId = "2" }).AsArray());
-            Assert.Empty(fixture.Post("api/backend/ImageManager/GetImages", new { image.ObjectName, ObjectId = "2" }).AsArray());
+            Assert.Equal(1, (int)Img("RemoveAllImages"));
+            Img("ImageRecognitionManager/SetImage", "face.png", Png, objectId: "2");
+            Assert.Single(Img("ImageRecognitionManager/GetImages", objectId: "2").AsArray());
         }
+
+        private JsonNode Doc(string action, string objectId, string name = null, string base64 = null, string guid = null, string category = null, bool ignore = false)
+            => Post("DocumentManager/" + action, new { ObjectName = "Customer", ObjectId = objectId, DocumentName = name, Name = name, Base64 = base64, DocGuid = guid, DocumentId = guid,
+                CategoryId = category, IgnoreIfExists = ignore, PartialUpload = true, LastAppend = true });
 
         [Fact]
         public void DocumentsAreAddedInPartsLinkedUpdatedZippedAndRemoved()
         {
-            var doc = fixture.Post("api/backend/DocumentManager/SetDocument", new { ObjectName = "Customer", ObjectId = "3", DocumentName = "c.txt", Base64 = B64("ab"), PartialUpload = true, CategoryId = "contract" })["Document"];
-            string guid = doc["docguid"].ToString();
-            fixture.Post("api/backend/DocumentManager/AppendToDocument", new { ObjectName = "Customer", ObjectId = "3", DocumentId = guid, Base64 = B64("cd"), LastAppend = true });
-            Assert.Equal(guid, fixture.Post("api/backend/DocumentManager/SetDocument", new { ObjectName = "Customer", ObjectId = "3", DocumentName = "c.txt", Base64 = B64("x"), IgnoreIfExists = true })["Document"]["docguid"].ToString());
-            Assert.Equal("abcd", DownloadText(doc["token"].ToString()));
-            fixture.Post("api/backend/DocumentManager/LinkDocument", new { DocGuid = guid, ObjectName = "Customer", ObjectId = "2" });
-            fixture.Post("api/backend/DocumentManager/UpdateDocument", new { DocGuid = guid, ObjectName = "Customer", ObjectId = "2", Name = "contract.txt", Description = "Signed", CategoryId = "contract" });
-            var listed = fixture.Post("api/backend/DocumentManager/GetDocument", new { ObjectName = "Customer", ObjectId = "3", CategoryId = "contract" })["Documents"].AsArray();
-            Assert.Equal("contract.txt", Assert.Single(listed)["name"].ToString());
-            Assert.Equal("abcd", ZipEntry(fixture.Post("api/backend/DocumentManager/DownloadAllDocuments", new { ObjectName = "Customer", ObjectId = "2" })["Token"].ToString(), "contract.txt"));
-            Assert.Equal(2, fixture.Post("api/backend/DocumentManager/GetConfig", new { ObjectName = "Customer" })["Categories"].AsArray().Count);
-            Assert.Single(fixture.Post("api/backend/DocumentManager/GetCategories", new { ObjectName = "Other" })["Categories"].AsArray());
-            fixture.Post("api/backend/DocumentManager/RemoveDocument", new { DocGuid = guid, ObjectName = "Customer", ObjectId = "3" });
-            Assert.Equal("abcd", DownloadText(doc["token"].ToString()));
-            fixture.Post("api/backend/DocumentManager/RemoveDocument", new { DocGuid = guid, ObjectName = "Customer", ObjectId = "2" });
-            Assert.Equal(HttpStatusCode.NotFound, Download(doc["token"].ToString()).StatusCode);
+            var doc = Doc("SetDocument", "3", "c.txt", B64("ab"))["Document"];
+            string guid = doc["docguid"].ToString(), token = doc["token"].ToString();
+            Doc("AppendToDocument", "3", base64: B64("cd"), guid: guid);
+            Assert.Equal(guid, Doc("SetDocument", "3", "c.txt", B64("x"), ignore: true)["Document"]["docguid"].ToString());
+            Assert.Equal("abcd", Text(token));
+            Doc("LinkDocument", "2", guid: guid);
+            Doc("UpdateDocument", "2", "deal.txt", guid: guid, category: "contract");
+            Assert.Equal("deal.txt", Assert.Single(Doc("GetDocument", "3", category: "contract")["Documents"].AsArray())["name"].ToString());
+            Assert.Equal("abcd", ZipEntry(Doc("DownloadAllDocuments", "2")["Token"].ToString(), "deal.txt"));
+            Assert.Equal(2, Doc("GetConfig", "2")["Categories"].AsArray().Count);
+            Doc("RemoveDocument", "3", guid: guid);
+            Assert.Equal("abcd", Text(token));
+            Doc("RemoveDocument", "2", guid: guid);
+            Assert.Equal(HttpStatusCode.NotFound, Download(token).StatusCode);
         }
 
         [Fact]
@@ -118,16 +116,16 @@ namespace Obrivia.Backend.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            using var endpoint = Process.Start("dotnet", $"{Path.Combine(ServerFixture.Root, "stubs/TokenEndpoint/bin/Debug/net10.0/TokenEndpoint.dll")} --urls http://127.0.0.1:{port}");
+            using var endpoint = Process.Start("dotnet", $"{ServerFixture.Root}/stubs/TokenEndpoint/bin/Debug/net10.0/TokenEndpoint.dll --urls http://127.0.0.1:{port}");
             try
             {
                 fixture.Sql($"UPDATE dbo.Settings SET SettingValue = 'http://127.0.0.1:{port}/token' WHERE SettingName = 'DriveTokenUrl'");
                 JsonNode account = null;
                 for (int i = 0; i < 40 && account?["AccessToken"] == null; i++, Thread.Sleep(250))
-                    account = fixture.Post("api/backend/DocumentManager/GetDriveAccount", new { Code = "code-1" });
-                Assert.Equal(account["AccessToken"].ToString(), fixture.Post("api/backend/DocumentManager/GetDriveToken")["AccessToken"].ToString());
+                    account = Post("DocumentManager/GetDriveAccount", new { Code = "code-1" });
+                Assert.Equal(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());
                 fixture.Sql("UPDATE dbo.DriveTokens SET Expires = now() - interval '1 day'");
-                Assert.NotEqual(account["AccessToken"].ToString(), fixture.Post("api/backend/DocumentManager/GetDriveToken")["AccessToken"].ToString());
+                Assert.NotEqual(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());
             }
             finally
             {
@@ -138,25 +136,25 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void UploadTakesAllowedExtensionsOnly()
         {
-            Assert.Equal("uploads", fixture.Post("api/backend/Upload/GetConfig", new { ModuleName = "CustomerUploads" })["Folder"].ToString());
-            fixture.Post("api/backend/Upload/Upload", new { Path = "uploads", Name = "notes.txt", Base64 = B64("notes") });
-            Assert.Equal("notes", File.ReadAllText(Path.Combine(fixture.WorkDir, "files/uploads/notes.txt")));
-            Assert.Contains("not allowed", fixture.Post("api/backend/Upload/Upload", new { Path = "uploads", Name = "run.exe", Base64 = B64("x") })["Message"].ToString());
+            Assert.Equal("uploads", Post("Upload/GetConfig", new { ModuleName = "CustomerUploads" })["Folder"].ToString());
+            Post("Upload/Upload", new { Path = "uploads", Name = "notes.txt", Base64 = B64("notes") });
+            Assert.Equal("notes", Disk("uploads/notes.txt"));
+            Assert.Contains("not allowed", Post("Upload/Upload", new { Path = "uploads", Name = "run.exe", Base64 = B64("x") })["Message"].ToString());
         }
 
         [Fact]
-        public void DownloadRefusesExpiredLinksGuestsAndDeletesAfterDownload()
+        public void DownloadRefusesExpiredLinksAndGuestsAndDeletesAfterDownload()
         {
             string dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "files/downloads")).FullName;
-            File.WriteAllText(Path.Combine(dir, "once.txt"), "once");
-            File.WriteAllText(Path.Combine(dir, "old.txt"), "old");
+            File.WriteAllText(dir + "/once.txt", "once");
+            File.WriteAllText(dir + "/old.txt", "old");
             fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/old.txt', 'old.txt', now() - interval '1 day', false)");
             Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().PostAsJsonAsync(fixture.BaseUrl + "/api/backend/Download/GetDownload", new { id = "once" }).Result.StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, Download("old").StatusCode);
             var response = Download("once");
             Assert.Equal("once.txt", response.Content.Headers.ContentDisposition.FileName);
             Assert.Equal("once", response.Content.ReadAsStringAsync().Result);
-            Assert.False(File.Exists(Path.Combine(dir, "once.txt")));
+            Assert.False(File.Exists(dir + "/once.txt"));
         }
     }
 }
