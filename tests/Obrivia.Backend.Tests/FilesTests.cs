@@ -1,0 +1,160 @@
+using System.Diagnostics;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Obrivia.Backend.Tests
+{
+    [Collection("server")]
+    public class FilesTests
+    {
+        private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGP4z8AARAwQCgAf7gP9i18U1AAAAABJRU5ErkJggg==";
+        private readonly ServerFixture fixture;
+
+        public FilesTests(ServerFixture fixture) => this.fixture = fixture;
+
+        private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+
+        private JsonNode Post(string action, object body = null) => fixture.Post("api/backend/" + action, body);
+
+        private string Disk(string path) => File.ReadAllText(Path.Combine(fixture.WorkDir, "files", path));
+
+        private HttpResponseMessage Download(string token, object options = null)
+            => fixture.Client.PostAsJsonAsync("api/backend/Download/GetDownload", options ?? new { id = token }).Result;
+
+        private string Text(string token) => Download(token).Content.ReadAsStringAsync().Result;
+
+        private string ZipEntry(string token, string name) => new StreamReader(new ZipArchive(Download(token).Content.ReadAsStream()).GetEntry(name).Open()).ReadToEnd();
+
+        private JsonNode Browse(string action, string name = null, string path = null, string base64 = null, string type = null, string entry = null, bool last = false)
+            => Post("FileBrowser/" + action, new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", DocumentName = name, NewFolderName = name, CurrentPath = path, Path = path, Base64 = base64,
+                ActionType = type, SelectedEntries = new[] { entry }, PartialUpload = true, LastAppend = last });
+
+        [Fact]
+        public void FileBrowserWritesPartsInOrderListsDownloadsAndRemoves()
+        {
+            Browse("GetData", "docs", type: "newfolder");
+            Browse("SetDocument", "a.txt", "docs", B64("one,"));
+            Browse("AppendToDocument", "a.txt", "docs", B64("two,"));
+            Assert.Equal("a.txt", Browse("AppendToDocument", "a.txt", "docs", B64("three"), last: true)["Entries"][0]["Name"].ToString());
+            Assert.Equal("one,two,three", Disk("browser/Customer/1/docs/a.txt"));
+            Assert.Contains("exists", Browse("SetDocument", "a.txt", "docs", B64("x"))["Message"].ToString());
+            Assert.Equal("one,two,three", Text(Browse("GetData", path: "docs", type: "download", entry: "a.txt")["DownloadLink"].ToString()));
+            Assert.Equal("one,two,three", ZipEntry(Browse("GetData", type: "download", entry: "docs")["DownloadLink"].ToString(), "docs/a.txt"));
+            Assert.Contains("Invalid path", Browse("GetData", path: "../2")["Message"].ToString());
+            Assert.Empty(Browse("GetData", path: "docs", type: "delete", entry: "a.txt")["Entries"].AsArray());
+            Browse("RemoveDocument");
+            Assert.False(Directory.Exists(Path.Combine(fixture.WorkDir, "files/browser/Customer/1")));
+        }
+
+        [Fact]
+        public void FileAndImageFieldsStoreTheirFiles()
+        {
+            string stored = Post("File/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", Name = "card.txt", Base64 = B64("card") }).ToString();
+            Assert.Equal("card", Disk("fields/" + stored));
+            string image = Post("Image/SaveFile", new { ObjectName = "Customer", PropertyName = "Email", FileName = "logo.png", Base64 = Png, CurrentValue = stored }).ToString();
+            Assert.EndsWith("_logo.png", image);
+            Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/fields", stored)));
+        }
+
+        private JsonNode Img(string action, string name = null, string base64 = null, int? id = null, string classId = null, bool ignore = false, string objectId = "1")
+            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = objectId, Name = name, Base64 = base64, ImageId = id,
+                imageClassId = classId, IgnoreIfExists = ignore, MainImage = true });
+
+        [Fact]
+        public void ImagesAreAddedListedUpdatedZippedAndRemoved()
+        {
+            var row = Img("SetImage", "front.png", Png, classId: "product");
+            Img("SetImage", "front.png", B64("other"), ignore: true);
+            string token = row["token"].ToString();
+            Assert.Equal(Convert.FromBase64String(Png), Download(token).Content.ReadAsByteArrayAsync().Result);
+            var thumbnail = Download(token, new { id = token, onZoom = true, size = "1x1" }).Content.ReadAsByteArrayAsync().Result;
+            Assert.Equal((1, 1), (thumbnail[19], thumbnail[23]));
+            Img("SetImage", "back.txt", B64("back"));
+            Img("UpdateImage", id: (int)row["imageid"]);
+            Assert.Equal(new[] { "front.png", "back.txt" }, Img("GetImages").AsArray().Select(i => i["name"].ToString()));
+            Assert.Single(Img("GetImages", classId: "product").AsArray());
+            Assert.Equal("back", ZipEntry(Img("DownloadAllImages").ToString(), "back.txt"));
+            Img("RemoveImage", id: (int)row["imageid"]);
+            Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/images/Customer/1/front.png")));
+            Assert.Equal(1, (int)Img("RemoveAllImages"));
+            Img("ImageRecognitionManager/SetImage", "face.png", Png, objectId: "2");
+            Assert.Single(Img("ImageRecognitionManager/GetImages", objectId: "2").AsArray());
+        }
+
+        private JsonNode Doc(string action, string objectId, string name = null, string base64 = null, string guid = null, string category = null, bool ignore = false)
+            => Post("DocumentManager/" + action, new { ObjectName = "Customer", ObjectId = objectId, DocumentName = name, Name = name, Base64 = base64, DocGuid = guid, DocumentId = guid,
+                CategoryId = category, IgnoreIfExists = ignore, PartialUpload = true, LastAppend = true });
+
+        [Fact]
+        public void DocumentsAreAddedInPartsLinkedUpdatedZippedAndRemoved()
+        {
+            var doc = Doc("SetDocument", "3", "c.txt", B64("ab"))["Document"];
+            string guid = doc["docguid"].ToString(), token = doc["token"].ToString();
+            Doc("AppendToDocument", "3", base64: B64("cd"), guid: guid);
+            Assert.Equal(guid, Doc("SetDocument", "3", "c.txt", B64("x"), ignore: true)["Document"]["docguid"].ToString());
+            Assert.Equal("abcd", Text(token));
+            Doc("LinkDocument", "2", guid: guid);
+            Doc("UpdateDocument", "2", "deal.txt", guid: guid, category: "contract");
+            Assert.Equal("deal.txt", Assert.Single(Doc("GetDocument", "3", category: "contract")["Documents"].AsArray())["name"].ToString());
+            Assert.Equal("abcd", ZipEntry(Doc("DownloadAllDocuments", "2")["Token"].ToString(), "deal.txt"));
+            Assert.Equal(2, Doc("GetConfig", "2")["Categories"].AsArray().Count);
+            Doc("RemoveDocument", "3", guid: guid);
+            Assert.Equal("abcd", Text(token));
+            Doc("RemoveDocument", "2", guid: guid);
+            Assert.Equal(HttpStatusCode.NotFound, Download(token).StatusCode);
+        }
+
+        [Fact]
+        public void DriveAccountTradesACodeAndRenewsTheToken()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using var endpoint = Process.Start("dotnet", $"{ServerFixture.Root}/stubs/TokenEndpoint/bin/Debug/net10.0/TokenEndpoint.dll --urls http://127.0.0.1:{port}");
+            try
+            {
+                fixture.Sql($"UPDATE dbo.Settings SET SettingValue = 'http://127.0.0.1:{port}/token' WHERE SettingName = 'DriveTokenUrl'");
+                JsonNode account = null;
+                for (int i = 0; i < 40 && account?["AccessToken"] == null; i++, Thread.Sleep(250))
+                    account = Post("DocumentManager/GetDriveAccount", new { Code = "code-1" });
+                Assert.Equal(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());
+                fixture.Sql("UPDATE dbo.DriveTokens SET Expires = now() - interval '1 day'");
+                Assert.NotEqual(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());
+            }
+            finally
+            {
+                endpoint.Kill(true);
+            }
+        }
+
+        [Fact]
+        public void UploadTakesAllowedExtensionsOnly()
+        {
+            Assert.Equal("uploads", Post("Upload/GetConfig", new { ModuleName = "CustomerUploads" })["Folder"].ToString());
+            Post("Upload/Upload", new { Path = "uploads", Name = "notes.txt", Base64 = B64("notes") });
+            Assert.Equal("notes", Disk("uploads/notes.txt"));
+            Assert.Contains("not allowed", Post("Upload/Upload", new { Path = "uploads", Name = "run.exe", Base64 = B64("x") })["Message"].ToString());
+        }
+
+        [Fact]
+        public void DownloadRefusesExpiredLinksAndGuestsAndDeletesAfterDownload()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "files/downloads")).FullName;
+            File.WriteAllText(dir + "/once.txt", "once");
+            File.WriteAllText(dir + "/old.txt", "old");
+            fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/old.txt', 'old.txt', now() - interval '1 day', false)");
+            Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().PostAsJsonAsync(fixture.BaseUrl + "/api/backend/Download/GetDownload", new { id = "once" }).Result.StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, Download("old").StatusCode);
+            var response = Download("once");
+            Assert.Equal("once.txt", response.Content.Headers.ContentDisposition.FileName);
+            Assert.Equal("once", response.Content.ReadAsStringAsync().Result);
+            Assert.False(File.Exists(dir + "/once.txt"));
+        }
+    }
+}
