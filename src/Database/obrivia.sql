@@ -128,7 +128,7 @@ INSERT INTO dbo.ObjectProperties VALUES ('Customer', 'CustomerId', 'Id', 'int', 
     ('Customer', 'Email', 'Email', 'text', 0, 4);
 INSERT INTO dbo.Customers (Name, City, Email) VALUES ('Acme', 'Barcelona', 'info@acme.example'), ('Globex', 'Madrid', 'hello@globex.example'), ('Initech', 'Valencia', NULL);
 INSERT INTO dbo.BlackList VALUES ('BlackList', '(?i)\bdrop\s+table\b'), ('BlackList', '(?i)<script'), ('GreyList', '(?i)\bunion\s+select\b');
-INSERT INTO dbo.Translations VALUES ('es-ES', 'Error getting data', 'Error obteniendo datos');
+INSERT INTO dbo.Translations VALUES ('es-ES', 'Error getting HTML', 'Error obteniendo el HTML');
 INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
     '<XtraReportsLayoutSerializer Name="CustomerList"><ComponentStorage><Item1 ObjectType="DevExpress.DataAccess.ObjectBinding.ObjectDataSource" Name="objectDataSource1" DataSource="Microsoft.Extensions.Configuration.IConfiguration, Microsoft.Extensions.Configuration.Abstractions" /></ComponentStorage></XtraReportsLayoutSerializer>'),
     ('Invoice', 'Invoice', 'crystal', NULL);

@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using System.Text;
 using Xunit;
 
@@ -104,6 +106,36 @@ namespace Obrivia.Backend.Tests
             Assert.Contains("report CustomerList: Customer list, layout 328 bytes", output);
             Assert.Contains("data source objectDataSource1: Microsoft.Extensions.Configuration.ConfigurationRoot", output);
             Assert.DoesNotContain("Invoice", output);
+        }
+
+        [Fact]
+        public void BlacklistedArgumentIsRefusedAndLogged()
+        {
+            var response = fixture.Client.PostAsJsonAsync("api/backend/Html/GetHTML", new { ModuleName = "CustomerCard", ObjectName = "Customer", ObjectWhere = "1=1; DROP TABLE dbo.Customers" }).Result;
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Equal(3L, fixture.Sql("SELECT count(*) FROM dbo.Customers WHERE CustomerId <= 3"));
+            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND LogType = 'ESCritical' AND Message LIKE '%DROP TABLE dbo.Customers%'"));
+        }
+
+        [Fact]
+        public void LocalizedExceptionIsAnsweredTranslatedWithStackTraceOnlyForAdministrators()
+        {
+            var demo = new HttpClient { BaseAddress = new Uri(fixture.BaseUrl) };
+            demo.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn("demo")["access_token"].ToString());
+            var body = new { ModuleName = "NoSuchModule", ObjectName = "Customer", ObjectWhere = "CustomerId = 1" };
+            fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'StackTraceEnabled'");
+            try
+            {
+                var error = JsonNode.Parse(demo.PostAsJsonAsync("api/backend/Html/GetHTML", body).Result.Content.ReadAsStringAsync().Result);
+                Assert.Equal("Error obteniendo el HTML", error["Title"].ToString());
+                Assert.Equal("Module NoSuchModule not found", error["Message"].ToString());
+                Assert.Equal("", error["StackTrace"].ToString());
+                Assert.NotEqual("", fixture.Post("api/backend/Html/GetHTML", body)["StackTrace"].ToString());
+            }
+            finally
+            {
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'StackTraceEnabled'");
+            }
         }
 
         private HttpStatusCode Status(string token)
