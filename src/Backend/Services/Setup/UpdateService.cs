@@ -1,29 +1,12 @@
-using OBRIVIA.Models.Common;
 using OBRIVIA.Models.Endpoint;
 using OBRIVIA.Models.Setup;
-using OBRIVIA.Utilities.Caching;
-using OBRIVIA.Utilities.Common.Constants;
-using OBRIVIA.Utilities.Security.Helpers;
 using OBRIVIA.Utilities.Updater.Constants;
-using OBRIVIA.Utilities.Updater.ExceptionHandler;
 using OBRIVIA.Utilities.Updater.Helpers;
 using Microsoft.Extensions.Caching.Memory;
 using System;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
-using OBRIVIA.Models.Lang;
-using OBRIVIA.Models.Common.Constants;
-using OBRIVIA.Models.Common.Constants.SecurityModels;
-using OBRIVIA.Models.DataModels;
-using OBRIVIA.Frontend.Logic.UI.Common;
-using OBRIVIA.Utilities.Lang.Helpers;
-using OBRIVIA.Frontend.Logic;
-using OBRIVIA.Models.Setup.DockerSetup;
-using OBRIVIA.Utilities.Setup;
-using Flexypath = OBRIVIA.Models.Common.FlexyPath;
-using OBRIVIA.Utilities.File.Constants;
-using OBRIVIA.Utilities.File.Helpers;
 
 
 namespace OBRIVIA.Backend.Services.Setup

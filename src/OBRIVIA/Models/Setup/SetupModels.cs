@@ -2,9 +2,9 @@ namespace OBRIVIA.Models.Setup
 {
     public enum HostingEnvironment { Kestrel, IIS, Linux }
 
-    public enum UpdaterRequestContext { App }
+    public enum UpdaterRequestContext { App, Backend }
 
-    public enum MetadataRetrievalScenario { InstallDatabase, UpdateDatabase, UpdateApplication }
+    public enum MetadataRetrievalScenario { InstallDatabase, UpdateDatabase, UpdateApplication, UpdateWaitingContext = UpdateApplication }
 
     public class IISConfig
     {

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
-using flxEntity.Models;
 using OBRIVIA.Backend.Models;
 using OBRIVIA.Backend.Models.Entities;
-using OBRIVIA.Models.Entity.Query;
 using OBRIVIA.UI;
 using OBRIVIA.Utilities.Updater.Models;
 using Microsoft.AspNetCore.Http;

@@ -1,0 +1,354 @@
+using System.Collections.Generic;
+using System.Data;
+using OBRIVIA.Backend;
+using OBRIVIA.Caching;
+using OBRIVIA.Data;
+using OBRIVIA.Exceptions;
+using OBRIVIA.Localization;
+using OBRIVIA.Objects;
+using OBRIVIA.Utilities.General;
+using OBRIVIA.Utilities.SQL;
+using OBRIVIA.Utilities.Updater.Models;
+using OBRIVIA.Web;
+
+namespace OBRIVIA.UI
+{
+    /// <summary>
+    /// System administration: objects, schema, views, filters, search, skin variables, state and versions.
+    /// </summary>
+    public static class Sys
+    {
+        private static string UserId => GlobalVars.ConfToken.UserSecurity.UserId;
+
+        private static IApplicationInfoProvider App => ServiceProvider.Services.GetRequiredService<IApplicationInfoProvider>();
+
+        private static void Admin()
+        {
+            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators can change the configuration");
+        }
+
+        private static Dictionary<string, object> Params(Dictionary<string, object> storedParams)
+        {
+            var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            foreach (var pair in storedParams ?? new()) if (pair.Value != null) values[pair.Key] = pair.Value.ToString();
+            if (Util.IsBlank(values.GetValueOrDefault("ObjectName"))) throw new LocalizedException("The object needs a name");
+            return values;
+        }
+
+        /// <summary>
+        /// Makes an object from its stored parameters (ObjectName, TableName, Descrip, KeyFields, ConnStringId), with a property per column of its table.
+        /// </summary>
+        public static Dictionary<string, object> CreateObject(Dictionary<string, object> storedParams)
+        {
+            Admin();
+            var values = Params(storedParams);
+            values.TryAdd("ConnStringId", "DataConnectionString");
+            string[] table = (values.GetValueOrDefault("TableName")?.ToString() ?? "").Split('.');
+            var columns = SQLUtilities.GetRows(@"SELECT column_name, (is_nullable = 'NO' AND column_default IS NULL)::int AS required, CASE WHEN data_type LIKE '%int%' THEN 'int'
+                WHEN data_type IN ('numeric', 'real', 'double precision') THEN 'decimal' WHEN data_type LIKE 'timestamp%' OR data_type = 'date' THEN 'date' WHEN data_type = 'boolean' THEN 'bool' ELSE 'text' END AS type
+                FROM information_schema.columns WHERE table_schema = lower(@schema) AND table_name = lower(@name) ORDER BY ordinal_position",
+                values["ConnStringId"].ToString(), new { schema = table.Length > 1 ? table[0] : "dbo", name = table[^1] });
+            if (columns.Count == 0) throw new LocalizedException($"Table {values.GetValueOrDefault("TableName")} not found");
+            values.TryAdd("Descrip", values["ObjectName"]);
+            values.TryAdd("KeyFields", columns[0]["column_name"]);
+            using var dataManager = new DataManager("ConfConnectionString", true);
+            dataManager.ExecuteNonQuery("INSERT INTO dbo.Objects (ObjectName, Descrip, TableName, KeyFields, ConnStringId) VALUES (@ObjectName, @Descrip, @TableName, @KeyFields, @ConnStringId)", values);
+            for (int i = 0; i < columns.Count; i++)
+                dataManager.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties VALUES (@objectName, @name, @name, @type, @required, @order)",
+                    new { objectName = values["ObjectName"], name = columns[i]["column_name"], type = columns[i]["type"], required = columns[i]["required"], order = i + 1 });
+            dataManager.Commit();
+            return EntityCollection.GetDefinition(values["ObjectName"].ToString());
+        }
+
+        /// <summary>
+        /// Changes an object's configuration (Descrip, TableName, KeyFields, ConnStringId) from its stored parameters.
+        /// </summary>
+        public static Dictionary<string, object> UpdateObject(Dictionary<string, object> storedParams)
+        {
+            Admin();
+            var values = Params(storedParams);
+            string set = string.Join(", ", new[] { "Descrip", "TableName", "KeyFields", "ConnStringId" }.Where(values.ContainsKey).Select(f => $"{f} = @{f}"));
+            if (set == "" || SQLUtilities.ExecuteNonQuery($"UPDATE dbo.Objects SET {set} WHERE ObjectName = @ObjectName", parameters: values) == 0)
+                throw new LocalizedException($"Object {values["ObjectName"]} not found or nothing to change");
+            return EntityCollection.GetDefinition(values["ObjectName"].ToString());
+        }
+
+        /// <summary>
+        /// The tables of the data database with their columns.
+        /// </summary>
+        public static object GetDBSchema()
+        {
+            Admin();
+            return SQLUtilities.GetRows(@"SELECT table_schema || '.' || table_name AS tablename, column_name, data_type FROM information_schema.columns
+                WHERE table_schema NOT IN ('pg_catalog', 'information_schema') ORDER BY 1, ordinal_position", "DataConnectionString")
+                .GroupBy(r => r["tablename"]).Select(g => new { TableName = g.Key, Columns = g.Select(r => new { Name = r["column_name"], Type = r["data_type"] }) }).ToList();
+        }
+
+        /// <summary>
+        /// The columns that each SQL (by name) returns on a connection.
+        /// </summary>
+        public static Dictionary<string, List<string>> GetSubqueriesColumns(Dictionary<string, string> subqueries, string connStringId)
+        {
+            Admin();
+            using var dataManager = new DataManager(Util.IsBlank(connStringId) ? "DataConnectionString" : connStringId);
+            return subqueries.ToDictionary(q => q.Key, q => dataManager.DataTable($"SELECT * FROM ({q.Value}) AS subquery WHERE 1 = 0").Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList());
+        }
+
+        /// <summary>
+        /// The objects related to an object (dbo.ObjectRelations), as its parents or children, with their properties.
+        /// </summary>
+        public static List<Dictionary<string, object>> getRelatedObjetsAndProps(string objectName)
+        {
+            EntityCollection.GetDefinition(objectName);
+            var related = SQLUtilities.GetRows(@"SELECT RelationName, CASE WHEN ParentObjectName = @objectName THEN ChildObjectName ELSE ParentObjectName END AS ObjectName,
+                CASE WHEN ParentObjectName = @objectName THEN 'child' ELSE 'parent' END AS Relation, ParentKey, ChildKey, Descrip
+                FROM dbo.ObjectRelations WHERE @objectName IN (ParentObjectName, ChildObjectName) ORDER BY RelationName", parameters: new { objectName });
+            foreach (var row in related)
+                row["Properties"] = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type FROM dbo.ObjectProperties WHERE ObjectName = @name ORDER BY OrderNum", parameters: new { name = row["ObjectName"] });
+            return related;
+        }
+
+        /// <summary>
+        /// Whether the first object is a parent of the second.
+        /// </summary>
+        public static bool AreParents(string objectName1, string objectName2)
+            => (bool)SQLUtilities.GetValueSQL("SELECT EXISTS (SELECT 1 FROM dbo.ObjectRelations WHERE ParentObjectName = @objectName1 AND ChildObjectName = @objectName2)", parameters: new { objectName1, objectName2 });
+
+        /// <summary>
+        /// An object's description and its properties' for people.
+        /// </summary>
+        public static object GetFriendlyObjectInformation(string objectName)
+        {
+            var translator = new Translator();
+            return new
+            {
+                ObjectName = objectName,
+                Descrip = translator.Translate(EntityCollection.GetDefinition(objectName)["Descrip"]?.ToString()),
+                Properties = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName })
+                    .Select(p => new { Name = p["PropertyName"], Descrip = translator.Translate(p["Descrip"]?.ToString()), Type = p["Type"], Required = Convert.ToInt32(p["Required"]) == 1 })
+            };
+        }
+
+        /// <summary>
+        /// An object's view.
+        /// </summary>
+        public static Dictionary<string, object> GetView(string objectName, string viewName)
+            => SQLUtilities.GetRows("SELECT * FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName }).FirstOrDefault()
+                ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
+
+        /// <summary>
+        /// Saves an object's view (mode "delete" removes it); its SQL, else a select of the properties from the object's table, must run.
+        /// </summary>
+        public static bool saveView(string objectName, string viewName, string mode, List<string> properties, string sql)
+        {
+            Admin();
+            if (Util.IsBlank(viewName)) throw new LocalizedException("The view needs a name");
+            if (mode == "delete") return SQLUtilities.ExecuteNonQuery("DELETE FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName }) > 0;
+            if (Util.IsBlank(sql)) sql = $"SELECT {(properties?.Count > 0 ? string.Join(", ", properties) : "*")} FROM {EntityCollection.GetDefinition(objectName)["TableName"]}";
+            validateView(objectName, sql);
+            SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.ObjectViews (ObjectName, ViewName, Descrip, SQL) VALUES (@objectName, @viewName, @viewName, @sql)
+                ON CONFLICT (ObjectName, ViewName) DO UPDATE SET SQL = EXCLUDED.SQL", parameters: new { objectName, viewName, sql });
+            return true;
+        }
+
+        /// <summary>
+        /// Whether a view's SQL runs on its object's connection; when it does not, an error with the database's message.
+        /// </summary>
+        public static bool validateView(string objectName, string sql)
+        {
+            using var dataManager = new DataManager(EntityCollection.GetDefinition(objectName)["ConnStringId"].ToString(), true);
+            try
+            {
+                dataManager.ExecuteNonQuery("SET TRANSACTION READ ONLY");
+                dataManager.DataTable($"SELECT * FROM ({sql}) AS vw WHERE 1 = 0");
+                return true;
+            }
+            catch (Exception ex)
+            {
+                throw new LocalizedException("The view's SQL does not run: " + ex.Message, title: "Invalid view");
+            }
+        }
+
+        /// <summary>
+        /// Whether a view's SQL runs.
+        /// </summary>
+        public static bool testView(string objectName, string sql)
+        {
+            try
+            {
+                return validateView(objectName, sql);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// An object's saved filters: everyone's and the user's.
+        /// </summary>
+        public static List<Dictionary<string, object>> GetFilters(string objectName)
+            => SQLUtilities.GetRows("SELECT FilterId, FilterName, FilterSQL, UserId IS NULL AS Generic FROM dbo.SavedFilters WHERE ObjectName = @objectName AND (UserId IS NULL OR UserId = @userId) ORDER BY FilterName",
+                parameters: new { objectName, userId = UserId });
+
+        /// <summary>
+        /// Saves a filter (a new one, or the one of searchId): for everyone when generic, else the user's; its condition from the property values (type "sql": the condition itself).
+        /// </summary>
+        public static int saveFilter(string searchId, string filterName, string objectName, string type, bool generic, object properties)
+        {
+            if (Util.IsBlank(filterName)) throw new LocalizedException("The filter needs a name");
+            EntityCollection.GetDefinition(objectName);
+            var values = new { searchId, filterName, objectName, userId = generic ? null : UserId, me = UserId, filterSQL = type == "sql" ? properties?.ToString() : Module.FilterWhere(null, properties) };
+            return Convert.ToInt32(SQLUtilities.GetValueSQL(Util.IsBlank(searchId)
+                ? "INSERT INTO dbo.SavedFilters (ObjectName, FilterName, UserId, FilterSQL) VALUES (@objectName, @filterName, @userId, @filterSQL) RETURNING FilterId"
+                : @"UPDATE dbo.SavedFilters SET FilterName = @filterName, UserId = @userId, FilterSQL = @filterSQL
+                    WHERE FilterId = CAST(@searchId AS integer) AND ObjectName = @objectName AND (UserId IS NULL OR UserId = @me) RETURNING FilterId", parameters: values)
+                ?? throw new LocalizedException($"Filter {searchId} not found"));
+        }
+
+        /// <summary>
+        /// The searchable objects with the user's order and choice.
+        /// </summary>
+        public static List<Dictionary<string, object>> GetUserSearchSettings()
+            => SQLUtilities.GetRows(@"SELECT s.SearchId, s.ObjectName, s.Descrip, s.SearchFields, COALESCE(u.OrderNum, s.OrderNum) AS OrderNum, COALESCE(u.Checked, 1) AS Checked
+                FROM dbo.ObjectSearches s LEFT JOIN dbo.UserSearchSettings u ON u.SearchId = s.SearchId AND u.UserId = @userId ORDER BY 5, 1", parameters: new { userId = UserId });
+
+        /// <summary>
+        /// Keeps the user's order of the searches.
+        /// </summary>
+        public static bool SaveUserSearchSettingsOrder(List<string> orderedObjects)
+        {
+            using var dataManager = new DataManager("ConfConnectionString", true);
+            for (int i = 0; i < orderedObjects.Count; i++)
+                dataManager.ExecuteNonQuery(@"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, OrderNum) VALUES (@userId, @searchId, @i)
+                    ON CONFLICT (UserId, SearchId) DO UPDATE SET OrderNum = EXCLUDED.OrderNum", new { userId = UserId, searchId = orderedObjects[i], i });
+            dataManager.Commit();
+            return true;
+        }
+
+        /// <summary>
+        /// Keeps whether the user searches in a search's object.
+        /// </summary>
+        public static bool SaveUserSearchSettingsCheck(string searchId, bool @checked)
+            => SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, Checked) VALUES (@userId, @searchId, @checked)
+                ON CONFLICT (UserId, SearchId) DO UPDATE SET Checked = EXCLUDED.Checked", parameters: new { userId = UserId, searchId, @checked = @checked ? 1 : 0 }) > 0;
+
+        /// <summary>
+        /// Finds a text in the user's checked searches (or in the named object's): the first 20 matching rows of each, with their count when asked.
+        /// </summary>
+        public static List<object> SearchObjects(string findString, bool enableCount, string objectName)
+        {
+            if (Util.IsBlank(findString)) throw new LocalizedException("Nothing to search");
+            var results = new List<object>();
+            foreach (var search in GetUserSearchSettings().Where(s => Util.IsBlank(objectName) ? Convert.ToInt32(s["Checked"]) == 1 : s["ObjectName"].ToString() == objectName))
+            {
+                var definition = EntityCollection.GetDefinition(search["ObjectName"].ToString());
+                string from = $"FROM {definition["TableName"]} WHERE " + string.Join(" OR ", search["SearchFields"].ToString().Split(',').Select(f => $"CAST({f.Trim()} AS text) ILIKE @find"));
+                var find = new { find = $"%{findString}%" };
+                using var dataManager = new DataManager(definition["ConnStringId"].ToString());
+                var rows = dataManager.Rows($"SELECT * {from} LIMIT 20", find);
+                if (rows.Count > 0)
+                    results.Add(new { SearchId = search["SearchId"], ObjectName = search["ObjectName"], Descrip = search["Descrip"], Count = enableCount ? dataManager.ExecuteScalar($"SELECT count(*) {from}", find) : null, Rows = rows });
+            }
+            return results;
+        }
+
+        private static Dictionary<string, Dictionary<string, string>> SkinVars
+        {
+            get
+            {
+                if (MyCache.GetItem("SkinCacheVars") is not Dictionary<string, Dictionary<string, string>> skins) MyCache.AddItem("SkinCacheVars", skins = new());
+                return skins;
+            }
+        }
+
+        /// <summary>
+        /// Sets a skin's variables in the cache; answers the skin's cached variables.
+        /// </summary>
+        public static Dictionary<string, string> SetSkinCacheVars(Dictionary<string, string> varValues, string skinId)
+        {
+            Admin();
+            var skins = SkinVars;
+            if (!skins.TryGetValue(skinId ?? "", out var vars)) skins[skinId ?? ""] = vars = new();
+            foreach (var pair in varValues ?? new()) vars[pair.Key] = pair.Value;
+            return vars;
+        }
+
+        /// <summary>
+        /// Keeps a skin's cached variables in dbo.SkinVars; answers how many.
+        /// </summary>
+        public static int SaveSkinCacheVars(string skinId)
+        {
+            Admin();
+            if (!SkinVars.TryGetValue(skinId ?? "", out var vars)) throw new LocalizedException($"No cached variables of skin {skinId}");
+            using var dataManager = new DataManager("ConfConnectionString", true);
+            foreach (var pair in vars)
+                dataManager.ExecuteNonQuery("INSERT INTO dbo.SkinVars VALUES (@skinId, @name, @value) ON CONFLICT (SkinId, VarName) DO UPDATE SET VarValue = EXCLUDED.VarValue", new { skinId, name = pair.Key, value = pair.Value });
+            dataManager.Commit();
+            return vars.Count;
+        }
+
+        /// <summary>
+        /// Drops the cached skin variables.
+        /// </summary>
+        public static bool ResetSkinCacheVars()
+        {
+            Admin();
+            MyCache.RemoveItem("SkinCacheVars");
+            return true;
+        }
+
+        /// <summary>
+        /// Whether both databases answer.
+        /// </summary>
+        public static bool IsConnectionAlive()
+        {
+            try
+            {
+                SQLUtilities.GetValueSQL("SELECT 1");
+                SQLUtilities.GetValueSQL("SELECT 1", "DataConnectionString");
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Who views a module's object.
+        /// </summary>
+        public static object IsObserverModule(string userId, string moduleName, string objectName, string objectWhere)
+            => Page.GetSetModuleViewers(userId, moduleName, objectName, objectWhere, false);
+
+        /// <summary>
+        /// Whether the application runs with its databases, and its version.
+        /// </summary>
+        public static object ApplicationStatus() => new { Status = IsConnectionAlive() ? "Running" : "DatabaseUnavailable", Version = App.CurrentVersion };
+
+        /// <summary>
+        /// Applies a version's configuration changes (SQL statements, in one transaction) and makes it the current version.
+        /// </summary>
+        public static string UpdateChanges(string version, List<string> changes)
+        {
+            Admin();
+            if (!Version.TryParse(version, out var target) || target <= Version.Parse(App.CurrentVersion)) throw new LocalizedException($"Version {version} is not newer than {App.CurrentVersion}");
+            using var dataManager = new DataManager("ConfConnectionString", true);
+            foreach (string change in changes ?? new()) dataManager.ExecuteNonQuery(change);
+            dataManager.ExecuteNonQuery("UPDATE dbo.Settings SET SettingValue = @version WHERE SettingName = 'CurrentVersion'", new { version });
+            dataManager.Commit();
+            App.RefreshVersion = true;
+            return version;
+        }
+
+        /// <summary>
+        /// The current version and the newest on the application's feed (force: not from the cache).
+        /// </summary>
+        public static Task<VersionHelper> GetVersion(bool force) => VersionHelper.Get(App, force);
+
+        /// <summary>
+        /// The versions kept beside the application.
+        /// </summary>
+        public static Task<List<VersionHelper.VersionRecord>> GetApplicationVersions() => Task.FromResult(VersionHelper.VersionRecord.List(App.PhysicalPath));
+    }
+}
