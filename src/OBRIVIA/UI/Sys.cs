@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Data;
 using OBRIVIA.Backend;
 using OBRIVIA.Caching;
@@ -115,19 +114,14 @@ namespace OBRIVIA.UI
             => (bool)SQLUtilities.GetValueSQL("SELECT EXISTS (SELECT 1 FROM dbo.ObjectRelations WHERE ParentObjectName = @objectName1 AND ChildObjectName = @objectName2)", parameters: new { objectName1, objectName2 });
 
         /// <summary>
-        /// An object's description and its properties' for people.
+        /// An object's description for people, with its properties.
         /// </summary>
-        public static object GetFriendlyObjectInformation(string objectName)
+        public static object GetFriendlyObjectInformation(string objectName) => new
         {
-            var translator = new Translator();
-            return new
-            {
-                ObjectName = objectName,
-                Descrip = translator.Translate(EntityCollection.GetDefinition(objectName)["Descrip"]?.ToString()),
-                Properties = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName })
-                    .Select(p => new { Name = p["PropertyName"], Descrip = translator.Translate(p["Descrip"]?.ToString()), Type = p["Type"], Required = Convert.ToInt32(p["Required"]) == 1 })
-            };
-        }
+            ObjectName = objectName,
+            Descrip = new Translator().Translate(EntityCollection.GetDefinition(objectName)["Descrip"]?.ToString()),
+            Properties = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName })
+        };
 
         /// <summary>
         /// An object's view.
