@@ -227,6 +227,6 @@ CREATE TABLE dbo.UserSearchSettings (UserId varchar(100) NOT NULL, SearchId varc
 CREATE TABLE dbo.SkinVars (SkinId varchar(100) NOT NULL, VarName varchar(100) NOT NULL, VarValue text, PRIMARY KEY (SkinId, VarName));
 INSERT INTO dbo.ObjectSearches VALUES ('Customers', 'Customers', 'Customers', 'Name,City,Email', 1);
 -- The application's feed and the file where the updater reads its requests (under the application's folder).
-INSERT INTO dbo.Settings VALUES ('ProjectName', 'Obrivia'), ('AutoUpdatePackageId', 'Obrivia.Backend'), ('AutoUpdateURL', 'https://api.nuget.org/v3/index.json'),
+INSERT INTO dbo.Settings VALUES ('ProjectName', 'Obrivia'), ('AutoUpdatePackageId', 'Obrivia.Backend'), ('AutoUpdateURL', 'http://127.0.0.1:7130/v3/index.json'),
     ('UpdaterRequestPath', 'updater/request.json');
 

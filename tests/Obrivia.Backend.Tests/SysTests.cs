@@ -30,11 +30,10 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void AnswersRelatedObjects()
         {
-            fixture.Sql("INSERT INTO dbo.ObjectRelations VALUES ('A10Reports', 'Customer', 'sysReports', 'CustomerId', 'ReportName', 'Reports')");
-            var related = Post("getRelatedObjetsAndProps", new { ObjectName = "Customer" }).AsArray().Single(r => r["relationname"].ToString() == "A10Reports");
-            Assert.Equal("sysReports child", $"{related["objectname"]} {related["relation"]}");
-            Assert.True(Post("AreParents", new { ObjectName1 = "Customer", ObjectName2 = "sysReports" }).GetValue<bool>());
-            Assert.False(Post("AreParents", new { ObjectName1 = "sysReports", ObjectName2 = "Customer" }).GetValue<bool>());
+            var related = Post("getRelatedObjetsAndProps", new { ObjectName = "Customer" }).AsArray().Single(r => r["relationname"].ToString() == "CustomerNotes");
+            Assert.Equal("CustomerNote child", $"{related["objectname"]} {related["relation"]}");
+            Assert.True(Post("AreParents", new { ObjectName1 = "Customer", ObjectName2 = "CustomerNote" }).GetValue<bool>());
+            Assert.False(Post("AreParents", new { ObjectName1 = "CustomerNote", ObjectName2 = "Customer" }).GetValue<bool>());
             var info = Get("GetFriendlyObjectInformation?objectName=Customer", new HttpClient());
             Assert.Equal(4, info["Properties"].AsArray().Count);
         }
