@@ -3,7 +3,10 @@
 namespace PostSharp.Patterns.Diagnostics
 {
     [AttributeUsage(AttributeTargets.All)]
-    public class LogAttribute : Attribute { }
+    public class LogAttribute : Attribute
+    {
+        public bool AttributeExclude { get; set; }
+    }
 }
 
 namespace JustLogIt.Aspects
