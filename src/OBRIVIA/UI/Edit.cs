@@ -269,7 +269,7 @@ namespace OBRIVIA.UI
         {
             var properties = Properties(s);
             var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            if (isNew) foreach (var p in properties) values[p[s.Name].ToString()] = Util.IsBlank(p["DefaultValue"]) ? null : Module.Fill(p["DefaultValue"].ToString(), context);
+            foreach (var p in properties) values[p[s.Name].ToString()] = !isNew || Util.IsBlank(p["DefaultValue"]) ? null : Module.Fill(p["DefaultValue"].ToString(), context);
             values = List.Merge(List.Merge(values, List.Values(defaults)), row);
             foreach (var p in properties)
             {
@@ -302,7 +302,7 @@ namespace OBRIVIA.UI
         {
             var changes = new List<Dictionary<string, object>>();
             using var dataManager = new DataManager(s.Conn);
-            foreach (var rule in JsonNode.Parse(Util.IsBlank(rules) ? "[]" : rules.ToString()).AsArray())
+            foreach (var rule in JsonNode.Parse(Util.IsBlank(rules) ? "[]" : rules.ToString(), new JsonNodeOptions { PropertyNameCaseInsensitive = true }).AsArray())
             {
                 string property = rule["PropertyName"]?.ToString();
                 var change = new Dictionary<string, object> { ["PropertyName"] = property };
@@ -325,8 +325,9 @@ namespace OBRIVIA.UI
         private static Dictionary<string, object> AddProperty(string objectName, string propertyName, string descrip, string type, int detached)
         {
             if (string.IsNullOrWhiteSpace(propertyName)) throw new LocalizedException("Empty property name");
-            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, OrderNum, PositionY) SELECT @objectName, @propertyName, @descrip, @type, @detached,"
-                + " coalesce(max(OrderNum), 0) + 1, coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
+            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, OrderNum, PositionY) VALUES (@objectName::text, @propertyName, @descrip, @type, @detached,"
+                + " (SELECT coalesce(max(OrderNum), 0) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName), (SELECT coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName))"
+                + " ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
             return added > 0 ? Property(Of("object", objectName), propertyName) : throw new LocalizedException($"Property {propertyName} exists");
         }
 
