@@ -146,10 +146,8 @@ ALTER TABLE dbo.ObjectProperties ADD COLUMN DefaultValue text, ADD COLUMN Search
 ALTER TABLE dbo.ProcessParams ADD COLUMN PositionX integer NOT NULL DEFAULT 0, ADD COLUMN PositionY integer NOT NULL DEFAULT 0, ADD COLUMN Width integer NOT NULL DEFAULT 12,
     ADD COLUMN Height integer NOT NULL DEFAULT 1, ADD COLUMN SQL text, ADD COLUMN ViewName varchar(100), ADD COLUMN ValueField varchar(100), ADD COLUMN DisplayField varchar(100),
     ADD COLUMN ValidatorSQL text, ADD COLUMN Dependencies text;
-CREATE TABLE dbo.ReportParams (ReportName varchar(100) NOT NULL, ParamName varchar(100) NOT NULL, Descrip varchar(200), Type varchar(50) NOT NULL DEFAULT 'text',
-    Required integer NOT NULL DEFAULT 0, DefaultValue text, OrderNum integer NOT NULL DEFAULT 0, PositionX integer NOT NULL DEFAULT 0, PositionY integer NOT NULL DEFAULT 0,
-    Width integer NOT NULL DEFAULT 12, Height integer NOT NULL DEFAULT 1, SQL text, ViewName varchar(100), ValueField varchar(100), DisplayField varchar(100), ValidatorSQL text,
-    Dependencies text, PRIMARY KEY (ReportName, ParamName));
+CREATE TABLE dbo.ReportParams (LIKE dbo.ProcessParams INCLUDING ALL);
+ALTER TABLE dbo.ReportParams RENAME COLUMN ProcessName TO ReportName;
 -- Dependencies of a search form's property (SearchId '' when no saved search).
 CREATE TABLE dbo.FilterDependencies (SearchId varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL, PropertyName varchar(100) NOT NULL, Dependencies text,
     PRIMARY KEY (SearchId, ObjectName, PropertyName));

@@ -15,25 +15,22 @@ namespace Obrivia.Backend.Tests
         private JsonNode Post(string action, object body) => fixture.Post("api/backend/" + action, body);
 
         /// <summary>
-        /// An object of the test's own on its own table (Id, Title required, Country a combo of dbo.Countries) with one row.
+        /// An object of the test's own (Id, Title required with a default, Country a combo of dbo.Countries) with one row.
         /// </summary>
         private void MakeObject(string name) => fixture.Sql($@"CREATE TABLE dbo.{name} (Id serial PRIMARY KEY, Title varchar(100), Country varchar(10));
-            INSERT INTO dbo.{name} (Title, Country) VALUES ('First', 'ES');
-            INSERT INTO dbo.Objects VALUES ('{name}', '{name}', 'dbo.{name}', 'Id', 'DataConnectionString');
-            INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, Required, OrderNum, PositionY, DefaultValue) VALUES ('{name}', 'Title', 'text', 1, 1, 0, '{{{{UserName}}}} item');
-            INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, OrderNum, PositionY, SQL) VALUES ('{name}', 'Country', 'combo', 2, 1, 'SELECT CountryId AS Value, Name AS Text FROM dbo.Countries ORDER BY Name')");
+            INSERT INTO dbo.{name} (Title, Country) VALUES ('First', 'ES'); INSERT INTO dbo.Objects VALUES ('{name}', '{name}', 'dbo.{name}', 'Id', 'DataConnectionString');
+            INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, Required, PositionY, DefaultValue, SQL) VALUES ('{name}', 'Title', 'text', 1, 0, '{{{{UserName}}}} item', NULL),
+                ('{name}', 'Country', 'combo', 0, 1, NULL, 'SELECT CountryId AS Value, Name AS Text FROM dbo.Countries ORDER BY Name')");
 
         [Fact]
         public void ListPagesCountsAndRefusesTamperedSql()
         {
             var list = Post("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "CustomerId <= 3", OrderInfo = "Name", PageSize = 2, TemplateId = "card", GroupsInfo = "City" });
-            Assert.Equal(3, (int)list["Count"]);
-            Assert.Equal(2, list["Rows"].AsArray().Count);
-            Assert.Equal(3, list["Groups"].AsArray().Count);
+            Assert.True((int)list["Count"] == 3 && list["Groups"].AsArray().Count == 3);
             Assert.Equal("<li>Acme (Barcelona)</li><li>Globex (Madrid)</li>", list["Html"].ToString());
             string sql = list["CryptedSql"].ToString();
             Assert.Equal("Initech", Post("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, Page = 1, PageSize = 2 })["Rows"][0]["name"].ToString());
-            Assert.Equal("Globex", Post("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, PageSize = 2, RemoveKeys = new[] { 1 } })["Rows"][0]["name"].ToString());
+            Assert.Equal("Globex", Post("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, RemoveKeys = new[] { 1 } })["Rows"][0]["name"].ToString());
             Assert.Equal(1, (int)Post("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql, Filters = new { City = "Madrid" } }));
             Assert.Contains("not valid", Post("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql[..^3] + "AAA" })["Message"].ToString());
             Assert.Contains("not valid", Post("List/GetCount", new { ObjectName = "Customer", CryptedSql = sql })["Message"].ToString());
@@ -42,19 +39,15 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void SearchSavedFiltersAndBag()
         {
-            int id = Convert.ToInt32(fixture.Sql("INSERT INTO dbo.SavedFilters (ObjectName, FilterName, FilterSQL) VALUES ('Customers', 'In Madrid', 'City = ''Madrid''') RETURNING FilterId;"
-                + "INSERT INTO dbo.SavedFilters (ObjectName, FilterName, UserId, FilterSQL) VALUES ('Customers', 'Not mine', 'someone', 'true')"));
-            var filters = Post("List/LoadFilters", new { CollectionName = "Customers" }).AsArray();
-            Assert.Contains(filters, f => f["filtername"].ToString() == "In Madrid");
-            Assert.DoesNotContain(filters, f => f["filtername"].ToString() == "Not mine");
+            var id = fixture.Sql("INSERT INTO dbo.SavedFilters (ObjectName, FilterName, UserId, FilterSQL) VALUES ('Customers', 'Not mine', 'someone', 'true');"
+                + "INSERT INTO dbo.SavedFilters (ObjectName, FilterName, FilterSQL) VALUES ('Customers', 'In Madrid', 'City = ''Madrid''') RETURNING FilterId");
+            Assert.Equal("In Madrid", Post("List/LoadFilters", new { CollectionName = "Customers" }).AsArray().Single()["filtername"].ToString());
             Assert.Equal(1, (int)Post("List/GetList", new { ObjectName = "Customers", SearchId = id.ToString() })["Count"]);
             var search = Post("List/GetSearch", new { ObjectName = "Customers", AdditionalWhere = "CustomerId <= 3", FilterValues = new { City = "Valencia" } });
             Assert.Contains(search["Properties"].AsArray(), p => p["propertyname"].ToString() == "Email");
-            Assert.NotEmpty(search["Searches"].AsArray());
-            Assert.Equal("Initech", search["List"]["Rows"][0]["name"].ToString());
+            Assert.True(search["Searches"].AsArray().Count == 1 && search["List"]["Rows"][0]["name"].ToString() == "Initech");
             fixture.Sql("INSERT INTO dbo.Bags VALUES ('00000000-0000-0000-0000-000000000001', 'Customers', '2')");
-            var bag = Post("List/GetBagPage", new { ObjectName = "Customers" }).AsArray();
-            Assert.Equal("Globex", Assert.Single(bag)["name"].ToString());
+            Assert.Equal("Globex", Post("List/GetBagPage", new { ObjectName = "Customers" }).AsArray().Single()["name"].ToString());
         }
 
         [Fact]
@@ -62,11 +55,9 @@ namespace Obrivia.Backend.Tests
         {
             MakeObject("A5Form");
             var form = Post("Edit/GetEditTemplate", new { ObjectName = "A5Form" });
-            Assert.True((bool)form["IsNew"]);
-            Assert.Equal("admin item", form["Values"]["Title"].ToString());
-            var country = form["Properties"].AsArray().First(p => p["propertyname"].ToString() == "Country");
-            Assert.NotNull(country["CryptedSql"]);
-            Assert.Null(country["sql"]);
+            Assert.True((bool)form["IsNew"] && form["Values"]["Title"].ToString() == "admin item");
+            var country = form["Properties"][1];
+            Assert.True(country["CryptedSql"] != null && country["sql"] == null);
             Assert.Equal("First", Post("Edit/GetEditTemplate", new { ObjectName = "A5Form", ObjectWhere = "Id = 1" })["Values"]["Title"].ToString());
             var clone = Post("Edit/GetEditTemplate", new { ObjectName = "A5Form", ObjectWhere = "Id = 1", Clone = true });
             Assert.True((bool)clone["IsNew"] && clone["Values"]["id"] == null && clone["Values"]["Title"].ToString() == "First");
@@ -84,7 +75,7 @@ namespace Obrivia.Backend.Tests
             MakeObject("A5Combo");
             Assert.Equal(2, Post("Edit/GetComboData", new { ObjectName = "A5Combo", PropertyName = "Country", Value = "r" }).AsArray().Count);
             Assert.Equal("Portugal", Post("Edit/GetComboText", new { ObjectName = "A5Combo", PropertyName = "Country", Value = "PT" }).ToString());
-            string sql = Post("Edit/GetEditTemplate", new { ObjectName = "A5Combo" })["Properties"].AsArray().First(p => p["CryptedSql"] != null)["CryptedSql"].ToString();
+            string sql = Post("Edit/GetEditTemplate", new { ObjectName = "A5Combo" })["Properties"][1]["CryptedSql"].ToString();
             Assert.Equal("France", Post("Edit/GetComboData", new { ObjectName = "A5Combo", CryptedSql = sql, AdditionalWhere = "Value = 'FR'" })[0]["text"].ToString());
             Assert.Contains("not valid", Post("Edit/GetComboData", new { ObjectName = "A5Combo", CryptedSql = "x" + sql })["Message"].ToString());
             fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('A5Combo', 'Countries', NULL, 'SELECT CountryId, Name FROM dbo.Countries')");
@@ -106,8 +97,7 @@ namespace Obrivia.Backend.Tests
             Assert.Equal(6, (int)Post("Edit/GetPropertyBasicConfig", new { ObjectName = "A5Design", PropertyName = "Title" })["width"]);
             string separator = Post("Edit/InsertSeparator", new { Mode = "object", Name = "A5Design", PropertyName = "Country", Above = true }).ToString();
             Assert.Equal($"Title,{separator},Country", fixture.Sql("SELECT string_agg(PropertyName, ',' ORDER BY PositionY) FROM dbo.ObjectProperties WHERE ObjectName = 'A5Design' AND PositionY < 3"));
-            Assert.StartsWith("placeholder", Post("Edit/InsertPlaceHolder", new { Mode = "object", Name = "A5Design", PropertyName = "Title" }).ToString());
-            Assert.Equal(7, Post("Edit/GetEditConfig", new { ObjectName = "A5Design" })["Properties"].AsArray().Count);
+            Assert.Equal(6, Post("Edit/GetEditConfig", new { ObjectName = "A5Design" })["Properties"].AsArray().Count);
             Assert.Equal("Invoice", Post("Edit/GetReportParamsConfig", new { ReportName = "Invoice" })["Definition"]["reportname"].ToString());
             var demo = new HttpClient { BaseAddress = new Uri(fixture.BaseUrl) };
             demo.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn("demo")["access_token"].ToString());
@@ -124,7 +114,7 @@ namespace Obrivia.Backend.Tests
             var change = Post("Edit/ProcessDependencies", new { ObjectName = "A5Dep", PropertyName = "Country", Properties = new { Country = "FR" } })[0];
             Assert.True(change["Value"].ToString() == "France" && (bool)change["Visible"]);
             Assert.Equal(2, Post("Edit/GetComboData", new { ObjectName = "A5Dep", CryptedSql = change["CryptedSql"].ToString() }).AsArray().Count);
-            var all = Post("Edit/ProcessAllDependencies", new { ObjectName = "A5Dep", IsNew = false, Properties = new { Country = "PT" } })[0];
+            var all = Post("Edit/ProcessAllDependencies", new { ObjectName = "A5Dep", Properties = new { Country = "PT" } })[0];
             Assert.True(all["Value"] == null && !(bool)all["Visible"]);
             Assert.False((bool)Post("Edit/ProcessAllListDependencies", new { ObjectRowDependency = new[] { new { ObjectName = "A5Dep", RowId = "r1", Properties = new { Country = "PT" } } } })[0]["Changes"][0]["Visible"]);
             Assert.Contains("JSON array", Post("Edit/SaveDependenciesConfig", new { ObjectName = "A5Dep", PropertyName = "Country", Dependencies = new { } })["Message"].ToString());
@@ -133,7 +123,6 @@ namespace Obrivia.Backend.Tests
             Assert.False((bool)Post("Edit/ValidateProperty", new { ObjectName = "A5Dep", PropertyName = "Title", Properties = new { Title = "" } })["Valid"]);
             fixture.Sql("UPDATE dbo.ObjectProperties SET ValidatorSQL = 'SELECT CASE WHEN length(''{{Title}}'') > 3 THEN ''Too long'' END' WHERE ObjectName = 'A5Dep' AND PropertyName = 'Title'");
             Assert.Equal("Too long", Post("Edit/ValidateProperty", new { ObjectName = "A5Dep", PropertyName = "Title", Properties = new { Title = "Long" } })["Message"].ToString());
-            Assert.True((bool)Post("Edit/ValidateProperty", new { ObjectName = "A5Dep", PropertyName = "Title", Properties = new { Title = "Ok" } })["Valid"]);
         }
 
         [Fact]

@@ -337,21 +337,14 @@ namespace OBRIVIA.UI
             var s = Of(mode, name);
             int y = Convert.ToInt32(Property(s, propertyName)["PositionY"]) + (above ? 0 : 1);
             string newName = type + Guid.NewGuid().ToString("N")[..8];
-            using var dataManager = new DataManager("ConfConnectionString", true);
-            dataManager.ExecuteNonQuery($"UPDATE {s.Table} SET PositionY = PositionY + 1 WHERE {s.Owner} = @name AND PositionY >= @y", new { name, y });
-            dataManager.ExecuteNonQuery($"INSERT INTO {s.Table} ({s.Owner}, {s.Name}, Type, PositionY) VALUES (@name, @newName, @type, @y)", new { name, newName, type, y });
-            dataManager.Commit();
+            SQLUtilities.ExecuteNonQuery($"UPDATE {s.Table} SET PositionY = PositionY + 1 WHERE {s.Owner} = @name AND PositionY >= @y;"
+                + $" INSERT INTO {s.Table} ({s.Owner}, {s.Name}, Type, PositionY) VALUES (@name, @newName, @type, @y)", parameters: new { name, newName, type, y });
             return newName;
         }
 
-        private static string TypeOf(string dataType) => dataType switch
-        {
-            "int" or "integer" or "bigint" or "smallint" or "serial" => "int",
-            "numeric" or "real" or "double precision" or "money" => "decimal",
-            "boolean" => "bool",
-            _ when dataType.StartsWith("date") || dataType.StartsWith("timestamp") => "date",
-            _ => "text"
-        };
+        private static string TypeOf(string dataType)
+            => Regex.IsMatch(dataType, "^(int|integer|bigint|smallint|serial)$") ? "int" : Regex.IsMatch(dataType, "^(numeric|real|double|money)") ? "decimal"
+                : dataType == "boolean" ? "bool" : Regex.IsMatch(dataType, "^(date|timestamp)") ? "date" : "text";
 
         private static List<Dictionary<string, object>> Rows(string conn, string sql, object parameters = null)
         {

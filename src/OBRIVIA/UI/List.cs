@@ -44,18 +44,17 @@ namespace OBRIVIA.UI
                 Groups = string.IsNullOrWhiteSpace(groupsInfo) ? null : dataManager.Rows($"SELECT {groupsInfo}, count(*) AS Count FROM {from}{where} GROUP BY {groupsInfo} ORDER BY {groupsInfo}"),
                 Page = page,
                 PageSize = pageSize,
-                CryptedSql = Protect(objectName, sql),
-                Defaults = values
+                CryptedSql = Protect(objectName, sql)
             };
         }
 
         /// <summary>
-        /// The search form of an object: its searchable properties (of any object on its table), its saved searches and its first rows.
+        /// The search form of an object: its searchable properties (of any object on its table; a combo's by GetComboData), its saved searches and its first rows.
         /// </summary>
         public static object GetSearch(string objectName, string objectWhere, string moduleName, string pageName, int page, string orderInfo, string additionalWhere, string mode, string searchId, object filterValues)
             => new
             {
-                Properties = SQLUtilities.GetRows("SELECT * FROM (SELECT DISTINCT ON (p.PropertyName) p.* FROM dbo.ObjectProperties p JOIN dbo.Objects o ON o.ObjectName = p.ObjectName"
+                Properties = SQLUtilities.GetRows("SELECT * FROM (SELECT DISTINCT ON (p.PropertyName) p.ObjectName, p.PropertyName, p.Descrip, p.Type, p.OrderNum, p.ViewName, p.ValueField, p.DisplayField FROM dbo.ObjectProperties p JOIN dbo.Objects o ON o.ObjectName = p.ObjectName"
                     + " WHERE o.TableName = (SELECT TableName FROM dbo.Objects WHERE ObjectName = @objectName) AND p.Searchable = 1 AND p.Detached = 0 AND p.Type NOT IN ('separator', 'placeholder')"
                     + " ORDER BY p.PropertyName, p.ObjectName = @objectName DESC) AS SearchProperties ORDER BY OrderNum", parameters: new { objectName }),
                 Searches = LoadFilters(objectName),
