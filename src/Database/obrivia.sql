@@ -136,6 +136,34 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 3: Web API, processes, security, user storage, web hooks, cron jobs ==
 
 -- == issue 4: pages, navigation, menus, notices ==
+ALTER TABLE dbo.Pages ADD COLUMN LayoutName varchar(100), ADD COLUMN Defaults text;
+-- Who views a module's object now.
+CREATE TABLE dbo.ModuleViewers (ModuleName varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL DEFAULT '', ObjectWhere text NOT NULL DEFAULT '', UserId varchar(100) NOT NULL,
+    ViewDate timestamp NOT NULL DEFAULT now(), PRIMARY KEY (ModuleName, ObjectName, ObjectWhere, UserId));
+-- Navigation tree; a node's SQL gives extra child nodes (columns NodeId, Title, ...).
+CREATE TABLE dbo.NavigationNodes (NodeId varchar(100) PRIMARY KEY, ParentNodeId varchar(100), Title varchar(200) NOT NULL, TypeId varchar(50) NOT NULL DEFAULT 'page',
+    PageName varchar(100), Url varchar(500), SQL text, OrderNum integer NOT NULL DEFAULT 0);
+CREATE TABLE dbo.Menus (MenuId serial PRIMARY KEY, AppName varchar(100) NOT NULL, ParentMenuId integer, Title varchar(200) NOT NULL, PageName varchar(100), OrderNum integer NOT NULL DEFAULT 0);
+CREATE TABLE dbo.Notices (NoticeId serial PRIMARY KEY, UserId varchar(100) NOT NULL, Title varchar(200) NOT NULL, Body text, CreatedDate timestamp NOT NULL DEFAULT now(), IsRead integer NOT NULL DEFAULT 0);
+CREATE TABLE dbo.HelpTexts (HelpId varchar(100) NOT NULL, CultureId varchar(20) NOT NULL, Title varchar(200), Body text, PRIMARY KEY (HelpId, CultureId));
+-- Sign-in details of external applications; UserId null for everyone.
+CREATE TABLE dbo.ExternalApps (AppName varchar(100) NOT NULL, UserId varchar(100), Url varchar(500), LoginName varchar(200), Password varchar(200));
+INSERT INTO dbo.Modules VALUES ('pgCustomerInfo', 'html', 'Customer', 'Customer {{Name}}', NULL, '<h2>{{Name}}</h2><p>{{City}}</p>', NULL),
+    ('pgCustomerList', 'list', 'Customers', 'Customers', 'SELECT * FROM dbo.Customers', '<li>{{Name}}</li>', NULL),
+    ('pgCustomerNotes', 'html', 'Customer', 'Notes of {{Name}}', NULL, '<p>{{Email}}</p>', NULL),
+    ('pgCustomerTabs', 'tab', 'Customer', 'Tabs', NULL, NULL, '{"Modules":["pgCustomerNotes","pgCustomerInfo"]}');
+INSERT INTO dbo.Pages VALUES ('CustomersListPage', 'Customers', 'list', 'Customers', 'one-column', NULL),
+    ('CustomerViewPage', 'Customer', 'view', 'Customer {{Name}}', 'two-columns', NULL),
+    ('CustomerEditPage', 'Customer', 'edit', 'Edit {{Name}}', 'one-column', '{"City":"{{City}}","Email":"{{UserName}}@obrivia.local"}');
+INSERT INTO dbo.PageModules VALUES ('CustomersListPage', 'pgCustomerList', 'main', 1), ('CustomerViewPage', 'pgCustomerInfo', 'left', 1), ('CustomerViewPage', 'pgCustomerTabs', 'right', 2);
+INSERT INTO dbo.NavigationNodes VALUES ('home', NULL, 'Home', 'page', 'CustomersListPage', NULL, NULL, 1), ('sales', NULL, 'Sales', 'area', NULL, NULL, NULL, 2),
+    ('customers', 'sales', 'Customers', 'page', 'CustomersListPage', NULL, 'SELECT ''customer-'' || CustomerId AS NodeId, Name AS Title FROM dbo.Customers ORDER BY Name', 1),
+    ('quote', 'sales', 'Quote', 'process', NULL, NULL, NULL, 2), ('order', 'sales', 'Order', 'process', NULL, NULL, NULL, 3),
+    ('invoice', 'sales', 'Invoice', 'process', NULL, NULL, NULL, 4);
+INSERT INTO dbo.Menus (AppName, ParentMenuId, Title, PageName, OrderNum) VALUES ('Obrivia', NULL, 'Customers', 'CustomersListPage', 1), ('Obrivia', 1, 'New customer', 'CustomerEditPage', 1);
+INSERT INTO dbo.Notices (UserId, Title, Body) VALUES ('00000000-0000-0000-0000-000000000001', 'Welcome', 'Welcome to Obrivia'), ('00000000-0000-0000-0000-000000000002', 'Welcome', 'Welcome to Obrivia');
+INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list of customers.'), ('customers', 'es-ES', 'Clientes', 'La lista de clientes.');
+INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 
 -- == issue 5: lists, search, edit forms, views, master tables ==
 

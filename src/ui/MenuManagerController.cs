@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.UI;
 using OBRIVIA.Backend.Models;
 using OBRIVIA.Backend.Models.ui.MenuManagerControllerModel;
-using static OBRIVIA.Utilities.General;
+using OBRIVIA.Utilities.General;
 
 using OBRIVIA.Utilities;
 using OBRIVIA.Exceptions;
