@@ -24,7 +24,7 @@ namespace OBRIVIA.UI
         public static Dictionary<string, object> AddMenu(string appName)
         {
             if (string.IsNullOrWhiteSpace(appName)) throw new LocalizedException("The application name is empty");
-            return SQLUtilities.GetRows("INSERT INTO dbo.Menus (AppName, Title, OrderNum) SELECT @appName, 'New menu', COALESCE(MAX(OrderNum), 0) + 1 FROM dbo.Menus WHERE AppName = @appName AND ParentMenuId IS NULL RETURNING *",
+            return SQLUtilities.GetRows("INSERT INTO dbo.Menus (AppName, Title, OrderNum) VALUES (@appName::varchar, 'New menu', (SELECT COALESCE(MAX(OrderNum), 0) + 1 FROM dbo.Menus WHERE AppName = @appName AND ParentMenuId IS NULL)) RETURNING *",
                 parameters: new { appName })[0];
         }
 
