@@ -49,8 +49,8 @@ namespace OBRIVIA.UI
             var nodes = Children(areaId, true).Where(n => n["TypeId"]?.ToString() == "process").ToList();
             int Order(string id) => Convert.ToInt32((nodes.FirstOrDefault(n => n["NodeId"].ToString() == id)
                 ?? throw new LocalizedException($"Process node {id} not found in area {areaId}"))["OrderNum"]);
-            int from = Math.Min(Order(source), Order(target)), to = Math.Max(Order(source), Order(target));
-            return nodes.Where(n => Convert.ToInt32(n["OrderNum"]) >= from && Convert.ToInt32(n["OrderNum"]) <= to).ToList();
+            int a = Order(source), b = Order(target);
+            return nodes.Where(n => Convert.ToInt32(n["OrderNum"]) is int o && o >= Math.Min(a, b) && o <= Math.Max(a, b)).ToList();
         }
 
         /// <summary>
