@@ -103,7 +103,7 @@ namespace Obrivia.Backend.Tests
         private static string FindRoot()
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Obrivia.sln"))) dir = dir.Parent;
+            while (!File.Exists(Path.Combine(dir.FullName, "Obrivia.slnx"))) dir = dir.Parent;
             return dir.FullName;
         }
     }
