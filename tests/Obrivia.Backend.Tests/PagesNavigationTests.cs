@@ -86,7 +86,7 @@ namespace Obrivia.Backend.Tests
         {
             var body = new { ModuleName = "pgCustomerInfo", ObjectName = "Customer", ObjectWhere = "CustomerId = 3", RemoveElement = false };
             Assert.Equal(new[] { "admin" }, Names(Api("Page/IsObserverModule", body), "username"));
-            var demo = Api("Page/IsObserverModule", new { UserId = "00000000-0000-0000-0000-000000000002", body.ModuleName, body.ObjectName, body.ObjectWhere });
+            var demo = Api("Sys/IsObserverModule", new { UserId = "00000000-0000-0000-0000-000000000002", body.ModuleName, body.ObjectName, body.ObjectWhere });
             Assert.Equal(new[] { "admin", "demo" }, Names(demo, "username"));
             Assert.Equal(new[] { "demo" }, Names(Api("Page/IsObserverModule", body with { RemoveElement = true }), "username"));
             Assert.True(IsError(Api("Page/IsObserverModule", new { ModuleName = "NoSuchModule" })));
