@@ -1,24 +1,17 @@
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Caching.Memory;
 using OBRIVIA.Backend.Services.Setup;
 using OBRIVIA.Models.Endpoint;
-using OBRIVIA.Web;
 
 namespace OBRIVIA.Backend.Controllers
 {
     /// <summary>
-    /// The application's updates (administrators only): each request goes to UpdateService with the application's info and the cache.
+    /// The application's updates: each request goes to UpdateService with the application's info and the cache.
     /// </summary>
     [Route("api/backend/[controller]/[action]")]
     [ApiController]
     public class UpdateController(IApplicationInfoProvider applicationInfo, IMemoryCache memoryCache) : FLXController
     {
-        public override void OnActionExecuting(ActionExecutingContext context)
-        {
-            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) context.Result = Forbid();
-        }
-
         [HttpPost]
         public ActionResult StartUpdate(BackUpdaterUpdateRequest request) => Json(UpdateService.StartUpdate(request, applicationInfo, memoryCache));
 
