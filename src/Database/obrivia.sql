@@ -146,6 +146,23 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
 -- == issue 8: files, images, documents, uploads, downloads ==
 
 -- == issue 9: chatter, mail, AI assistant, tests runner ==
+CREATE TABLE dbo.ChatterMessages (MessageId serial PRIMARY KEY, ObjectName varchar(100) NOT NULL, ObjectId varchar(200) NOT NULL, ParentMessageId integer REFERENCES dbo.ChatterMessages ON DELETE CASCADE,
+    UserId varchar(100) NOT NULL, Content text NOT NULL, ContentMarked text, Attachments text, Mentions text, ChatterLink text, CreatedDate timestamp NOT NULL DEFAULT now(), ModifiedDate timestamp);
+-- A user's mail account: AuthType 'password' (UserName, Password) or 'oauth' (tokens renewed at TokenEndpoint).
+CREATE TABLE dbo.EmailAccounts (UserId varchar(100) PRIMARY KEY, Email varchar(200), ImapHost varchar(200) NOT NULL, ImapPort integer NOT NULL DEFAULT 993, UseSsl boolean NOT NULL DEFAULT true,
+    UserName varchar(200), Password varchar(200), AuthType varchar(20) NOT NULL DEFAULT 'password', AccessToken text, RefreshToken text, TokenExpires timestamp, TokenEndpoint varchar(500), ClientId varchar(200), ClientSecret varchar(200));
+CREATE TABLE dbo.Mails (MailId serial PRIMARY KEY, UserId varchar(100) NOT NULL, Folder varchar(200) NOT NULL, Uid bigint NOT NULL, FromAddress text, ToAddress text, Subject text, Body text, HtmlBody text,
+    MailDate timestamp, Seen boolean NOT NULL DEFAULT false, UNIQUE (UserId, Folder, Uid));
+CREATE TABLE dbo.AIAssistantSettings (SettingId varchar(100) PRIMARY KEY, Descrip varchar(200), Endpoint varchar(500) NOT NULL, ApiKey varchar(200), Model varchar(100), SystemPrompt text);
+CREATE TABLE dbo.AIConversations (UserId varchar(100) NOT NULL, ConversationId varchar(500) NOT NULL, ConversationType varchar(100), Messages text NOT NULL, UpdatedDate timestamp NOT NULL DEFAULT now(),
+    PRIMARY KEY (UserId, ConversationId));
+CREATE TABLE dbo.AISavedTables (TableId serial PRIMARY KEY, UserId varchar(100), ConversationId varchar(500) NOT NULL, ConversationType varchar(100), TableText text NOT NULL, CreatedDate timestamp NOT NULL DEFAULT now());
+CREATE TABLE dbo.Tests (TestId serial PRIMARY KEY, TestName varchar(100) NOT NULL, ClassName varchar(300) NOT NULL, Descrip varchar(200));
+-- admin reads the test mailbox of .ci/dovecot.sh; the assistant asks the stand-in of stubs/ChatCompletion.
+INSERT INTO dbo.EmailAccounts (UserId, Email, ImapHost, ImapPort, UseSsl, UserName, Password) VALUES ('00000000-0000-0000-0000-000000000001', 'obrivia@obrivia.local', '127.0.0.1', 1143, false, 'obrivia', 'obrivia');
+INSERT INTO dbo.Modules (ModuleName, TypeId, ObjectName, Title, Settings) VALUES ('CustomerMails', 'mail', 'Customer', 'Mails', '{"Folder": "INBOX", "MailAddress": "{{Email}}", "PageSize": 20}');
+INSERT INTO dbo.AIAssistantSettings VALUES ('default', 'Assistant', 'http://127.0.0.1:7130/v1/chat/completions', 'local-key', 'gpt-4o-mini', 'You are the assistant of Obrivia.');
+INSERT INTO dbo.Tests (TestName, ClassName, Descrip) VALUES ('GetMailFolders', 'OBRIVIA.UI.Mail', 'The user''s mail account answers over IMAP');
 
 -- == issue 10: system administration and updates ==
 

@@ -46,5 +46,11 @@ namespace OBRIVIA.Web
         public string RoleId { get; set; }
         public string CultureId { get; set; }
         public bool IsAdministrator { get; set; }
+        /// <summary>
+        /// The user's mail account (dbo.EmailAccounts), loaded when first asked; null when none.
+        /// </summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public EmailAccountSettings EmailAccountSettings => emailAccountSettings ??= EmailAccountSettings.Load(UserId);
+        private EmailAccountSettings emailAccountSettings;
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.Json;
 using AhoraMind.Assistant;
-using AhoraMind.Statics;
 using AhoraMind;
 using OBRIVIA.Ai;
 using OBRIVIA.Backend.Models;

@@ -1,7 +1,6 @@
 using System.Linq;
 using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
-using OBRIVIA.Utilities.Events;
 using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.Backend.Models;
 using OBRIVIA.UI;
