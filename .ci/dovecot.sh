@@ -6,7 +6,7 @@ set -e
 D=${DOVECOT_DIR:-/tmp/obrivia-dovecot}
 PORT=${DOVECOT_PORT:-1143}
 command -v dovecot >/dev/null || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y dovecot-imapd; }
-[ -f $D/run/master.pid ] && kill $(cat $D/run/master.pid) 2>/dev/null && sleep 1 || true
+if [ -f $D/run/master.pid ]; then P=$(cat $D/run/master.pid); kill $P 2>/dev/null || true; while kill -0 $P 2>/dev/null; do sleep 0.2; done; fi
 rm -rf $D && mkdir -p $D/run $D/home/obrivia
 cat > $D/dovecot.conf <<CONF
 protocols = imap
@@ -46,3 +46,4 @@ mail m3 'Acme <info@acme.example>' 'Order confirmation' 'Sun, 01 Mar 2026 16:00:
 mail m4 'Initech <sales@initech.example>' 'Old quote' 'Mon, 01 Dec 2025 08:00:00 +0000' 'The quote of last year.' "$M/.Archive/cur/1000000004.m4.obrivia:2,S"
 chown -R dovecot:dovecot $D/home
 dovecot -c $D/dovecot.conf
+while [ ! -f $D/run/master.pid ]; do sleep 0.2; done
