@@ -7,14 +7,13 @@ using OBRIVIA.Web;
 namespace OBRIVIA.Ai
 {
     /// <summary>
-    /// The AI assistant: conversations sent to the chat-completion service of the assistant's settings (AhoraMind), kept in dbo.AIConversations;
-    /// the tables of its answers are saved in dbo.AISavedTables.
+    /// The AI assistant (AhoraMind): conversations kept in dbo.AIConversations, tables of its answers in dbo.AISavedTables.
     /// </summary>
     public class AI
     {
         /// <summary>
-        /// Sends the conversation (a JSON array of role/content messages, or one user message) to the chat's assistant and answers its reply;
-        /// unless temporary, the conversation is kept with its id and type, and a (Markdown) table in the reply is saved.
+        /// Sends the conversation (JSON array of role/content messages, or one user message) to the chat's assistant and answers its reply;
+        /// unless temporary, keeps the conversation with its id and type and saves a (Markdown) table of the reply.
         /// </summary>
         public static object RequestChatGPT(ChatGPTAssistant chat, string messages, string conversationId, string conversationType, bool temporary)
         {

@@ -11,6 +11,8 @@ namespace OBRIVIA.UI
     /// </summary>
     public class Chatter
     {
+        private static string UserId => GlobalVars.ConfToken.UserSecurity.UserId;
+
         /// <summary>
         /// The messages on a row of an object, newest first, each with its replies (oldest first) and its author's name.
         /// </summary>
@@ -32,7 +34,7 @@ namespace OBRIVIA.UI
             if (Util.IsBlank(content)) throw new LocalizedException("The message is empty");
             return SQLUtilities.GetRows(@"INSERT INTO dbo.ChatterMessages (ObjectName, ObjectId, ParentMessageId, UserId, Content, ContentMarked, Attachments, Mentions, ChatterLink)
                 VALUES (@objectName, @objectId, @parentMessageId, @userId, @content, @contentMarked, @attachments, @mentions, @chatterLink) RETURNING *",
-                parameters: new { objectName, objectId, parentMessageId, userId = GlobalVars.ConfToken.UserSecurity.UserId, content, contentMarked, attachments, mentions, chatterLink }).First();
+                parameters: new { objectName, objectId, parentMessageId, userId = UserId, content, contentMarked, attachments, mentions, chatterLink }).First();
         }
 
         /// <summary>
@@ -43,7 +45,7 @@ namespace OBRIVIA.UI
             if (Util.IsBlank(content)) throw new LocalizedException("The message is empty");
             return SQLUtilities.GetRows(@"UPDATE dbo.ChatterMessages SET Content = @content, ContentMarked = @contentMarked, Attachments = @attachments, Mentions = @mentions, ChatterLink = @chatterLink, ModifiedDate = now()
                 WHERE MessageId = @messageId AND ObjectName = @objectName AND ObjectId = @objectId AND UserId = @userId RETURNING *",
-                parameters: new { messageId, objectName, objectId, userId = GlobalVars.ConfToken.UserSecurity.UserId, content, contentMarked, attachments, mentions, chatterLink }).FirstOrDefault()
+                parameters: new { messageId, objectName, objectId, userId = UserId, content, contentMarked, attachments, mentions, chatterLink }).FirstOrDefault()
                 ?? throw new LocalizedException("Only your own messages can be changed");
         }
 
@@ -52,7 +54,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static bool DeleteMessage(int messageId, string objectName, string objectId)
             => SQLUtilities.ExecuteNonQuery("DELETE FROM dbo.ChatterMessages WHERE MessageId = @messageId AND ObjectName = @objectName AND ObjectId = @objectId AND UserId = @userId",
-                parameters: new { messageId, objectName, objectId, userId = GlobalVars.ConfToken.UserSecurity.UserId }) > 0
+                parameters: new { messageId, objectName, objectId, userId = UserId }) > 0
                 ? true : throw new LocalizedException("Only your own messages can be deleted");
 
         /// <summary>
@@ -61,7 +63,7 @@ namespace OBRIVIA.UI
         public static List<Dictionary<string, object>> SetMentions(string objectName)
         {
             EntityCollection.GetDefinition(objectName);
-            return SQLUtilities.GetRows("SELECT Id AS UserId, UserName, Email FROM dbo.AspNetUsers WHERE Id <> @userId ORDER BY UserName", parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId });
+            return SQLUtilities.GetRows("SELECT Id AS UserId, UserName, Email FROM dbo.AspNetUsers WHERE Id <> @userId ORDER BY UserName", parameters: new { userId = UserId });
         }
     }
 }

@@ -15,6 +15,8 @@ namespace OBRIVIA.UI
     /// </summary>
     public class Mail
     {
+        private static string UserId => GlobalVars.ConfToken.UserSecurity.UserId;
+
         /// <summary>
         /// A mail module's settings, filled from the current row of its object, and the account it reads.
         /// </summary>
@@ -22,7 +24,7 @@ namespace OBRIVIA.UI
         {
             var module = new Module(moduleName);
             var account = GlobalVars.ConfToken.UserSecurity.EmailAccountSettings;
-            return new { ModuleName = moduleName, PageName = pageName, Title = module["Title"], Settings = JsonNode.Parse(Module.Fill(module["Settings"] ?? "{}", Module.CurrentRow(objectName, objectWhere))), account?.Email, account?.AuthType };
+            return new { Title = module["Title"], Settings = JsonNode.Parse(Module.Fill(module["Settings"] ?? "{}", Module.CurrentRow(objectName, objectWhere))), account?.Email, account?.AuthType };
         }
 
         /// <summary>
@@ -48,12 +50,12 @@ namespace OBRIVIA.UI
             if (mailDateMax != null) query = query.And(SearchQuery.SentBefore(mailDateMax.Value.Date.AddDays(1)));
             return Newest(client, folder, query, pageSize).Select(mail => (object)new
             {
-                Uid = mail.UniqueId.Id, From = mail.Envelope.From.ToString(), To = mail.Envelope.To.ToString(), mail.Envelope.Subject, Date = mail.Envelope.Date, Seen = mail.Flags.Value.HasFlag(MessageFlags.Seen)
+                Uid = mail.UniqueId.Id, From = mail.Envelope.From.ToString(), To = mail.Envelope.To.ToString(), mail.Envelope.Subject, mail.Envelope.Date, Seen = mail.Flags.Value.HasFlag(MessageFlags.Seen)
             }).ToList();
         });
 
         /// <summary>
-        /// Downloads the newest mails of a folder into dbo.Mails (known ones get their seen flag); answers how many.
+        /// Downloads the newest mails of a folder into dbo.Mails (known ones update their seen flag); answers how many.
         /// </summary>
         public static int DownloadMails(string folder, int pageSize) => Imap(client =>
         {
@@ -63,14 +65,14 @@ namespace OBRIVIA.UI
                 var message = client.GetFolder(folder ?? "INBOX").GetMessage(mail.UniqueId);
                 SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.Mails (UserId, Folder, Uid, FromAddress, ToAddress, Subject, Body, HtmlBody, MailDate, Seen)
                     VALUES (@userId, @folder, @uid, @from, @to, @subject, @body, @htmlBody, @mailDate, @seen) ON CONFLICT (UserId, Folder, Uid) DO UPDATE SET Seen = EXCLUDED.Seen",
-                    parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId, folder = folder ?? "INBOX", uid = (long)mail.UniqueId.Id, from = message.From.ToString(), to = message.To.ToString(), message.Subject,
+                    parameters: new { userId = UserId, folder = folder ?? "INBOX", uid = (long)mail.UniqueId.Id, from = message.From.ToString(), to = message.To.ToString(), message.Subject,
                         body = message.TextBody, htmlBody = message.HtmlBody, mailDate = message.Date.UtcDateTime.ToString("s"), seen = mail.Flags.Value.HasFlag(MessageFlags.Seen) });
             }
             return mails.Count;
         });
 
         /// <summary>
-        /// A page of the headers of the downloaded mails of a folder that the filters pick, newest first, each with the total count.
+        /// A page of the headers of a folder's downloaded mails that the filters pick, newest first, each with the total.
         /// </summary>
         public static List<Dictionary<string, object>> GetMailHeaders(int page, int pageSize, string folder, bool? seen, string mailAddress, string subject, string body, DateTime? mailDateMin, DateTime? mailDateMax)
             => SQLUtilities.GetRows(@"SELECT MailId, Uid, FromAddress, ToAddress, Subject, MailDate, Seen, COUNT(*) OVER () AS Total FROM dbo.Mails WHERE UserId = @userId AND Folder = @folder
@@ -78,14 +80,14 @@ namespace OBRIVIA.UI
                 AND (@subject::text IS NULL OR Subject ILIKE '%' || @subject::text || '%') AND (@body::text IS NULL OR Body ILIKE '%' || @body::text || '%')
                 AND (@mailDateMin::timestamp IS NULL OR MailDate >= @mailDateMin::timestamp) AND (@mailDateMax::timestamp IS NULL OR MailDate < @mailDateMax::timestamp + interval '1 day')
                 ORDER BY MailDate DESC LIMIT @pageSize OFFSET @offset",
-                parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId, folder = folder ?? "INBOX", seen, mailAddress, subject, body, mailDateMin, mailDateMax, pageSize, offset = (Math.Max(page, 1) - 1) * pageSize });
+                parameters: new { userId = UserId, folder = folder ?? "INBOX", seen, mailAddress, subject, body, mailDateMin, mailDateMax, pageSize, offset = (Math.Max(page, 1) - 1) * pageSize });
 
         /// <summary>
         /// A downloaded mail by its id, its body as text or, in mode "html", as HTML.
         /// </summary>
         public static Dictionary<string, object> GetMail(int messageId, string mode)
         {
-            var mail = SQLUtilities.GetRows("SELECT * FROM dbo.Mails WHERE MailId = @messageId AND UserId = @userId", parameters: new { messageId, userId = GlobalVars.ConfToken.UserSecurity.UserId }).FirstOrDefault()
+            var mail = SQLUtilities.GetRows("SELECT * FROM dbo.Mails WHERE MailId = @messageId AND UserId = @userId", parameters: new { messageId, userId = UserId }).FirstOrDefault()
                 ?? throw new LocalizedException($"Mail {messageId} not found");
             if (mode == "html") mail["Body"] = mail["HtmlBody"] ?? $"<pre>{WebUtility.HtmlEncode(mail["Body"]?.ToString())}</pre>";
             mail.Remove("HtmlBody");
@@ -115,12 +117,7 @@ namespace OBRIVIA.UI
         {
             if ((account ?? throw new LocalizedException("You have no mail account")).AuthType != "oauth") return true;
             var form = new Dictionary<string, string> { ["grant_type"] = "refresh_token", ["refresh_token"] = account.RefreshToken, ["client_id"] = account.ClientId, ["client_secret"] = account.ClientSecret };
-            HttpResponseMessage response = null;
-            try
-            {
-                response = new HttpClient().PostAsync(account.TokenEndpoint, new FormUrlEncodedContent(form)).Result;
-            }
-            catch (AggregateException) { }
+            var response = new HttpClient().PostAsync(account.TokenEndpoint, new FormUrlEncodedContent(form)).ContinueWith(task => task.IsCompletedSuccessfully ? task.Result : null).Result;
             if (response?.IsSuccessStatusCode != true) throw new LocalizedException("The mail token could not be renewed");
             var token = JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
             SQLUtilities.ExecuteNonQuery("UPDATE dbo.EmailAccounts SET AccessToken = @accessToken, RefreshToken = COALESCE(@refreshToken, RefreshToken), TokenExpires = @expires WHERE UserId = @userId",
