@@ -6,8 +6,13 @@ namespace OBRIVIA.Backend.Models.ui
 
         public class DeleteMessage { public int MessageId { get; set; } public string DestinationObjectName { get; set; } public object DestinationObjectId { get; set; } }
 
-        public class UpdateMessage : DeleteMessage
+        /// <summary>
+        /// A message's object row and content.
+        /// </summary>
+        public class MessageContent
         {
+            public string DestinationObjectName { get; set; }
+            public object DestinationObjectId { get; set; }
             public string Content { get; set; }
             public string ContentMarked { get; set; }
             public string Attachments { get; set; }
@@ -15,7 +20,9 @@ namespace OBRIVIA.Backend.Models.ui
             public string ChatterLink { get; set; }
         }
 
-        public class SetMessage : UpdateMessage { public int? DestinationParentMessage { get; set; } }
+        public class SetMessage : MessageContent { public int? DestinationParentMessage { get; set; } }
+
+        public class UpdateMessage : MessageContent { public int MessageId { get; set; } }
 
         public class SetMentions { public string ObjectName { get; set; } }
     }
