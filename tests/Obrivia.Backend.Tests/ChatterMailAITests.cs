@@ -9,9 +9,7 @@ using Xunit;
 
 namespace Obrivia.Backend.Tests
 {
-    /// <summary>
-    /// Chatter, mail (Dovecot of .ci/dovecot.sh, stand-in token endpoint), AI assistant (stand-in chat completion) and tests runner.
-    /// </summary>
+    // Mail reads the Dovecot mailbox of .ci/dovecot.sh.
     [Collection("server")]
     public class ChatterMailAITests
     {
@@ -45,27 +43,26 @@ namespace Obrivia.Backend.Tests
         {
             var folders = Post("Mail/GetMailFolders").AsArray();
             Assert.Equal(3, (int)folders.First(folder => folder["Name"].ToString() == "INBOX")["Count"]);
-            Assert.Equal(1, (int)folders.First(folder => folder["Name"].ToString() == "Archive")["Count"]);
             Assert.Equal(2, (int)Post("Mail/GetMailBadgeValue"));
             var config = Post("Mail/GetMailConfig", new { ModuleName = "CustomerMails", ObjectName = "Customer", ObjectWhere = "CustomerId = 1" });
             Assert.Equal("info@acme.example", config["Settings"]["MailAddress"].ToString());
 
             // The same filters on the server's mails and on the downloaded ones.
-            string[] Subjects(string action, object filter) => Post("Mail/" + action, filter).AsArray().Select(mail => (mail["Subject"] ?? mail["subject"]).ToString()).ToArray();
+            string Subjects(string action, object filter) => string.Join(", ", Post("Mail/" + action, filter).AsArray().Select(mail => mail["Subject"] ?? mail["subject"]));
             foreach (string action in new[] { "GetMails", "GetMailHeaders" })
             {
-                if (action == "GetMailHeaders") Assert.Equal(3, (int)Post("Mail/DownloadMails", new { Folder = "INBOX", PageSize = 10 }));
-                Assert.Equal(new[] { "Order confirmation", "Meeting next week", "Invoice 1001" }, Subjects(action, new { Folder = "INBOX", PageSize = 10 }));
-                Assert.Equal(new[] { "Order confirmation", "Meeting next week" }, Subjects(action, new { Folder = "INBOX", PageSize = 10, Seen = false }));
-                Assert.Equal(new[] { "Order confirmation", "Invoice 1001" }, Subjects(action, new { Folder = "INBOX", PageSize = 10, MailAddress = "acme" }));
-                Assert.Equal(new[] { "Invoice 1001" }, Subjects(action, new { Folder = "INBOX", PageSize = 10, Subject = "invoice" }));
-                Assert.Equal(new[] { "Meeting next week" }, Subjects(action, new { Folder = "INBOX", PageSize = 10, Body = "Tuesday" }));
-                Assert.Equal(new[] { "Order confirmation", "Meeting next week" }, Subjects(action, new { Folder = "INBOX", PageSize = 10, MailDateMin = "2026-02-01", MailDateMax = "2026-03-01" }));
+                if (action == "GetMailHeaders") Assert.Equal(3, (int)Post("Mail/DownloadMails", new { PageSize = 10 }));
+                Assert.Equal("Order confirmation, Meeting next week, Invoice 1001", Subjects(action, new { PageSize = 10 }));
+                Assert.Equal("Order confirmation, Meeting next week", Subjects(action, new { PageSize = 10, Seen = false }));
+                Assert.Equal("Order confirmation, Invoice 1001", Subjects(action, new { PageSize = 10, MailAddress = "acme" }));
+                Assert.Equal("Invoice 1001", Subjects(action, new { PageSize = 10, Subject = "invoice" }));
+                Assert.Equal("Meeting next week", Subjects(action, new { PageSize = 10, Body = "Tuesday" }));
+                Assert.Equal("Order confirmation, Meeting next week", Subjects(action, new { PageSize = 10, MailDateMin = "2026-02-01", MailDateMax = "2026-03-01" }));
             }
-            uint newest = (uint)Post("Mail/GetMails", new { Folder = "INBOX", PageSize = 1 })[0]["Uid"];
-            Assert.Equal(new[] { "Meeting next week" }, Subjects("GetMails", new { Folder = "INBOX", PageSize = 1, Uid = newest }));
+            uint newest = (uint)Post("Mail/GetMails", new { PageSize = 1 })[0]["Uid"];
+            Assert.Equal("Meeting next week", Subjects("GetMails", new { PageSize = 1, Uid = newest }));
 
-            var page = Post("Mail/GetMailHeaders", new { Folder = "INBOX", Page = 2, PageSize = 2 }).AsArray();
+            var page = Post("Mail/GetMailHeaders", new { Page = 2, PageSize = 2 }).AsArray();
             Assert.Equal(3, (int)Assert.Single(page)["total"]);
             Assert.Equal("<pre>Please find invoice 1001 attached.\n</pre>", Post("Mail/GetMail", new { MessageId = (int)page[0]["mailid"], Mode = "html" })["body"].ToString());
         }

@@ -76,9 +76,8 @@ namespace OBRIVIA.UI
         /// </summary>
         public static List<Dictionary<string, object>> GetMailHeaders(int page, int pageSize, string folder, bool? seen, string mailAddress, string subject, string body, DateTime? mailDateMin, DateTime? mailDateMax)
             => SQLUtilities.GetRows(@"SELECT MailId, Uid, FromAddress, ToAddress, Subject, MailDate, Seen, COUNT(*) OVER () AS Total FROM dbo.Mails WHERE UserId = @userId AND Folder = @folder
-                AND (@seen::boolean IS NULL OR Seen = @seen::boolean) AND (@mailAddress::text IS NULL OR FromAddress || ' ' || ToAddress ILIKE '%' || @mailAddress::text || '%')
-                AND (@subject::text IS NULL OR Subject ILIKE '%' || @subject::text || '%') AND (@body::text IS NULL OR Body ILIKE '%' || @body::text || '%')
-                AND (@mailDateMin::timestamp IS NULL OR MailDate >= @mailDateMin::timestamp) AND (@mailDateMax::timestamp IS NULL OR MailDate < @mailDateMax::timestamp + interval '1 day')
+                AND Seen = COALESCE(@seen::boolean, Seen) AND concat(FromAddress, ' ', ToAddress) ILIKE concat('%', @mailAddress::text, '%') AND concat(Subject) ILIKE concat('%', @subject::text, '%')
+                AND concat(Body) ILIKE concat('%', @body::text, '%') AND MailDate >= COALESCE(@mailDateMin::timestamp, '-infinity') AND MailDate < COALESCE(@mailDateMax::timestamp + interval '1 day', 'infinity')
                 ORDER BY MailDate DESC LIMIT @pageSize OFFSET @offset",
                 parameters: new { userId = UserId, folder = folder ?? "INBOX", seen, mailAddress, subject, body, mailDateMin, mailDateMax, pageSize, offset = (Math.Max(page, 1) - 1) * pageSize });
 
@@ -126,7 +125,7 @@ namespace OBRIVIA.UI
         }
 
         /// <summary>
-        /// The summaries (uid, envelope, flags) of the newest mails of a folder that a query picks, newest first.
+        /// The uid, envelope and flags of a folder's newest mails that a query picks, newest first.
         /// </summary>
         private static List<IMessageSummary> Newest(ImapClient client, string folder, SearchQuery query, int pageSize)
         {
@@ -137,7 +136,7 @@ namespace OBRIVIA.UI
         }
 
         /// <summary>
-        /// Runs an action on the account's IMAP server, signed in by password or OAuth token; server errors become LocalizedExceptions.
+        /// Runs an action on the account's IMAP server, signed in by password or OAuth token; errors become LocalizedExceptions.
         /// </summary>
         private static T Imap<T>(Func<ImapClient, T> action)
         {
