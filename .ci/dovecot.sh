@@ -1,6 +1,6 @@
 #!/bin/sh
 # Starts Dovecot (Debian's dovecot-imapd) as the IMAP server of the mail module: 127.0.0.1:${DOVECOT_PORT:-1143}, plain
-# password sign-in without TLS, test user "obrivia" (password "obrivia") with a Maildir of a few test mails.
+# password sign-in without TLS, test user "obrivia" (password "obrivia", the seeded admin's mail account) with a Maildir of a few test mails.
 # Idempotent: installs the package when missing, stops a running instance and recreates the mailbox.
 set -e
 D=${DOVECOT_DIR:-/tmp/obrivia-dovecot}
