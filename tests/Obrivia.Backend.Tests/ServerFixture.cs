@@ -25,7 +25,7 @@ namespace Obrivia.Backend.Tests
 
         public ServerFixture()
         {
-            string database = Environment.GetEnvironmentVariable("OBRIVIA_TEST_DB") ?? "obrivia_test";
+            string database = (Environment.GetEnvironmentVariable("OBRIVIA_TEST_DB") ?? "obrivia_test").ToLowerInvariant();
             string server = Environment.GetEnvironmentVariable("OBRIVIA_TEST_PG") ?? "Host=127.0.0.1;Username=obrivia;Password=obrivia";
             using (var admin = new NpgsqlConnection(server + ";Database=postgres"))
             {
