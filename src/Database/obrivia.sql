@@ -151,16 +151,13 @@ INSERT INTO dbo.CronJobs VALUES ('PurgeWebApiLog', '0/10 * * * * ?', 'PurgeWebAp
 
 -- == issue 4: pages, navigation, menus, notices ==
 ALTER TABLE dbo.Pages ADD COLUMN LayoutName varchar(100), ADD COLUMN Defaults text;
--- Who views a module's object now.
 CREATE TABLE dbo.ModuleViewers (ModuleName varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL DEFAULT '', ObjectWhere text NOT NULL DEFAULT '', UserId varchar(100) NOT NULL,
     ViewDate timestamp NOT NULL DEFAULT now(), PRIMARY KEY (ModuleName, ObjectName, ObjectWhere, UserId));
--- Navigation tree; a node's SQL gives extra child nodes (columns NodeId, Title, ...).
 CREATE TABLE dbo.NavigationNodes (NodeId varchar(100) PRIMARY KEY, ParentNodeId varchar(100), Title varchar(200) NOT NULL, TypeId varchar(50) NOT NULL DEFAULT 'page',
     PageName varchar(100), Url varchar(500), SQL text, OrderNum integer NOT NULL DEFAULT 0);
 CREATE TABLE dbo.Menus (MenuId serial PRIMARY KEY, AppName varchar(100) NOT NULL, ParentMenuId integer, Title varchar(200) NOT NULL, PageName varchar(100), OrderNum integer NOT NULL DEFAULT 0);
 CREATE TABLE dbo.Notices (NoticeId serial PRIMARY KEY, UserId varchar(100) NOT NULL, Title varchar(200) NOT NULL, Body text, CreatedDate timestamp NOT NULL DEFAULT now(), IsRead integer NOT NULL DEFAULT 0);
 CREATE TABLE dbo.HelpTexts (HelpId varchar(100) NOT NULL, CultureId varchar(20) NOT NULL, Title varchar(200), Body text, PRIMARY KEY (HelpId, CultureId));
--- Sign-in details of external applications; UserId null for everyone.
 CREATE TABLE dbo.ExternalApps (AppName varchar(100) NOT NULL, UserId varchar(100), Url varchar(500), LoginName varchar(200), Password varchar(200));
 INSERT INTO dbo.Modules VALUES ('pgCustomerInfo', 'html', 'Customer', 'Customer {{Name}}', NULL, '<h2>{{Name}}</h2><p>{{City}}</p>', NULL),
     ('pgCustomerList', 'list', 'Customers', 'Customers', 'SELECT * FROM dbo.Customers', '<li>{{Name}}</li>', NULL),
@@ -248,24 +245,19 @@ INSERT INTO dbo.Modules (ModuleName, TypeId, ObjectName, Title, SQL, Template, S
         '{"DateField": "StartDate", "GroupField": "CustomerId", "OrderBy": "StartDate"}');
 
 -- == issue 8: files, images, documents, uploads, downloads ==
--- Files live under the folder the setting FilesFolder names; a download token (DownloadController) gives one of them.
 CREATE TABLE dbo.Downloads (Token varchar(50) PRIMARY KEY, Path text NOT NULL, Name varchar(260), ExpiredDate timestamp, DeleteAfterDownload boolean NOT NULL DEFAULT false);
 CREATE TABLE dbo.ImageClassifications (ImageClassId varchar(50) PRIMARY KEY, Descrip varchar(200));
--- An object's images, ImageSet 'images' (ImageManager) or 'recognition' (ImageRecognitionManager); file <FilesFolder>/<ImageSet>/<ObjectName>/<ObjectId>/<Name>.
 CREATE TABLE dbo.Images (ImageId serial PRIMARY KEY, ImageSet varchar(20) NOT NULL, ObjectName varchar(100) NOT NULL, ObjectId varchar(100) NOT NULL, Name varchar(260) NOT NULL,
     Descrip varchar(500), ImageClassId varchar(50), MainImage boolean NOT NULL DEFAULT false, OrderNumber integer NOT NULL DEFAULT 0, Token varchar(50), CreatedBy varchar(100), CreatedDate timestamp NOT NULL DEFAULT now());
--- Documents (their file through Token, or a cloud link), the objects they belong to, their categories (ObjectName null: every object's).
 CREATE TABLE dbo.DocumentCategories (CategoryId varchar(50) PRIMARY KEY, Descrip varchar(200), ObjectName varchar(100));
 CREATE TABLE dbo.Documents (DocGuid varchar(50) PRIMARY KEY, Name varchar(260) NOT NULL, Descrip text, DocumentType varchar(100), CategoryId varchar(50), Token varchar(50),
     CloudId varchar(200), CloudLink text, DownloadLink text, CreatedBy varchar(100), CreatedDate timestamp NOT NULL DEFAULT now());
 CREATE TABLE dbo.DocumentObjects (DocGuid varchar(50) NOT NULL REFERENCES dbo.Documents ON DELETE CASCADE, ObjectName varchar(100) NOT NULL, ObjectId varchar(100) NOT NULL,
     PRIMARY KEY (DocGuid, ObjectName, ObjectId));
--- Each user's cloud-drive token, from the token endpoint the setting DriveTokenUrl names.
 CREATE TABLE dbo.DriveTokens (UserId varchar(100) PRIMARY KEY, AccessToken text NOT NULL, RefreshToken text, Expires timestamp NOT NULL);
 INSERT INTO dbo.Settings VALUES ('FilesFolder', 'files'), ('DriveTokenUrl', 'http://127.0.0.1:7120/token');
 INSERT INTO dbo.ImageClassifications VALUES ('general', 'General'), ('product', 'Product');
 INSERT INTO dbo.DocumentCategories VALUES ('general', 'General', NULL), ('contract', 'Contracts', 'Customer');
--- An upload module: the folder (inside FilesFolder) it writes to and the extensions it takes.
 INSERT INTO dbo.Modules (ModuleName, TypeId, Title, Settings) VALUES ('CustomerUploads', 'upload', 'Uploads', '{"Folder": "uploads", "Extensions": "pdf,png,txt"}');
 
 -- == issue 9: chatter, mail, AI assistant, tests runner ==

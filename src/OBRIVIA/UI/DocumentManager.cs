@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
@@ -10,9 +8,7 @@ using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// Documents (dbo.Documents) linked to objects (dbo.DocumentObjects); a document's Token downloads its file (files folder's documents/DocGuid_Name).
-    /// </summary>
+    /// <summary>Documents linked to objects; a document's Token downloads its file.</summary>
     public static class DocumentManager
     {
         public class GetDocumentModel { public List<Dictionary<string, object>> Documents { get; set; } }
@@ -27,9 +23,7 @@ namespace OBRIVIA.UI
         public class GetDriveTokenModel : GetDriveAccountModel { }
         public class DownloadAllDocumentsModel { public string Token { get; set; } }
 
-        /// <summary>
-        /// An object's documents (of a category, or one by its DocGuid).
-        /// </summary>
+        /// <summary>An object's documents (of a category, or one by its DocGuid).</summary>
         public static GetDocumentModel GetDocument(string objectId, string objectName, string docGuid, string additionalWhere, string categoryId) => new GetDocumentModel
         {
             Documents = SQLUtilities.GetRows("SELECT d.* FROM dbo.Documents d JOIN dbo.DocumentObjects o ON o.DocGuid = d.DocGuid WHERE o.ObjectName = @objectName AND o.ObjectId = @objectId"
@@ -37,15 +31,12 @@ namespace OBRIVIA.UI
                 + (string.IsNullOrWhiteSpace(additionalWhere) ? "" : $" AND ({additionalWhere})") + " ORDER BY d.CreatedDate, d.Name", parameters: new { objectName, objectId, docGuid, categoryId })
         };
 
-        /// <summary>
-        /// Adds a document to an object: a file (partialUpload: its first part, AppendToDocument adds the rest) or a cloud one; with ignoreIfExists one of the same name stays as it is.
-        /// </summary>
+        /// <summary>Adds a document (a file, its first part when partialUpload, or a cloud one); ignoreIfExists keeps one of that name.</summary>
         public static SetDocumentModel SetDocument(string objectName, string objectId, string documentName, string documentType, string base64, string cloudId, string cloudLink, string downloadLink,
             string docAction, bool partialUpload, bool ignoreIfExists, ConfToken token, string categoryId, string lastProcessName, string lastAfterProcessName)
         {
             EntityCollection.GetDefinition(objectName);
-            documentName = Path.GetFileName(documentName ?? "");
-            if (documentName == "") throw new LocalizedException("The document has no name");
+            documentName = FileStore.Name(documentName);
             var existing = GetDocument(objectId, objectName, null, $"d.Name = '{documentName.Replace("'", "''")}'", null).Documents.FirstOrDefault();
             if (existing != null && ignoreIfExists) return new SetDocumentModel { Document = existing };
             FileStore.RunProcess(lastProcessName, objectName, objectId);
@@ -64,32 +55,19 @@ namespace OBRIVIA.UI
             return new SetDocumentModel { Document = row };
         }
 
-        /// <summary>
-        /// Appends a part to a document's file; the last one completes it.
-        /// </summary>
+        /// <summary>Appends a part to a document's file; the last one completes it.</summary>
         public static AppendToDocumentModel AppendToDocument(string objectName, string objectId, string documentId, string base64, bool lastAppend)
         {
             var document = GetDocument(objectId, objectName, documentId ?? "-", null, null).Documents.FirstOrDefault() ?? throw new LocalizedException("Document not found");
-            string path = Download.GetDocumentFromToken(document["Token"]?.ToString())?.Path;
-            if (path == null || !System.IO.File.Exists(path + ".part")) throw new LocalizedException("No upload of this document started");
-            FileStore.Write(path + ".part", base64, true);
-            if (lastAppend) System.IO.File.Move(path + ".part", path, true);
+            FileStore.Append(Download.GetDocumentFromToken(document["Token"]?.ToString())?.Path, base64, lastAppend);
             return new AppendToDocumentModel { Document = document, Completed = lastAppend };
         }
 
-        /// <summary>
-        /// Links an existing document to another object as well.
-        /// </summary>
+        /// <summary>Links an existing document to another object as well.</summary>
         public static void LinkDocument(string docGuid, string objectName, string objectId)
-        {
-            EntityCollection.GetDefinition(objectName);
-            if (SQLUtilities.GetValueSQL("SELECT 1 FROM dbo.Documents WHERE DocGuid = @docGuid", parameters: new { docGuid }) == null) throw new LocalizedException("Document not found");
-            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.DocumentObjects (DocGuid, ObjectName, ObjectId) VALUES (@docGuid, @objectName, @objectId) ON CONFLICT DO NOTHING", parameters: new { docGuid, objectName, objectId });
-        }
+            => SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.DocumentObjects (DocGuid, ObjectName, ObjectId) VALUES (@docGuid, @objectName, @objectId) ON CONFLICT DO NOTHING", parameters: new { docGuid, objectName, objectId });
 
-        /// <summary>
-        /// Removes a document from an object; with no object left, the document and its file go.
-        /// </summary>
+        /// <summary>Removes a document from an object; with no object left, the document and file go.</summary>
         public static RemoveDocumentModel RemoveDocument(string docGuid, string objectName, string objectId, string lastProcessName, string lastAfterProcessName)
         {
             FileStore.RunProcess(lastProcessName, objectName, objectId);
@@ -101,9 +79,7 @@ namespace OBRIVIA.UI
             return new RemoveDocumentModel { Success = true };
         }
 
-        /// <summary>
-        /// Renames a document of an object (its download too), and sets its description and category.
-        /// </summary>
+        /// <summary>Renames a document (its download too), sets its description and category.</summary>
         public static UpdateDocumentModel UpdateDocument(string docGuid, string objectName, string objectId, string name, string description, string categoryId, string lastProcessName, string lastAfterProcessName)
         {
             FileStore.RunProcess(lastProcessName, objectName, objectId);
@@ -115,64 +91,44 @@ namespace OBRIVIA.UI
             return new UpdateDocumentModel { Document = row };
         }
 
-        /// <summary>
-        /// The document categories of an object (those of every object too); mode "all": every category.
-        /// </summary>
+        /// <summary>An object's document categories (and every object's); mode "all": all.</summary>
         public static GetCategoriesModel GetCategories(string mode, string objectName) => new GetCategoriesModel
         {
             Categories = SQLUtilities.GetRows("SELECT * FROM dbo.DocumentCategories WHERE @mode::varchar = 'all' OR ObjectName IS NULL OR ObjectName = @objectName ORDER BY Descrip", parameters: new { mode, objectName })
         };
 
-        /// <summary>
-        /// The documents' configuration for an object: its categories, whether a cloud drive is set up.
-        /// </summary>
+        /// <summary>An object's categories and whether a cloud drive is set up.</summary>
         public static GetConfigModel GetConfig(string objectName) => new GetConfigModel
         {
             Categories = GetCategories(null, objectName).Categories,
             DriveEnabled = !Util.IsBlank(Config.AppSettings["DriveTokenUrl"]?.Value)
         };
 
-        /// <summary>
-        /// Trades an authorisation code for the user's cloud-drive token and keeps it.
-        /// </summary>
-        public static GetDriveAccountModel GetDriveAccount(string code)
-        {
-            if (Util.IsBlank(code)) throw new LocalizedException("The authorisation code is empty");
-            return RequestToken("authorization_code", "code", code);
-        }
+        /// <summary>Trades an authorisation code for the user's cloud-drive token and keeps it.</summary>
+        public static GetDriveAccountModel GetDriveAccount(string code) => RequestToken("authorization_code", "code", code);
 
-        /// <summary>
-        /// The user's current cloud-drive token, renewed by its refresh token when expired.
-        /// </summary>
+        /// <summary>The user's current cloud-drive token, renewed by its refresh token when expired.</summary>
         public static GetDriveTokenModel GetDriveToken()
         {
             var row = SQLUtilities.GetRows("SELECT * FROM dbo.DriveTokens WHERE UserId = @userId", parameters: new { GlobalVars.ConfToken.UserSecurity.UserId }).FirstOrDefault()
                 ?? throw new LocalizedException("No drive account");
-            if ((DateTime)row["Expires"] < DateTime.Now && !Util.IsBlank(row["RefreshToken"])) return RequestToken("refresh_token", "refresh_token", row["RefreshToken"].ToString());
+            if ((DateTime)row["Expires"] < DateTime.Now) return RequestToken("refresh_token", "refresh_token", row["RefreshToken"]?.ToString());
             return new GetDriveTokenModel { AccessToken = row["AccessToken"].ToString(), Expires = (DateTime)row["Expires"] };
         }
 
-        /// <summary>
-        /// Zips an object's document files (of a category); answers the zip's download token.
-        /// </summary>
+        /// <summary>Zips an object's document files (of a category); answers the zip's download token.</summary>
         public static DownloadAllDocumentsModel DownloadAllDocuments(string objectName, string objectId, string additionalWhere, string categoryId)
-        {
-            var files = GetDocument(objectId, objectName, null, additionalWhere, categoryId).Documents.Select(d => (d["Name"].ToString(), Download.GetDocumentFromToken(d["Token"]?.ToString())?.Path))
-                .Where(f => f.Path != null && System.IO.File.Exists(f.Path)).ToList();
-            if (files.Count == 0) throw new LocalizedException("There are no documents");
-            return new DownloadAllDocumentsModel { Token = FileStore.Zip(files, $"{objectName}_{objectId}.zip") };
-        }
+            => new DownloadAllDocumentsModel { Token = FileStore.Zip(GetDocument(objectId, objectName, null, additionalWhere, categoryId).Documents
+                .Select(d => (d["Name"].ToString(), Download.GetDocumentFromToken(d["Token"]?.ToString())?.Path)).Where(f => System.IO.File.Exists(f.Path)), $"{objectName}_{objectId}.zip") };
 
         private static GetDriveTokenModel RequestToken(string grantType, string field, string value)
         {
-            string url = Config.AppSettings["DriveTokenUrl"]?.Value ?? throw new LocalizedException("No cloud drive set up");
-            using var client = new HttpClient();
             HttpResponseMessage response;
             try
             {
-                response = client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value })).GetAwaiter().GetResult();
+                response = new HttpClient().PostAsync(Config.AppSettings["DriveTokenUrl"]?.Value, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value })).Result;
             }
-            catch (HttpRequestException e)
+            catch (Exception e)
             {
                 throw new LocalizedException("The cloud drive does not answer", inner: e);
             }

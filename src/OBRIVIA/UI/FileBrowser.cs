@@ -4,48 +4,33 @@ using OBRIVIA.Utilities;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// An object's folder: files folder's browser/ObjectName/key values of the row that objectWhere picks.
-    /// </summary>
+    /// <summary>An object's folder: files folder's browser/ObjectName/key values of the row objectWhere picks.</summary>
     public static class FileBrowser
     {
-        /// <summary>
-        /// Acts on the entries of a path of the object's folder (actionType "newfolder", "delete" the selected ones, "download" them: DownloadLink
-        /// gives one file, or a zip), then lists the path.
-        /// </summary>
+        /// <summary>Acts on a path's entries (actionType "newfolder", "delete" or "download" the selected ones: DownloadLink), then lists it.</summary>
         public static object GetData(string objectName, string objectWhere, string moduleName, string actionType, string[] selectedEntries, string newFolderName, string path)
         {
             string folder = FileStore.Inside(Folder(objectName, objectWhere), path ?? "");
             var selected = (selectedEntries ?? []).Select(e => FileStore.Inside(folder, e)).ToList();
             string link = null;
-            switch (actionType?.ToLowerInvariant())
-            {
-                case "newfolder":
-                    if (string.IsNullOrWhiteSpace(newFolderName)) throw new LocalizedException("The folder has no name");
-                    Directory.CreateDirectory(FileStore.Inside(folder, newFolderName));
-                    break;
-                case "delete":
-                    foreach (string entry in selected)
-                        if (Directory.Exists(entry)) Directory.Delete(entry, true); else System.IO.File.Delete(entry);
-                    break;
-                case "download":
-                    link = selected.Count == 1 && System.IO.File.Exists(selected[0]) ? Download.CreateToken(selected[0], Path.GetFileName(selected[0]), DateTime.Now.AddDays(1))
-                        : FileStore.Zip(selected.SelectMany(e => Directory.Exists(e) ? Directory.GetFiles(e, "*", SearchOption.AllDirectories) : [e]).Select(f => (Path.GetRelativePath(folder, f), f)), "files.zip");
-                    break;
-            }
-            Directory.CreateDirectory(folder);
+            actionType = actionType?.ToLower();
+            if (actionType == "newfolder") Directory.CreateDirectory(FileStore.Inside(folder, FileStore.Name(newFolderName)));
+            if (actionType == "delete")
+                foreach (string entry in selected)
+                    if (Directory.Exists(entry)) Directory.Delete(entry, true); else System.IO.File.Delete(entry);
+            if (actionType == "download")
+                link = selected.Count == 1 && System.IO.File.Exists(selected[0]) ? Download.CreateToken(selected[0], Path.GetFileName(selected[0]), DateTime.Now.AddDays(1))
+                    : FileStore.Zip(selected.SelectMany(e => Directory.Exists(e) ? Directory.GetFiles(e, "*", SearchOption.AllDirectories) : [e]).Select(f => (Path.GetRelativePath(folder, f), f)), "files.zip");
             return new
             {
                 Path = path ?? "",
                 DownloadLink = link,
-                Entries = new DirectoryInfo(folder).GetFileSystemInfos().OrderBy(e => e is FileInfo).ThenBy(e => e.Name)
+                Entries = Directory.CreateDirectory(folder).GetFileSystemInfos().OrderBy(e => e is FileInfo).ThenBy(e => e.Name)
                     .Select(e => new { e.Name, IsFolder = e is DirectoryInfo, Size = (e as FileInfo)?.Length, Modified = e.LastWriteTime })
             };
         }
 
-        /// <summary>
-        /// Writes a file into a path of the object's folder (docAction "replace" overwrites one of its name); partialUpload starts it, AppendToDocument adds the parts. Answers the listing.
-        /// </summary>
+        /// <summary>Writes a file into a path of the folder (docAction "replace" overwrites); partialUpload starts it. Answers the listing.</summary>
         public static object SetDocument(string objectName, string objectWhere, string moduleName, string documentName, string documentType, string base64, string docAction, bool partialUpload, string currentPath)
         {
             string file = FilePath(objectName, objectWhere, currentPath, documentName);
@@ -54,21 +39,14 @@ namespace OBRIVIA.UI
             return GetData(objectName, objectWhere, moduleName, null, null, null, currentPath);
         }
 
-        /// <summary>
-        /// Appends a part to a file that SetDocument started; the last one completes it. Answers the listing.
-        /// </summary>
+        /// <summary>Appends a part to a file SetDocument started; the last one completes it. Answers the listing.</summary>
         public static object AppendToDocument(string objectName, string objectWhere, string moduleName, string documentName, string currentPath, string base64, bool lastAppend)
         {
-            string file = FilePath(objectName, objectWhere, currentPath, documentName);
-            if (!System.IO.File.Exists(file + ".part")) throw new LocalizedException($"No upload of {Path.GetFileName(file)} started");
-            FileStore.Write(file + ".part", base64, true);
-            if (lastAppend) System.IO.File.Move(file + ".part", file, true);
+            FileStore.Append(FilePath(objectName, objectWhere, currentPath, documentName), base64, lastAppend);
             return GetData(objectName, objectWhere, moduleName, null, null, null, currentPath);
         }
 
-        /// <summary>
-        /// Removes the object's folder.
-        /// </summary>
+        /// <summary>Removes the object's folder.</summary>
         public static bool RemoveDocument(string objectName, string objectWhere, string moduleName)
         {
             string folder = Folder(objectName, objectWhere);
@@ -82,10 +60,6 @@ namespace OBRIVIA.UI
             return FileStore.PathOf("browser", objectName, string.Join("_", row.KeyFields.Select(k => row[k])));
         }
 
-        private static string FilePath(string objectName, string objectWhere, string path, string name)
-        {
-            if (string.IsNullOrWhiteSpace(Path.GetFileName(name))) throw new LocalizedException("The file has no name");
-            return FileStore.Inside(Folder(objectName, objectWhere), path ?? "", Path.GetFileName(name));
-        }
+        private static string FilePath(string objectName, string objectWhere, string path, string name) => FileStore.Inside(Folder(objectName, objectWhere), path ?? "", FileStore.Name(name));
     }
 }

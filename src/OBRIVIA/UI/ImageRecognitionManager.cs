@@ -1,11 +1,8 @@
-using System.Collections.Generic;
 using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// An object's image-recognition set: the images of ImageManager in set 'recognition'.
-    /// </summary>
+    /// <summary>An object's image-recognition set: the images of ImageManager in set 'recognition'.</summary>
     public static class ImageRecognitionManager
     {
         public static List<Dictionary<string, object>> GetImages(string objectId, string objectName, int? imageId, string additionalWhere, string imageClassId)

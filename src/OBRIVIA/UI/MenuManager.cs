@@ -3,14 +3,10 @@ using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The menus of an application (dbo.Menus), a tree by ParentMenuId.
-    /// </summary>
+    /// <summary>The menus of an application (dbo.Menus), a tree by ParentMenuId.</summary>
     public static class MenuManager
     {
-        /// <summary>
-        /// An application's menus as a tree, each menu with its Children.
-        /// </summary>
+        /// <summary>An application's menus as a tree, each menu with its Children.</summary>
         public static List<Dictionary<string, object>> GetMenus(string appName)
         {
             var menus = SQLUtilities.GetRows("SELECT * FROM dbo.Menus WHERE AppName = @appName ORDER BY OrderNum, MenuId", parameters: new { appName });
@@ -18,19 +14,12 @@ namespace OBRIVIA.UI
             return Children(null);
         }
 
-        /// <summary>
-        /// Adds a menu at the end of an application's main menus; answers its row.
-        /// </summary>
+        /// <summary>Adds a menu at the end of an application's main menus; answers its row.</summary>
         public static Dictionary<string, object> AddMenu(string appName)
-        {
-            if (string.IsNullOrWhiteSpace(appName)) throw new LocalizedException("The application name is empty");
-            return SQLUtilities.GetRows("INSERT INTO dbo.Menus (AppName, Title, OrderNum) VALUES (@appName::varchar, 'New menu', (SELECT COALESCE(MAX(OrderNum), 0) + 1 FROM dbo.Menus WHERE AppName = @appName AND ParentMenuId IS NULL)) RETURNING *",
+            => SQLUtilities.GetRows("INSERT INTO dbo.Menus (AppName, Title, OrderNum) VALUES (@appName::varchar, 'New menu', (SELECT COALESCE(MAX(OrderNum), 0) + 1 FROM dbo.Menus WHERE AppName = @appName AND ParentMenuId IS NULL)) RETURNING *",
                 parameters: new { appName })[0];
-        }
 
-        /// <summary>
-        /// Deletes a menu and the menus under it.
-        /// </summary>
+        /// <summary>Deletes a menu and the menus under it.</summary>
         public static bool DeleteMenu(int menuId)
         {
             if (SQLUtilities.ExecuteNonQuery("WITH RECURSIVE Sub AS (SELECT MenuId FROM dbo.Menus WHERE MenuId = @menuId UNION ALL SELECT m.MenuId FROM dbo.Menus m JOIN Sub ON m.ParentMenuId = Sub.MenuId) "
@@ -38,17 +27,12 @@ namespace OBRIVIA.UI
             return true;
         }
 
-        /// <summary>
-        /// Moves a menu under a parent (none: a main menu) at an order; the siblings from that order move down.
-        /// </summary>
+        /// <summary>Moves a menu under a parent (none: main) at an order; later siblings move down.</summary>
         public static bool RelocateMenu(int id, int order, int? parentId)
         {
-            if (parentId != null)
-            {
-                var above = SQLUtilities.GetRows("WITH RECURSIVE Up AS (SELECT MenuId, ParentMenuId FROM dbo.Menus WHERE MenuId = @parentId UNION ALL SELECT m.MenuId, m.ParentMenuId FROM dbo.Menus m JOIN Up ON m.MenuId = Up.ParentMenuId) SELECT MenuId FROM Up",
-                    parameters: new { parentId }).Select(r => Convert.ToInt32(r["MenuId"])).ToList();
-                if (above.Count == 0 || above.Contains(id)) throw new LocalizedException($"Menu {id} cannot go under {parentId}");
-            }
+            if (parentId != null && SQLUtilities.GetValueSQL("WITH RECURSIVE Up AS (SELECT MenuId, ParentMenuId FROM dbo.Menus WHERE MenuId = @parentId UNION ALL SELECT m.MenuId, m.ParentMenuId"
+                + " FROM dbo.Menus m JOIN Up ON m.MenuId = Up.ParentMenuId) SELECT bool_or(MenuId = @id) IS NOT false FROM Up", parameters: new { id, parentId }) is true)
+                throw new LocalizedException($"Menu {id} cannot go under {parentId}");
             if (SQLUtilities.ExecuteNonQuery("UPDATE dbo.Menus SET OrderNum = OrderNum + 1 WHERE ParentMenuId IS NOT DISTINCT FROM @parentId AND OrderNum >= @order AND MenuId <> @id "
                 + "AND AppName = (SELECT AppName FROM dbo.Menus WHERE MenuId = @id); UPDATE dbo.Menus SET ParentMenuId = @parentId, OrderNum = @order WHERE MenuId = @id",
                 parameters: new { id, order, parentId }) == 0) throw new LocalizedException($"Menu {id} not found");

@@ -4,35 +4,25 @@ using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The navigation tree (dbo.NavigationNodes, cached); a node's SQL gives extra child nodes, marked AutoSQL.
-    /// </summary>
+    /// <summary>The navigation tree (dbo.NavigationNodes, cached); a node's SQL gives extra child nodes, marked AutoSQL.</summary>
     public static class Navigation
     {
         private const string CacheKey = "NavigationNodes";
 
-        /// <summary>
-        /// The main nodes (those without a parent).
-        /// </summary>
+        /// <summary>The main nodes (those without a parent).</summary>
         public static List<Dictionary<string, object>> GetMainNodes() => Children(null, true);
 
-        /// <summary>
-        /// The whole tree, each node with its Children.
-        /// </summary>
+        /// <summary>The whole tree, each node with its Children.</summary>
         public static List<Dictionary<string, object>> GetNavNodes() => Tree(null);
 
-        /// <summary>
-        /// A node's children; those made by its SQL only when not hidden.
-        /// </summary>
+        /// <summary>A node's children; those made by its SQL only when not hidden.</summary>
         public static List<Dictionary<string, object>> GetNodesById(string parentId, bool hideAutoSQLNodes)
         {
             Node(parentId);
             return Children(parentId, hideAutoSQLNodes);
         }
 
-        /// <summary>
-        /// An area node with its children.
-        /// </summary>
+        /// <summary>An area node with its children.</summary>
         public static Dictionary<string, object> GetAreaNode(string parentId)
         {
             var node = Node(parentId);
@@ -41,9 +31,7 @@ namespace OBRIVIA.UI
             return node;
         }
 
-        /// <summary>
-        /// The process nodes of an area from the source node to the target node (by their order).
-        /// </summary>
+        /// <summary>An area's process nodes from the source to the target node.</summary>
         public static List<Dictionary<string, object>> GetProcessesNodes(string areaId, string source, string target)
         {
             var nodes = Children(areaId, true).Where(n => n["TypeId"]?.ToString() == "process").ToList();
@@ -53,9 +41,7 @@ namespace OBRIVIA.UI
             return nodes.Where(n => Convert.ToInt32(n["OrderNum"]) is int o && o >= Math.Min(a, b) && o <= Math.Max(a, b)).ToList();
         }
 
-        /// <summary>
-        /// Deletes a node and the nodes under it.
-        /// </summary>
+        /// <summary>Deletes a node and the nodes under it.</summary>
         public static bool DeleteNode(string nodeId)
         {
             int count = SQLUtilities.ExecuteNonQuery("WITH RECURSIVE Sub AS (SELECT NodeId FROM dbo.NavigationNodes WHERE NodeId = @nodeId UNION ALL SELECT n.NodeId FROM dbo.NavigationNodes n JOIN Sub ON n.ParentNodeId = Sub.NodeId) "
@@ -64,9 +50,7 @@ namespace OBRIVIA.UI
             return RefreshNodes();
         }
 
-        /// <summary>
-        /// Moves a node under a parent (none: a main node) at an order; the siblings from that order move down.
-        /// </summary>
+        /// <summary>Moves a node under a parent (none: main) at an order; later siblings move down.</summary>
         public static bool RelocateNode(string id, string parentId, string order)
         {
             Node(id);
@@ -78,9 +62,7 @@ namespace OBRIVIA.UI
             return RefreshNodes();
         }
 
-        /// <summary>
-        /// Drops the cached nodes, so the next call reads them again.
-        /// </summary>
+        /// <summary>Drops the cached nodes.</summary>
         public static bool RefreshNodes()
         {
             MyCache.RemoveItem(CacheKey);

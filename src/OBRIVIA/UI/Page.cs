@@ -1,6 +1,5 @@
 using System.Text.Json.Nodes;
 using OBRIVIA.Backend.Models.ui;
-using OBRIVIA.Data;
 using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
 using OBRIVIA.Utilities.SQL;
@@ -8,16 +7,12 @@ using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The pages of dbo.Pages with their modules (dbo.PageModules), help texts, external applications and module viewers.
-    /// </summary>
+    /// <summary>Pages with their modules, help texts, external applications and module viewers.</summary>
     public static class Page
     {
         private const string ModuleFields = "SELECT m.ModuleName, m.TypeId, m.ObjectName, m.Title";
 
-        /// <summary>
-        /// A page by name with its layout and its modules' positions; titles filled from the object's current row.
-        /// </summary>
+        /// <summary>A page by name with its modules' positions; titles filled from the current row.</summary>
         public static Dictionary<string, object> GetPageByName(string pageName, string objectName, string objectWhere)
         {
             var page = PageRow(pageName);
@@ -28,9 +23,7 @@ namespace OBRIVIA.UI
             return page;
         }
 
-        /// <summary>
-        /// The page of an object for a type (list, view, edit...); a clone gets the edit page and the current row's values without its keys.
-        /// </summary>
+        /// <summary>An object's page of a type; a clone gets the edit page and the row's values but keys.</summary>
         public static Dictionary<string, object> GetPageByObject(string strType, string objectName, string objectWhere, bool isClone)
         {
             var page = GetPageByName(ObjectPage(isClone ? "edit" : strType, objectName)["PageName"].ToString(), objectName, objectWhere);
@@ -42,9 +35,7 @@ namespace OBRIVIA.UI
             return page;
         }
 
-        /// <summary>
-        /// The values a new object of the object's page of that type starts with (the page's Defaults JSON, filled from the current row and the user).
-        /// </summary>
+        /// <summary>The page's Defaults a new object starts with, filled from the current row and the user.</summary>
         public static Dictionary<string, object> GetPageObjectDefaults(string strType, string objectName, string objectWhere)
         {
             string defaults = ObjectPage(strType, objectName)["Defaults"]?.ToString();
@@ -53,16 +44,12 @@ namespace OBRIVIA.UI
                 .ToDictionary(v => v.Key, v => (object)Module.Fill(v.Value?.ToString(), row));
         }
 
-        /// <summary>
-        /// The modules a page's module manager offers: those of the page's object, or of none, not yet on the page.
-        /// </summary>
+        /// <summary>The modules of the page's object (or none) not yet on the page.</summary>
         public static List<Dictionary<string, object>> GetModuleManagerModules(string pageName)
             => SQLUtilities.GetRows(ModuleFields + " FROM dbo.Modules m WHERE (m.ObjectName IS NULL OR m.ObjectName = @objectName) AND m.ModuleName NOT IN (SELECT ModuleName FROM dbo.PageModules WHERE PageName = @pageName) ORDER BY m.ModuleName",
                 parameters: new { pageName, objectName = PageRow(pageName)["ObjectName"]?.ToString() ?? "" });
 
-        /// <summary>
-        /// The modules of a tab module (its Settings' "Modules" list), titles filled from the object's current row.
-        /// </summary>
+        /// <summary>A tab module's modules (Settings' "Modules"), titles filled from the current row.</summary>
         public static List<Dictionary<string, object>> GetPageTabModules(string objectName, string objectWhere, string moduleName)
         {
             string[] names = new Module(moduleName).Settings["Modules"]?.AsArray().Select(n => n.ToString()).ToArray() ?? [];
@@ -70,38 +57,24 @@ namespace OBRIVIA.UI
                 Module.CurrentRow(objectName, objectWhere));
         }
 
-        /// <summary>
-        /// Saves a page's layout (and object) and replaces its modules' positions; answers the page.
-        /// </summary>
+        /// <summary>Saves a page's layout and its modules' positions; answers the page.</summary>
         public static Dictionary<string, object> SavePageConfig(string pageName, string layoutName, string objectName, List<PageControllerModel.PageModule> modules)
         {
-            using (var dataManager = new DataManager("ConfConnectionString", true))
-            {
-                if (dataManager.ExecuteNonQuery("UPDATE dbo.Pages SET LayoutName = COALESCE(@layoutName, LayoutName), ObjectName = COALESCE(@objectName, ObjectName) WHERE PageName = @pageName",
-                    new { pageName, layoutName, objectName }) == 0) throw new LocalizedException($"Page {pageName} not found");
-                if (modules != null)
-                {
-                    dataManager.ExecuteNonQuery("DELETE FROM dbo.PageModules WHERE PageName = @pageName", new { pageName });
-                    foreach (var module in modules)
-                        dataManager.ExecuteNonQuery("INSERT INTO dbo.PageModules (PageName, ModuleName, Position, OrderNum) VALUES (@pageName, @ModuleName, @Position, @OrderNum)",
-                            new { pageName, module.ModuleName, module.Position, module.OrderNum });
-                }
-                dataManager.Commit();
-            }
+            if (SQLUtilities.ExecuteNonQuery("UPDATE dbo.Pages SET LayoutName = COALESCE(@layoutName, LayoutName), ObjectName = COALESCE(@objectName, ObjectName) WHERE PageName = @pageName",
+                parameters: new { pageName, layoutName, objectName }) == 0) throw new LocalizedException($"Page {pageName} not found");
+            if (modules != null)
+                SQLUtilities.ExecuteNonQuery("DELETE FROM dbo.PageModules WHERE PageName = @pageName; INSERT INTO dbo.PageModules SELECT @pageName, m->>'ModuleName', m->>'Position', (m->>'OrderNum')::int"
+                    + " FROM json_array_elements(@modules::json) m", parameters: new { pageName, modules = System.Text.Json.JsonSerializer.Serialize(modules) });
             return GetPageByName(pageName, null, null);
         }
 
-        /// <summary>
-        /// A help text by id in the user's language (else in en-US, else any).
-        /// </summary>
+        /// <summary>A help text by id in the user's language (else in en-US, else any).</summary>
         public static Dictionary<string, object> GetHelpById(string helpId, string userLang)
             => SQLUtilities.GetRows("SELECT * FROM dbo.HelpTexts WHERE HelpId = @helpId ORDER BY CultureId = @lang DESC, CultureId = 'en-US' DESC LIMIT 1",
                 parameters: new { helpId, lang = userLang ?? GlobalVars.ConfToken.UserSecurity.CultureId ?? "" }).FirstOrDefault()
                 ?? throw new LocalizedException($"Help {helpId} not found");
 
-        /// <summary>
-        /// The sign-in details of an external application for the current user (its own row, else everyone's).
-        /// </summary>
+        /// <summary>An external application's sign-in details for the current user (its row, else everyone's).</summary>
         public static Dictionary<string, object> GetExternalAuth(string appName)
         {
             var auth = SQLUtilities.GetRows("SELECT AppName, Url, LoginName, Password FROM dbo.ExternalApps WHERE AppName = @appName AND (UserId = @userId OR UserId IS NULL) ORDER BY UserId NULLS LAST LIMIT 1",
@@ -111,9 +84,7 @@ namespace OBRIVIA.UI
             return auth;
         }
 
-        /// <summary>
-        /// Who views a module's object: adds the user (the current one when none), or removes it when removeElement, and answers the viewers.
-        /// </summary>
+        /// <summary>Adds (or removes) a viewer (default: current user) of a module's object; answers the viewers.</summary>
         public static object GetSetModuleViewers(string userId, string moduleName, string objectName, string objectWhere, bool removeElement)
         {
             new Module(moduleName);

@@ -2,9 +2,7 @@ using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.Utilities
 {
-    /// <summary>
-    /// A download token of dbo.Downloads: the file it gives, the name to give it, its expiry and whether the file goes after download.
-    /// </summary>
+    /// <summary>A download token (dbo.Downloads): its file, name, expiry and whether the file goes after download.</summary>
     public class Download
     {
         public string Path { get; set; }
@@ -12,24 +10,16 @@ namespace OBRIVIA.Utilities
         public DateTime? ExpiredDate { get; set; }
         public bool DeleteAfterDownload { get; set; }
 
-        /// <summary>
-        /// The download of a token; null when unknown.
-        /// </summary>
+        /// <summary>The download of a token; null when unknown.</summary>
         public static Download GetDocumentFromToken(string token)
         {
             var row = SQLUtilities.GetRows("SELECT * FROM dbo.Downloads WHERE Token = @token", parameters: new { token }).FirstOrDefault();
             return row == null ? null : new Download { Path = row["Path"].ToString(), Name = row["Name"]?.ToString(), ExpiredDate = row["ExpiredDate"] as DateTime?, DeleteAfterDownload = (bool)row["DeleteAfterDownload"] };
         }
 
-        /// <summary>
-        /// Makes a download token for a file and answers it.
-        /// </summary>
+        /// <summary>Makes a download token for a file and answers it.</summary>
         public static string CreateToken(string path, string name, DateTime? expiredDate = null, bool deleteAfterDownload = false)
-        {
-            string token = Guid.NewGuid().ToString("N");
-            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Downloads (Token, Path, Name, ExpiredDate, DeleteAfterDownload) VALUES (@token, @path, @name, @expiredDate, @deleteAfterDownload)",
-                parameters: new { token, path, name, expiredDate, deleteAfterDownload });
-            return token;
-        }
+            => SQLUtilities.GetValueSQL("INSERT INTO dbo.Downloads VALUES (md5(random()::text), @path, @name, @expiredDate, @deleteAfterDownload) RETURNING Token",
+                parameters: new { path, name, expiredDate, deleteAfterDownload }).ToString();
     }
 }

@@ -2,9 +2,6 @@ using Images = flxInterfaces.Models.ui.ImageManagerControllerModel;
 
 namespace OBRIVIA.Backend.Models.ui
 {
-    /// <summary>
-    /// The image-recognition requests: those of the image manager.
-    /// </summary>
     public class ImageRecognitionManagerControllerModel
     {
         public class GetImages : Images.GetImages { }

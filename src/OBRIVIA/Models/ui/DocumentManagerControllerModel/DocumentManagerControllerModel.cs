@@ -1,8 +1,5 @@
 namespace OBRIVIA.Models.ui.DocumentManagerControllerModel
 {
-    /// <summary>
-    /// What the document requests share: the object (its id) and the processes to run before and after.
-    /// </summary>
     public class DocumentRequest
     {
         public string ObjectName { get; set; }
