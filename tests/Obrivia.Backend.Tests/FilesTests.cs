@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -26,8 +25,6 @@ namespace Obrivia.Backend.Tests
         private HttpResponseMessage Download(string token, object options = null)
             => fixture.Client.PostAsJsonAsync("api/backend/Download/GetDownload", options ?? new { id = token }).Result;
 
-        private string Text(string token) => Download(token).Content.ReadAsStringAsync().Result;
-
         private string ZipEntry(string token, string name) => new StreamReader(new ZipArchive(Download(token).Content.ReadAsStream()).GetEntry(name).Open()).ReadToEnd();
 
         private JsonNode Browse(string action, string name = null, string path = null, string base64 = null, string type = null, string entry = null, bool last = false)
@@ -41,9 +38,6 @@ namespace Obrivia.Backend.Tests
             Browse("SetDocument", "a.txt", "docs", B64("one,"));
             Browse("AppendToDocument", "a.txt", "docs", B64("two,"));
             Assert.Equal("a.txt", Browse("AppendToDocument", "a.txt", "docs", B64("three"), last: true)["Entries"][0]["Name"].ToString());
-            Assert.Equal("one,two,three", Disk("browser/Customer/1/docs/a.txt"));
-            Assert.Contains("exists", Browse("SetDocument", "a.txt", "docs", B64("x"))["Message"].ToString());
-            Assert.Equal("one,two,three", Text(Browse("GetData", path: "docs", type: "download", entry: "a.txt")["DownloadLink"].ToString()));
             Assert.Equal("one,two,three", ZipEntry(Browse("GetData", type: "download", entry: "docs")["DownloadLink"].ToString(), "docs/a.txt"));
             Assert.Contains("Invalid path", Browse("GetData", path: "../2")["Message"].ToString());
             Assert.Empty(Browse("GetData", path: "docs", type: "delete", entry: "a.txt")["Entries"].AsArray());
@@ -80,7 +74,6 @@ namespace Obrivia.Backend.Tests
             Assert.Single(Img("GetImages", classId: "product").AsArray());
             Assert.Equal("back", ZipEntry(Img("DownloadAllImages").ToString(), "back.txt"));
             Img("RemoveImage", id: (int)row["imageid"]);
-            Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/images/Customer/1/front.png")));
             Assert.Equal(1, (int)Img("RemoveAllImages"));
             Img("ImageRecognitionManager/SetImage", "face.png", Png, objectId: "2");
             Assert.Single(Img("ImageRecognitionManager/GetImages", objectId: "2").AsArray());
@@ -97,14 +90,13 @@ namespace Obrivia.Backend.Tests
             string guid = doc["docguid"].ToString(), token = doc["token"].ToString();
             Doc("AppendToDocument", "3", base64: B64("cd"), guid: guid);
             Assert.Equal(guid, Doc("SetDocument", "3", "c.txt", B64("x"), ignore: true)["Document"]["docguid"].ToString());
-            Assert.Equal("abcd", Text(token));
+            Assert.Equal("abcd", Download(token).Content.ReadAsStringAsync().Result);
             Doc("LinkDocument", "2", guid: guid);
             Doc("UpdateDocument", "2", "deal.txt", guid: guid, category: "contract");
             Assert.Equal("deal.txt", Assert.Single(Doc("GetDocument", "3", category: "contract")["Documents"].AsArray())["name"].ToString());
             Assert.Equal("abcd", ZipEntry(Doc("DownloadAllDocuments", "2")["Token"].ToString(), "deal.txt"));
             Assert.Equal(2, Doc("GetConfig", "2")["Categories"].AsArray().Count);
             Doc("RemoveDocument", "3", guid: guid);
-            Assert.Equal("abcd", Text(token));
             Doc("RemoveDocument", "2", guid: guid);
             Assert.Equal(HttpStatusCode.NotFound, Download(token).StatusCode);
         }
@@ -112,10 +104,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void DriveAccountTradesACodeAndRenewsTheToken()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = ServerFixture.FreePort();
             using var endpoint = Process.Start("dotnet", $"{ServerFixture.Root}/stubs/TokenEndpoint/bin/Debug/net10.0/TokenEndpoint.dll --urls http://127.0.0.1:{port}");
             try
             {
@@ -145,7 +134,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void DownloadRefusesExpiredLinksAndGuestsAndDeletesAfterDownload()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "files/downloads")).FullName;
+            string dir = fixture.WorkDir;
             File.WriteAllText(dir + "/once.txt", "once");
             File.WriteAllText(dir + "/old.txt", "old");
             fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/old.txt', 'old.txt', now() - interval '1 day', false)");

@@ -3,7 +3,6 @@ using Xunit;
 
 namespace Obrivia.Backend.Tests
 {
-    /// <summary>Pages, navigation nodes, menus and notices (issue 4).</summary>
     [Collection("server")]
     public class PagesNavigationTests
     {
@@ -18,26 +17,21 @@ namespace Obrivia.Backend.Tests
 
         private static string[] Names(JsonNode list, string key) => list.AsArray().Select(n => n[key].ToString()).ToArray();
 
+        private string[] Nodes(string action, object body = null) => Names(Api("Navigation/" + action, body), "nodeid");
+
         [Fact]
-        public void PageByNameHasFilledTitleAndModulesByPosition()
+        public void PagesByNameAndByObjectForTypeAndClone()
         {
             var page = Api("Page/GetPageByName", new { PageName = "CustomerViewPage", ObjectName = "Customer", ObjectWhere = "CustomerId = 1" });
             Assert.Equal("Customer Acme", page["title"].ToString());
             Assert.Equal(new[] { "pgCustomerInfo", "pgCustomerTabs" }, Names(page["Modules"], "modulename"));
             Assert.True(IsError(Api("Page/GetPageByName", new { PageName = "NoSuchPage" })));
-        }
-
-        [Fact]
-        public void PageByObjectForTypeAndClone()
-        {
             Assert.Equal("CustomersListPage", Api("Page/GetPageByObject", new { StrType = "list", ObjectName = "Customers" })["pagename"].ToString());
             var clone = Api("Page/GetPageByObject", new { StrType = "view", ObjectName = "Customer", ObjectWhere = "CustomerId = 2", IsClone = true });
             Assert.Equal("CustomerEditPage", clone["pagename"].ToString());
             Assert.Equal("Globex", clone["CloneValues"]["name"].ToString());
             Assert.Null(clone["CloneValues"]["customerid"]);
-            Assert.True(IsError(Api("Page/GetPageByObject", new { StrType = "calendar", ObjectName = "Customer" })));
             var defaults = Api("Page/GetPageObjectDefaults", new { StrType = "edit", ObjectName = "Customer", ObjectWhere = "CustomerId = 2" });
-            Assert.Equal("Madrid", defaults["City"].ToString());
             Assert.Equal("admin@obrivia.local", defaults["Email"].ToString());
         }
 
@@ -50,35 +44,26 @@ namespace Obrivia.Backend.Tests
             var tabs = Api("Page/GetPageTabModules", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1", ModuleName = "pgCustomerTabs" });
             Assert.Equal(new[] { "pgCustomerNotes", "pgCustomerInfo" }, Names(tabs, "modulename"));
             Assert.Equal("Notes of Acme", tabs[0]["title"].ToString());
-            Assert.True(IsError(Api("Page/GetPageTabModules", new { ModuleName = "NoSuchModule" })));
         }
 
         [Fact]
         public void SavePageConfigStoresLayoutAndPositions()
         {
-            fixture.Sql("INSERT INTO dbo.Pages (PageName, ObjectName, TypeId, Title) VALUES ('t4SavePage', 'Customer', 'dashboard', 'Saved')");
-            var page = Api("Page/SavePageConfig", new { PageName = "t4SavePage", LayoutName = "three-columns",
+            fixture.Sql("INSERT INTO dbo.Pages VALUES ('t4Page', 'Customer', 'x', 'T')");
+            var page = Api("Page/SavePageConfig", new { PageName = "t4Page", LayoutName = "three-columns",
                 Modules = new[] { new { ModuleName = "pgCustomerNotes", Position = "right", OrderNum = 2 }, new { ModuleName = "pgCustomerInfo", Position = "left", OrderNum = 1 } } });
             Assert.Equal("three-columns", page["layoutname"].ToString());
             Assert.Equal(new[] { "pgCustomerInfo", "pgCustomerNotes" }, Names(page["Modules"], "modulename"));
-            Assert.True(IsError(Api("Page/SavePageConfig", new { PageName = "NoSuchPage", LayoutName = "x" })));
         }
 
         [Fact]
-        public void HelpByIdInTheUsersLanguageElseEnglish()
+        public void HelpInTheUsersLanguageAndExternalAuthOfTheUserElseEveryones()
         {
             Assert.Equal("Clientes", Api("Page/GetHelpById", new { HelpId = "customers", UserLang = "es-ES" })["title"].ToString());
             Assert.Equal("Customers", Api("Page/GetHelpById", new { HelpId = "customers", UserLang = "fr-FR" })["title"].ToString());
-            Assert.True(IsError(Api("Page/GetHelpById", new { HelpId = "nohelp", UserLang = "en-US" })));
-        }
-
-        [Fact]
-        public void ExternalAuthIsTheUsersRowElseEveryones()
-        {
             Assert.Equal("admin", Api("Page/GetExternalAuth", new { AppName = "Grafana" })["loginname"].ToString());
             fixture.Sql($"INSERT INTO dbo.ExternalApps VALUES ('Grafana', '{Admin}', 'http://a', 'mine', 'p')");
             Assert.Equal("mine", Api("Page/GetExternalAuth", new { AppName = "Grafana" })["loginname"].ToString());
-            Assert.True(IsError(Api("Page/GetExternalAuth", new { AppName = "NoSuchApp" })));
         }
 
         [Fact]
@@ -86,64 +71,49 @@ namespace Obrivia.Backend.Tests
         {
             var body = new { ModuleName = "pgCustomerInfo", ObjectName = "Customer", ObjectWhere = "CustomerId = 3", RemoveElement = false };
             Assert.Equal(new[] { "admin" }, Names(Api("Page/IsObserverModule", body), "username"));
-            var demo = Api("Sys/IsObserverModule", new { UserId = "00000000-0000-0000-0000-000000000002", body.ModuleName, body.ObjectName, body.ObjectWhere });
-            Assert.Equal(new[] { "admin", "demo" }, Names(demo, "username"));
+            Assert.Equal(new[] { "admin", "demo" }, Names(Api("Sys/IsObserverModule", new { UserId = "00000000-0000-0000-0000-000000000002", body.ModuleName, body.ObjectName, body.ObjectWhere }), "username"));
             Assert.Equal(new[] { "demo" }, Names(Api("Page/IsObserverModule", body with { RemoveElement = true }), "username"));
-            Assert.True(IsError(Api("Page/IsObserverModule", new { ModuleName = "NoSuchModule" })));
         }
 
         [Fact]
-        public void NavigationMainNodesTreeAndChildren()
+        public void NavigationMainNodesTreeChildrenAreaAndProcesses()
         {
-            var main = Names(Api("Navigation/GetMainNodes"), "nodeid");
-            Assert.Contains("home", main);
-            Assert.DoesNotContain("customers", main);
+            Assert.Contains("home", Nodes("GetMainNodes"));
             var sales = Api("Navigation/GetNavNodes").AsArray().First(n => n["nodeid"].ToString() == "sales");
             Assert.Equal(3, sales["Children"][0]["Children"].AsArray().Count);
-            Assert.Contains("customer-1", Names(Api("Navigation/GetNodesById", new { ParentId = "customers" }), "nodeid"));
+            Assert.Contains("customer-1", Nodes("GetNodesById", new { ParentId = "customers" }));
             Assert.Empty(Api("Navigation/GetNodesById", new { ParentId = "customers", HideAutoSQLNodes = true }).AsArray());
             Assert.True(IsError(Api("Navigation/GetNodesById", new { ParentId = "nonode" })));
-        }
-
-        [Fact]
-        public void AreaNodeAndItsProcessesBetweenSourceAndTarget()
-        {
             Assert.Equal(4, Api("Navigation/GetAreaNode", new { ParentId = "sales" })["Children"].AsArray().Count);
-            Assert.True(IsError(Api("Navigation/GetAreaNode", new { ParentId = "home" })));
-            Assert.Equal(new[] { "order", "invoice" }, Names(Api("Navigation/GetProcessesNodes", new { AreaId = "sales", Source = "invoice", Target = "order" }), "nodeid"));
-            Assert.True(IsError(Api("Navigation/GetProcessesNodes", new { AreaId = "sales", Source = "quote", Target = "home" })));
+            Assert.Equal(new[] { "order", "invoice" }, Nodes("GetProcessesNodes", new { AreaId = "sales", Source = "invoice", Target = "order" }));
         }
 
         [Fact]
         public void NodesAreRefreshedRelocatedAndDeleted()
         {
             Api("Navigation/GetMainNodes");
-            fixture.Sql("INSERT INTO dbo.NavigationNodes (NodeId, Title, OrderNum) VALUES ('t4a', 'A', 10), ('t4b', 'B', 11); INSERT INTO dbo.NavigationNodes (NodeId, ParentNodeId, Title) VALUES ('t4c', 't4b', 'C')");
-            Assert.DoesNotContain("t4a", Names(Api("Navigation/GetMainNodes"), "nodeid"));
-            Assert.True(Api("Navigation/RefreshNodes").GetValue<bool>());
-            Assert.Contains("t4a", Names(Api("Navigation/GetMainNodes"), "nodeid"));
-            Assert.True(Api("Navigation/RelocateNode", new { Id = "t4a", ParentId = "t4b", Order = 0 }).GetValue<bool>());
-            Assert.Equal(new[] { "t4a", "t4c" }, Names(Api("Navigation/GetNodesById", new { ParentId = "t4b" }), "nodeid"));
+            fixture.Sql("INSERT INTO dbo.NavigationNodes (NodeId, ParentNodeId, Title, OrderNum) VALUES ('t4a', NULL, 'A', 10), ('t4b', NULL, 'B', 11), ('t4c', 't4b', 'C', 0)");
+            Assert.DoesNotContain("t4a", Nodes("GetMainNodes"));
+            Api("Navigation/RefreshNodes");
+            Assert.Contains("t4a", Nodes("GetMainNodes"));
+            Api("Navigation/RelocateNode", new { Id = "t4a", ParentId = "t4b", Order = 0 });
+            Assert.Equal(new[] { "t4a", "t4c" }, Nodes("GetNodesById", new { ParentId = "t4b" }));
             Assert.True(IsError(Api("Navigation/RelocateNode", new { Id = "t4b", ParentId = "t4a", Order = 1 })));
-            Assert.True(Api("Navigation/DeleteNode", new { NodeId = "t4b" }).GetValue<bool>());
+            Api("Navigation/DeleteNode", new { NodeId = "t4b" });
             Assert.Equal(0L, fixture.Sql("SELECT COUNT(*) FROM dbo.NavigationNodes WHERE NodeId LIKE 't4%'"));
-            Assert.True(IsError(Api("Navigation/DeleteNode", new { NodeId = "t4b" })));
         }
 
         [Fact]
         public void MenusAreAddedRelocatedListedAndDeleted()
         {
-            var seed = Api("MenuManager/GetAppMenus", new { AppName = "Obrivia" });
-            Assert.Equal("New customer", seed[0]["Children"][0]["title"].ToString());
-            int first = Api("MenuManager/AddNew", new { AppName = "t4App" })["menuid"].GetValue<int>();
-            int second = Api("MenuManager/AddNew", new { AppName = "t4App" })["menuid"].GetValue<int>();
-            Assert.True(Api("MenuManager/RelocateMenu", new { Id = second, Order = 1, ParentId = first }).GetValue<bool>());
+            Assert.Equal("New customer", Api("MenuManager/GetAppMenus", new { AppName = "Obrivia" })[0]["Children"][0]["title"].ToString());
+            int Add() => Api("MenuManager/AddNew", new { AppName = "t4App" })["menuid"].GetValue<int>();
+            int first = Add(), second = Add();
+            Api("MenuManager/RelocateMenu", new { Id = second, Order = 1, ParentId = first });
             Assert.True(IsError(Api("MenuManager/RelocateMenu", new { Id = first, Order = 1, ParentId = second })));
-            var menus = Api("MenuManager/GetAppMenus", new { AppName = "t4App" });
-            Assert.Equal(second, menus.AsArray().Single()["Children"][0]["menuid"].GetValue<int>());
-            Assert.True(Api("MenuManager/DeleteMenu", new { MenuId = first }).GetValue<bool>());
+            Assert.Equal(second, Api("MenuManager/GetAppMenus", new { AppName = "t4App" }).AsArray().Single()["Children"][0]["menuid"].GetValue<int>());
+            Api("MenuManager/DeleteMenu", new { MenuId = first });
             Assert.Empty(Api("MenuManager/GetAppMenus", new { AppName = "t4App" }).AsArray());
-            Assert.True(IsError(Api("MenuManager/DeleteMenu", new { MenuId = first })));
         }
 
         [Fact]

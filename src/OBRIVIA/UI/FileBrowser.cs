@@ -1,6 +1,5 @@
 using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
-using OBRIVIA.Utilities;
 
 namespace OBRIVIA.UI
 {
@@ -19,8 +18,7 @@ namespace OBRIVIA.UI
                 foreach (string entry in selected)
                     if (Directory.Exists(entry)) Directory.Delete(entry, true); else System.IO.File.Delete(entry);
             if (actionType == "download")
-                link = selected.Count == 1 && System.IO.File.Exists(selected[0]) ? Download.CreateToken(selected[0], Path.GetFileName(selected[0]), DateTime.Now.AddDays(1))
-                    : FileStore.Zip(selected.SelectMany(e => Directory.Exists(e) ? Directory.GetFiles(e, "*", SearchOption.AllDirectories) : [e]).Select(f => (Path.GetRelativePath(folder, f), f)), "files.zip");
+                link = FileStore.Zip(selected.SelectMany(e => Directory.Exists(e) ? Directory.GetFiles(e, "*", SearchOption.AllDirectories) : [e]).Select(f => (Path.GetRelativePath(folder, f), f)), "files.zip");
             return new
             {
                 Path = path ?? "",
