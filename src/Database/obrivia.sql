@@ -159,20 +159,18 @@ CREATE TABLE dbo.Menus (MenuId serial PRIMARY KEY, AppName varchar(100) NOT NULL
 CREATE TABLE dbo.Notices (NoticeId serial PRIMARY KEY, UserId varchar(100) NOT NULL, Title varchar(200) NOT NULL, Body text, CreatedDate timestamp NOT NULL DEFAULT now(), IsRead integer NOT NULL DEFAULT 0);
 CREATE TABLE dbo.HelpTexts (HelpId varchar(100) NOT NULL, CultureId varchar(20) NOT NULL, Title varchar(200), Body text, PRIMARY KEY (HelpId, CultureId));
 CREATE TABLE dbo.ExternalApps (AppName varchar(100) NOT NULL, UserId varchar(100), Url varchar(500), LoginName varchar(200), Password varchar(200));
-INSERT INTO dbo.Modules VALUES ('pgCustomerInfo', 'html', 'Customer', 'Customer {{Name}}', NULL, '<h2>{{Name}}</h2><p>{{City}}</p>', NULL),
-    ('pgCustomerList', 'list', 'Customers', 'Customers', 'SELECT * FROM dbo.Customers', '<li>{{Name}}</li>', NULL),
-    ('pgCustomerNotes', 'html', 'Customer', 'Notes of {{Name}}', NULL, '<p>{{Email}}</p>', NULL),
+INSERT INTO dbo.Modules VALUES ('pgCustomerInfo', 'html', 'Customer', 'Customer {{Name}}', NULL, NULL, NULL), ('pgCustomerNotes', 'html', 'Customer', 'Notes of {{Name}}', NULL, NULL, NULL),
     ('pgCustomerTabs', 'tab', 'Customer', 'Tabs', NULL, NULL, '{"Modules":["pgCustomerNotes","pgCustomerInfo"]}');
 INSERT INTO dbo.Pages VALUES ('CustomersListPage', 'Customers', 'list', 'Customers', 'one-column', NULL),
     ('CustomerViewPage', 'Customer', 'view', 'Customer {{Name}}', 'two-columns', NULL),
     ('CustomerEditPage', 'Customer', 'edit', 'Edit {{Name}}', 'one-column', '{"City":"{{City}}","Email":"{{UserName}}@obrivia.local"}');
-INSERT INTO dbo.PageModules VALUES ('CustomersListPage', 'pgCustomerList', 'main', 1), ('CustomerViewPage', 'pgCustomerInfo', 'left', 1), ('CustomerViewPage', 'pgCustomerTabs', 'right', 2);
+INSERT INTO dbo.PageModules VALUES ('CustomerViewPage', 'pgCustomerInfo', 'left', 1), ('CustomerViewPage', 'pgCustomerTabs', 'right', 2);
 INSERT INTO dbo.NavigationNodes VALUES ('home', NULL, 'Home', 'page', 'CustomersListPage', NULL, NULL, 1), ('sales', NULL, 'Sales', 'area', NULL, NULL, NULL, 2),
     ('customers', 'sales', 'Customers', 'page', 'CustomersListPage', NULL, 'SELECT ''customer-'' || CustomerId AS NodeId, Name AS Title FROM dbo.Customers ORDER BY Name', 1),
     ('quote', 'sales', 'Quote', 'process', NULL, NULL, NULL, 2), ('order', 'sales', 'Order', 'process', NULL, NULL, NULL, 3),
     ('invoice', 'sales', 'Invoice', 'process', NULL, NULL, NULL, 4);
 INSERT INTO dbo.Menus (AppName, ParentMenuId, Title, PageName, OrderNum) VALUES ('Obrivia', NULL, 'Customers', 'CustomersListPage', 1), ('Obrivia', 1, 'New customer', 'CustomerEditPage', 1);
-INSERT INTO dbo.Notices (UserId, Title, Body) VALUES ('00000000-0000-0000-0000-000000000001', 'Welcome', 'Welcome to Obrivia'), ('00000000-0000-0000-0000-000000000002', 'Welcome', 'Welcome to Obrivia');
+INSERT INTO dbo.Notices (UserId, Title) VALUES ('00000000-0000-0000-0000-000000000001', 'Welcome'), ('00000000-0000-0000-0000-000000000002', 'Welcome');
 INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list of customers.'), ('customers', 'es-ES', 'Clientes', 'La lista de clientes.');
 INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 

@@ -72,6 +72,7 @@ namespace Obrivia.Backend.Tests
             Img("UpdateImage", id: (int)row["imageid"]);
             Assert.Equal(new[] { "front.png", "back.txt" }, Img("GetImages").AsArray().Select(i => i["name"].ToString()));
             Assert.Single(Img("GetImages", classId: "product").AsArray());
+            Assert.Equal(2, Img("GetClassification").AsArray().Count);
             Assert.Equal("back", ZipEntry(Img("DownloadAllImages").ToString(), "back.txt"));
             Img("RemoveImage", id: (int)row["imageid"]);
             Assert.Equal(1, (int)Img("RemoveAllImages"));

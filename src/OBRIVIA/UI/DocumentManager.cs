@@ -123,19 +123,18 @@ namespace OBRIVIA.UI
 
         private static GetDriveTokenModel RequestToken(string grantType, string field, string value)
         {
-            HttpResponseMessage response;
+            JsonNode json;
             try
             {
-                response = new HttpClient().PostAsync(Config.AppSettings["DriveTokenUrl"]?.Value, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value })).Result;
+                json = JsonNode.Parse(new HttpClient().PostAsync(Config.AppSettings["DriveTokenUrl"]?.Value, new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = grantType, [field] = value }))
+                    .Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result);
             }
             catch (Exception e)
             {
-                throw new LocalizedException("The cloud drive does not answer", inner: e);
+                throw new LocalizedException("The cloud drive refused or does not answer", inner: e);
             }
-            if (!response.IsSuccessStatusCode) throw new LocalizedException("The drive refused the authorisation");
-            var json = JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
             var model = new GetDriveTokenModel { AccessToken = json["access_token"].ToString(), Expires = DateTime.Now.AddSeconds((double)json["expires_in"]) };
-            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.DriveTokens (UserId, AccessToken, RefreshToken, Expires) VALUES (@userId, @accessToken, @refreshToken, @expires)"
+            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.DriveTokens VALUES (@userId, @accessToken, @refreshToken, @expires)"
                 + " ON CONFLICT (UserId) DO UPDATE SET AccessToken = EXCLUDED.AccessToken, RefreshToken = COALESCE(EXCLUDED.RefreshToken, DriveTokens.RefreshToken), Expires = EXCLUDED.Expires",
                 parameters: new { GlobalVars.ConfToken.UserSecurity.UserId, model.AccessToken, refreshToken = json["refresh_token"]?.ToString(), model.Expires });
             return model;

@@ -44,9 +44,9 @@ namespace OBRIVIA.UI
         /// <summary>Deletes a node and the nodes under it.</summary>
         public static bool DeleteNode(string nodeId)
         {
-            int count = SQLUtilities.ExecuteNonQuery("WITH RECURSIVE Sub AS (SELECT NodeId FROM dbo.NavigationNodes WHERE NodeId = @nodeId UNION ALL SELECT n.NodeId FROM dbo.NavigationNodes n JOIN Sub ON n.ParentNodeId = Sub.NodeId) "
-                + "DELETE FROM dbo.NavigationNodes WHERE NodeId IN (SELECT NodeId FROM Sub)", parameters: new { nodeId });
-            if (count == 0) throw new LocalizedException($"Node {nodeId} not found");
+            if (SQLUtilities.ExecuteNonQuery("WITH RECURSIVE Sub AS (SELECT NodeId FROM dbo.NavigationNodes WHERE NodeId = @nodeId UNION ALL SELECT n.NodeId FROM dbo.NavigationNodes n JOIN Sub ON n.ParentNodeId = Sub.NodeId) "
+                + "DELETE FROM dbo.NavigationNodes WHERE NodeId IN (SELECT NodeId FROM Sub)", parameters: new { nodeId }) == 0)
+                throw new LocalizedException($"Node {nodeId} not found");
             return RefreshNodes();
         }
 

@@ -26,7 +26,7 @@ namespace OBRIVIA.UI
         /// <summary>An object's page of a type; a clone gets the edit page and the row's values but keys.</summary>
         public static Dictionary<string, object> GetPageByObject(string strType, string objectName, string objectWhere, bool isClone)
         {
-            var page = GetPageByName(ObjectPage(isClone ? "edit" : strType, objectName)["PageName"].ToString(), objectName, objectWhere);
+            var page = GetPageByName(PageRow(null, isClone ? "edit" : strType, objectName)["PageName"].ToString(), objectName, objectWhere);
             if (isClone)
             {
                 var copy = new EntityObject(objectName, objectWhere);
@@ -38,7 +38,7 @@ namespace OBRIVIA.UI
         /// <summary>The page's Defaults a new object starts with, filled from the current row and the user.</summary>
         public static Dictionary<string, object> GetPageObjectDefaults(string strType, string objectName, string objectWhere)
         {
-            string defaults = ObjectPage(strType, objectName)["Defaults"]?.ToString();
+            string defaults = PageRow(null, strType, objectName)["Defaults"]?.ToString();
             var row = Module.CurrentRow(objectName, objectWhere);
             return (string.IsNullOrEmpty(defaults) ? new JsonObject() : JsonNode.Parse(defaults).AsObject())
                 .ToDictionary(v => v.Key, v => (object)Module.Fill(v.Value?.ToString(), row));
@@ -96,13 +96,9 @@ namespace OBRIVIA.UI
                 parameters: key);
         }
 
-        private static Dictionary<string, object> PageRow(string pageName)
-            => SQLUtilities.GetRows("SELECT * FROM dbo.Pages WHERE PageName = @pageName", parameters: new { pageName }).FirstOrDefault()
-                ?? throw new LocalizedException($"Page {pageName} not found");
-
-        private static Dictionary<string, object> ObjectPage(string strType, string objectName)
-            => SQLUtilities.GetRows("SELECT * FROM dbo.Pages WHERE ObjectName = @objectName AND TypeId = @strType ORDER BY PageName LIMIT 1", parameters: new { objectName, strType }).FirstOrDefault()
-                ?? throw new LocalizedException($"No {strType} page for {objectName}");
+        private static Dictionary<string, object> PageRow(string pageName, string strType = null, string objectName = null)
+            => SQLUtilities.GetRows("SELECT * FROM dbo.Pages WHERE PageName = @pageName OR ObjectName = @objectName AND TypeId = @strType ORDER BY PageName LIMIT 1",
+                parameters: new { pageName, strType, objectName }).FirstOrDefault() ?? throw new LocalizedException($"Page {pageName ?? strType + " of " + objectName} not found");
 
         private static List<Dictionary<string, object>> Titled(List<Dictionary<string, object>> modules, Dictionary<string, object> row)
         {
