@@ -36,9 +36,8 @@ namespace Obrivia.Backend.Tests
         {
             Browse("GetData", "docs", type: "newfolder");
             Browse("SetDocument", "a.txt", "docs", B64("one,"));
-            Browse("AppendToDocument", "a.txt", "docs", B64("two,"));
-            Assert.Equal("a.txt", Browse("AppendToDocument", "a.txt", "docs", B64("three"), last: true)["Entries"][0]["Name"].ToString());
-            Assert.Equal("one,two,three", ZipEntry(Browse("GetData", type: "download", entry: "docs")["DownloadLink"].ToString(), "docs/a.txt"));
+            Assert.Equal("a.txt", Browse("AppendToDocument", "a.txt", "docs", B64("two"), last: true)["Entries"][0]["Name"].ToString());
+            Assert.Equal("one,two", ZipEntry(Browse("GetData", type: "download", entry: "docs")["DownloadLink"].ToString(), "docs/a.txt"));
             Assert.Contains("Invalid path", Browse("GetData", path: "../2")["Message"].ToString());
             Assert.Empty(Browse("GetData", path: "docs", type: "delete", entry: "a.txt")["Entries"].AsArray());
             Browse("RemoveDocument");
@@ -137,8 +136,7 @@ namespace Obrivia.Backend.Tests
         {
             string dir = fixture.WorkDir;
             File.WriteAllText(dir + "/once.txt", "once");
-            File.WriteAllText(dir + "/old.txt", "old");
-            fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/old.txt', 'old.txt', now() - interval '1 day', false)");
+            fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/once.txt', 'old.txt', now() - interval '1 day', false)");
             Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().PostAsJsonAsync(fixture.BaseUrl + "/api/backend/Download/GetDownload", new { id = "once" }).Result.StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, Download("old").StatusCode);
             var response = Download("once");

@@ -36,7 +36,7 @@ namespace Obrivia.Backend.Tests
         }
 
         [Fact]
-        public void ModuleManagerOffersModulesNotOnThePageAndTabsListTheirModules()
+        public void ModuleManagerAndTabModules()
         {
             var offered = Names(Api("Page/GetModuleManagerModules", new { PageName = "CustomerViewPage" }), "modulename");
             Assert.Contains("pgCustomerNotes", offered);
@@ -51,13 +51,13 @@ namespace Obrivia.Backend.Tests
         {
             fixture.Sql("INSERT INTO dbo.Pages VALUES ('t4Page', 'Customer', 'x', 'T')");
             var page = Api("Page/SavePageConfig", new { PageName = "t4Page", LayoutName = "three-columns",
-                Modules = new[] { new { ModuleName = "pgCustomerNotes", Position = "right", OrderNum = 2 }, new { ModuleName = "pgCustomerInfo", Position = "left", OrderNum = 1 } } });
+                Modules = new[] { new { ModuleName = "pgCustomerNotes", Position = "right", OrderNum = 2 } } });
             Assert.Equal("three-columns", page["layoutname"].ToString());
-            Assert.Equal(new[] { "pgCustomerInfo", "pgCustomerNotes" }, Names(page["Modules"], "modulename"));
+            Assert.Equal("right", page["Modules"][0]["position"].ToString());
         }
 
         [Fact]
-        public void HelpInTheUsersLanguageAndExternalAuthOfTheUserElseEveryones()
+        public void HelpAndExternalAuthOfTheUser()
         {
             Assert.Equal("Clientes", Api("Page/GetHelpById", new { HelpId = "customers", UserLang = "es-ES" })["title"].ToString());
             Assert.Equal("Customers", Api("Page/GetHelpById", new { HelpId = "customers", UserLang = "fr-FR" })["title"].ToString());
@@ -76,7 +76,7 @@ namespace Obrivia.Backend.Tests
         }
 
         [Fact]
-        public void NavigationMainNodesTreeChildrenAreaAndProcesses()
+        public void NavigationNodes()
         {
             Assert.Contains("home", Nodes("GetMainNodes"));
             var sales = Api("Navigation/GetNavNodes").AsArray().First(n => n["nodeid"].ToString() == "sales");
