@@ -54,8 +54,8 @@ namespace Obrivia.Backend.Tests
             Assert.False(File.Exists(Path.Combine(fixture.WorkDir, "files/fields", stored)));
         }
 
-        private JsonNode Img(string action, string name = null, string base64 = null, int? id = null, string classId = null, bool ignore = false, string objectId = "1")
-            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = objectId, Name = name, Base64 = base64, ImageId = id,
+        private JsonNode Img(string action, string name = null, string base64 = null, int? id = null, string classId = null, bool ignore = false)
+            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = "1", Name = name, Base64 = base64, ImageId = id,
                 imageClassId = classId, IgnoreIfExists = ignore, MainImage = true });
 
         [Fact]
@@ -75,8 +75,8 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("back", ZipEntry(Img("DownloadAllImages").ToString(), "back.txt"));
             Img("RemoveImage", id: (int)row["imageid"]);
             Assert.Equal(1, (int)Img("RemoveAllImages"));
-            Img("ImageRecognitionManager/SetImage", "face.png", Png, objectId: "2");
-            Assert.Single(Img("ImageRecognitionManager/GetImages", objectId: "2").AsArray());
+            Img("ImageRecognitionManager/SetImage", "face.png", Png);
+            Assert.Single(Img("ImageRecognitionManager/GetImages").AsArray());
         }
 
         private JsonNode Doc(string action, string objectId, string name = null, string base64 = null, string guid = null, string category = null, bool ignore = false)

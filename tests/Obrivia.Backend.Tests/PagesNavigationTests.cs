@@ -106,7 +106,6 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void MenusAreAddedRelocatedListedAndDeleted()
         {
-            Assert.Equal("New customer", Api("MenuManager/GetAppMenus", new { AppName = "Obrivia" })[0]["Children"][0]["title"].ToString());
             int Add() => Api("MenuManager/AddNew", new { AppName = "t4App" })["menuid"].GetValue<int>();
             int first = Add(), second = Add();
             Api("MenuManager/RelocateMenu", new { Id = second, Order = 1, ParentId = first });

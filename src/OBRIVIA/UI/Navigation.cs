@@ -35,10 +35,10 @@ namespace OBRIVIA.UI
         public static List<Dictionary<string, object>> GetProcessesNodes(string areaId, string source, string target)
         {
             var nodes = Children(areaId, true).Where(n => n["TypeId"]?.ToString() == "process").ToList();
-            int Order(string id) => Convert.ToInt32((nodes.FirstOrDefault(n => n["NodeId"].ToString() == id)
-                ?? throw new LocalizedException($"Process node {id} not found in area {areaId}"))["OrderNum"]);
-            int a = Order(source), b = Order(target);
-            return nodes.Where(n => Convert.ToInt32(n["OrderNum"]) is int o && o >= Math.Min(a, b) && o <= Math.Max(a, b)).ToList();
+            var ids = nodes.Select(n => n["NodeId"].ToString()).ToList();
+            int a = ids.IndexOf(source), b = ids.IndexOf(target);
+            if (a < 0 || b < 0) throw new LocalizedException($"Process nodes {source}, {target} not found in area {areaId}");
+            return nodes.GetRange(Math.Min(a, b), Math.Abs(a - b) + 1);
         }
 
         /// <summary>Deletes a node and the nodes under it.</summary>

@@ -8,11 +8,7 @@ namespace OBRIVIA.UI
     public static class Upload
     {
         /// <summary>An upload module's folder and allowed extensions.</summary>
-        public static object GetConfig(string objectName, string objectWhere, string moduleName, string pageName)
-        {
-            var module = new Module(moduleName);
-            return new { Folder = module.Settings["Folder"]?.ToString(), Extensions = module.Settings["Extensions"]?.ToString() };
-        }
+        public static object GetConfig(string objectName, string objectWhere, string moduleName, string pageName) => new Module(moduleName).Settings;
 
         /// <summary>Writes a file into an upload module's folder (path), refusing an extension it does not allow; answers its name and folder.</summary>
         public static object UploadFile(string base64, string name, string path, string mode, string objectName, string propertyName, object formValues)
