@@ -70,7 +70,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void MailTokenExpiredIsRenewed()
         {
-            var (endpoint, url) = StartStandIn("TokenEndpoint");
+            var (endpoint, url) = ServerFixture.StartStandIn("TokenEndpoint");
             var user = As("mailoauth");
             fixture.Sql($"INSERT INTO dbo.EmailAccounts (UserId, ImapHost, AuthType, AccessToken, RefreshToken, TokenExpires, TokenEndpoint) VALUES ('id-mailoauth', '127.0.0.1', 'oauth', 'old', 'refresh-1', '2000-01-01', '{url}/token')");
             try
@@ -90,7 +90,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void AssistantRepliesKeepsConversationAndSavesTables()
         {
-            var (service, url) = StartStandIn("ChatCompletion");
+            var (service, url) = ServerFixture.StartStandIn("ChatCompletion");
             fixture.Sql($"UPDATE dbo.AIAssistantSettings SET Endpoint = '{url}/v1/chat/completions' WHERE SettingId = 'default'");
             string question = "| Name | City |\n| Acme | Barcelona |";
             JsonNode answer;
@@ -131,21 +131,6 @@ namespace Obrivia.Backend.Tests
             var client = new HttpClient { BaseAddress = new Uri(fixture.BaseUrl + "/api/backend/") };
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn(userName)["access_token"].ToString());
             return (action, body) => JsonNode.Parse(client.PostAsJsonAsync(action, body).Result.Content.ReadAsStringAsync().Result);
-        }
-
-        /// <summary>
-        /// Starts a stand-in program of stubs/ on a free port; its process and URL.
-        /// </summary>
-        private static (Process, string) StartStandIn(string name)
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            string configuration = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
-            var process = Process.Start("dotnet", $"{ServerFixture.Root}/stubs/{name}/bin/{configuration}/net10.0/{name}.dll --urls http://127.0.0.1:{port}");
-            for (int i = 0; i < 100 && !new TcpClient().ConnectAsync("127.0.0.1", port).ContinueWith(task => task.IsCompletedSuccessfully).Result; i++) Thread.Sleep(200);
-            return (process, $"http://127.0.0.1:{port}");
         }
     }
 }

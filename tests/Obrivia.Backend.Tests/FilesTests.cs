@@ -104,14 +104,11 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void DriveAccountTradesACodeAndRenewsTheToken()
         {
-            int port = ServerFixture.FreePort();
-            using var endpoint = Process.Start("dotnet", $"{ServerFixture.Root}/stubs/TokenEndpoint/bin/Debug/net10.0/TokenEndpoint.dll --urls http://127.0.0.1:{port}");
+            var (endpoint, url) = ServerFixture.StartStandIn("TokenEndpoint");
             try
             {
-                fixture.Sql($"UPDATE dbo.Settings SET SettingValue = 'http://127.0.0.1:{port}/token' WHERE SettingName = 'DriveTokenUrl'");
-                JsonNode account = null;
-                for (int i = 0; i < 40 && account?["AccessToken"] == null; i++, Thread.Sleep(250))
-                    account = Post("DocumentManager/GetDriveAccount", new { Code = "code-1" });
+                fixture.Sql($"UPDATE dbo.Settings SET SettingValue = '{url}/token' WHERE SettingName = 'DriveTokenUrl'");
+                var account = Post("DocumentManager/GetDriveAccount", new { Code = "code-1" });
                 Assert.Equal(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());
                 fixture.Sql("UPDATE dbo.DriveTokens SET Expires = now() - interval '1 day'");
                 Assert.NotEqual(account["AccessToken"].ToString(), Post("DocumentManager/GetDriveToken")["AccessToken"].ToString());

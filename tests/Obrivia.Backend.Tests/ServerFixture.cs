@@ -91,6 +91,18 @@ namespace Obrivia.Backend.Tests
             process.WaitForExit();
         }
 
+        /// <summary>
+        /// Starts a stand-in program of stubs/ on a port of its own; the process and its URL.
+        /// </summary>
+        public static (Process, string) StartStandIn(string name)
+        {
+            int port = FreePort();
+            string configuration = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
+            var process = Process.Start("dotnet", $"{Root}/stubs/{name}/bin/{configuration}/net10.0/{name}.dll --urls http://127.0.0.1:{port}");
+            for (int i = 0; i < 100 && !new TcpClient().ConnectAsync("127.0.0.1", port).ContinueWith(task => task.IsCompletedSuccessfully).Result; i++) Thread.Sleep(200);
+            return (process, $"http://127.0.0.1:{port}");
+        }
+
         public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
