@@ -271,13 +271,11 @@ INSERT INTO dbo.Modules (ModuleName, TypeId, Title, Settings) VALUES ('CustomerU
 -- == issue 9: chatter, mail, AI assistant, tests runner ==
 
 -- == issue 10: system administration and updates ==
--- Searchable objects (the text is looked for in SearchFields) and each user's order and choice of them; saved skin variables.
-CREATE TABLE dbo.ObjectSearches (SearchId varchar(100) PRIMARY KEY, ObjectName varchar(100) NOT NULL, Descrip varchar(200), SearchFields varchar(500) NOT NULL, OrderNum integer NOT NULL DEFAULT 0);
-CREATE TABLE dbo.UserSearchSettings (UserId varchar(100) NOT NULL, SearchId varchar(100) NOT NULL REFERENCES dbo.ObjectSearches ON DELETE CASCADE, OrderNum integer, Checked integer,
-    PRIMARY KEY (UserId, SearchId));
-CREATE TABLE dbo.SkinVars (SkinId varchar(100) NOT NULL, VarName varchar(100) NOT NULL, VarValue text, PRIMARY KEY (SkinId, VarName));
+-- Searchable objects (the text is looked for in SearchFields), each user's order and choice of them; saved skin variables.
+CREATE TABLE dbo.ObjectSearches (SearchId text PRIMARY KEY, ObjectName text NOT NULL, Descrip text, SearchFields text NOT NULL, OrderNum integer);
+CREATE TABLE dbo.UserSearchSettings (UserId text, SearchId text, OrderNum integer, Checked integer, PRIMARY KEY (UserId, SearchId));
+CREATE TABLE dbo.SkinVars (SkinId text, VarName text, VarValue text, PRIMARY KEY (SkinId, VarName));
 INSERT INTO dbo.ObjectSearches VALUES ('Customers', 'Customers', 'Customers', 'Name,City,Email', 1);
 -- The application's feed and the file where the updater reads its requests (under the application's folder).
 INSERT INTO dbo.Settings VALUES ('ProjectName', 'Obrivia'), ('AutoUpdatePackageId', 'Obrivia.Backend'), ('AutoUpdateURL', 'http://127.0.0.1:7130/v3/index.json'),
     ('UpdaterRequestPath', 'updater/request.json');
-

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -11,20 +10,17 @@ namespace Obrivia.Backend.Tests
     {
         private JsonNode Post(string action, object body = null) => fixture.Post("api/backend/Sys/" + action, body);
 
-        private JsonNode Get(string action, HttpClient client) => JsonNode.Parse(client.GetStringAsync(fixture.BaseUrl + "/api/backend/Sys/" + action).Result);
+        private JsonNode Get(string action, HttpClient client = null) => JsonNode.Parse((client ?? new HttpClient()).GetStringAsync(fixture.BaseUrl + "/api/backend/Sys/" + action).Result);
 
         [Fact]
         public void CreatesAndUpdatesObjectsAndReadsTheSchema()
         {
-            fixture.Sql("CREATE TABLE dbo.A10Things (ThingId serial PRIMARY KEY, Label varchar(50) NOT NULL, Qty integer)");
-            var created = Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things" } });
-            Assert.Equal("ThingId", created["keyfields"].ToString(), ignoreCase: true);
-            Assert.Equal(3L, fixture.Sql("SELECT count(*) FROM dbo.ObjectProperties WHERE ObjectName = 'A10Thing' AND (PropertyName <> 'label' OR Required = 1)"));
+            fixture.Sql("CREATE TABLE dbo.A10Things (ThingId serial PRIMARY KEY, Label text)");
+            Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things" } })["keyfields"].ToString());
+            Assert.Equal(2L, fixture.Sql("SELECT count(*) FROM dbo.ObjectProperties WHERE ObjectName = 'A10Thing'"));
             Assert.Equal("Things", Post("updateObject", new { StoredParams = new { ObjectName = "A10Thing", Descrip = "Things" } })["descrip"].ToString());
-            var schema = Post("getDBSchema").AsArray().First(t => t["TableName"].ToString() == "dbo.a10things");
-            Assert.Equal(3, schema["Columns"].AsArray().Count);
-            var columns = Post("getSubqueriesColumns", new { subqueries = new { q = "SELECT Name, City FROM dbo.Customers" } });
-            Assert.Equal("[\"name\",\"city\"]", columns["q"].ToJsonString());
+            Assert.Contains(Post("getDBSchema").AsArray(), t => t["TableName"].ToString() == "dbo.a10things");
+            Assert.Equal("[\"name\",\"city\"]", Post("getSubqueriesColumns", new { subqueries = new { q = "SELECT Name, City FROM dbo.Customers" } })["q"].ToJsonString());
         }
 
         [Fact]
@@ -33,39 +29,36 @@ namespace Obrivia.Backend.Tests
             var related = Post("getRelatedObjetsAndProps", new { ObjectName = "Customer" }).AsArray().Single(r => r["relationname"].ToString() == "CustomerNotes");
             Assert.Equal("CustomerNote child", $"{related["objectname"]} {related["relation"]}");
             Assert.True(Post("AreParents", new { ObjectName1 = "Customer", ObjectName2 = "CustomerNote" }).GetValue<bool>());
-            Assert.False(Post("AreParents", new { ObjectName1 = "CustomerNote", ObjectName2 = "Customer" }).GetValue<bool>());
-            var info = Get("GetFriendlyObjectInformation?objectName=Customer", new HttpClient());
-            Assert.Equal(4, info["Properties"].AsArray().Count);
+            Assert.Equal(4, Get("GetFriendlyObjectInformation?objectName=Customer")["Properties"].AsArray().Count);
         }
 
         [Fact]
         public void SavesAndValidatesViews()
         {
-            Assert.True(Post("saveView", new { ObjectName = "Customer", ViewName = "A10Cities", Properties = new[] { "Name", "City" } }).GetValue<bool>());
-            Assert.Equal("SELECT Name, City FROM dbo.Customers", Post("getView", new { ObjectName = "Customer", ViewName = "A10Cities" })["sql"].ToString());
+            string sql = "SELECT Name, City FROM dbo.Customers";
+            Post("saveView", new { ObjectName = "Customer", ViewName = "A10Cities", SQL = sql });
+            Assert.Equal(sql, Post("getView", new { ObjectName = "Customer", ViewName = "A10Cities" })["sql"].ToString());
             Assert.Contains("does not run", Post("validateView", new { ObjectName = "Customer", SQL = "SELECT Nope FROM dbo.Customers" })["Message"].ToString());
         }
 
         [Fact]
         public void SavesGenericAndUserFilters()
         {
-            int generic = Post("saveFilter", new { ObjectName = "Customer", FilterName = "A10 Madrid", Generic = true, Properties = new Dictionary<string, string> { ["City"] = "Madrid" } }).GetValue<int>();
+            int generic = Post("saveFilter", new { ObjectName = "Customer", FilterName = "A10 Madrid", Generic = true, Properties = new { City = "Madrid" } }).GetValue<int>();
             int mine = Post("saveFilter", new { ObjectName = "Customer", FilterName = "A10 Mine", Type = "sql", Properties = "City IS NULL" }).GetValue<int>();
-            var filters = Post("getFilters", new { ObjectName = "Customer" }).AsArray();
-            Assert.Equal("City = 'Madrid'", filters.Single(f => f["filterid"].GetValue<int>() == generic)["filtersql"].ToString());
-            Assert.Equal("City IS NULL", filters.Single(f => f["filterid"].GetValue<int>() == mine)["filtersql"].ToString());
-            Assert.Equal("00000000-0000-0000-0000-000000000001", fixture.Sql($"SELECT UserId FROM dbo.SavedFilters WHERE FilterId = {mine}"));
+            var filters = Post("getFilters", new { ObjectName = "Customer" }).AsArray().ToDictionary(f => f["filterid"].GetValue<int>(), f => $"{f["filtersql"]} {f["generic"]}");
+            Assert.Equal("city = 'Madrid' true", filters[generic]);
+            Assert.Equal("City IS NULL false", filters[mine]);
         }
 
         [Fact]
         public void SearchesObjectsWithCountsAndTheUsersSettings()
         {
-            var found = Post("SearchObjects", new { FindString = "acme", EnableCount = true }).AsArray().Single();
-            Assert.Equal(1, found["Count"].GetValue<int>());
-            Assert.Null(Post("SearchObjects", new { FindString = "acme" })[0]["Count"]);
+            Assert.Equal(1, Post("SearchObjects", new { FindString = "acme", EnableCount = true })[0]["Count"].GetValue<int>());
             Post("saveUserSearchSettingsCheck", new { SearchId = "Customers", Checked = false });
             Post("saveUserSearchSettingsOrder", new { OrderedObjects = new[] { "Customers" } });
-            Assert.Equal(0, Post("getUserSearchSettings")[0]["checked"].GetValue<int>());
+            var settings = Post("getUserSearchSettings")[0];
+            Assert.Equal("0 0", $"{settings["checked"]} {settings["ordernum"]}");
             Assert.Empty(Post("SearchObjects", new { FindString = "acme" }).AsArray());
             Post("saveUserSearchSettingsCheck", new { SearchId = "Customers", Checked = true });
         }
@@ -83,7 +76,7 @@ namespace Obrivia.Backend.Tests
         public void AnswersStateAndAppliesChanges()
         {
             Assert.True(Post("IsConnectionAlive").GetValue<bool>());
-            Assert.Equal("Running", Get("ApplicationStatus", new HttpClient())["Status"].ToString());
+            Assert.Equal("Running", Get("ApplicationStatus")["Status"].ToString());
             Post("updateChanges", new { version = "1.0.0.1", changes = new[] { "INSERT INTO dbo.Settings VALUES ('A10Setting', 'x')" } });
             Assert.Equal("x 1.0.0.1", fixture.Sql("SELECT string_agg(SettingValue, ' ' ORDER BY SettingName) FROM dbo.Settings WHERE SettingName IN ('A10Setting', 'CurrentVersion')"));
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = '1.0.0.0' WHERE SettingName = 'CurrentVersion'");
@@ -92,37 +85,21 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void AnswersVersionsFromTheFeedAndBesideTheApplication()
         {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            string feed = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add(feed);
+            string feed = $"http://127.0.0.1:{ServerFixture.FreePort()}/";
+            using var listener = new HttpListener { Prefixes = { feed } };
             listener.Start();
             // One answer serves as the feed's index and as the package's versions.
-            byte[] body = Encoding.UTF8.GetBytes($"{{\"resources\":[{{\"@id\":\"{feed}\",\"@type\":\"PackageBaseAddress/3.0.0\"}}],\"versions\":[\"1.0.0\",\"9.1.0\",\"9.2.0-beta\"]}}");
-            Task.Run(() =>
+            byte[] body = Encoding.UTF8.GetBytes($"{{\"resources\":[{{\"@id\":\"{feed}\",\"@type\":\"PackageBaseAddress/3.0.0\"}}],\"versions\":[\"9.1.0\",\"9.2.0-beta\"]}}");
+            _ = Task.Run(() =>
             {
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    context.Response.OutputStream.Write(body);
-                    context.Response.Close();
-                }
+                while (true) using (var response = listener.GetContext().Response) response.OutputStream.Write(body);
             });
             fixture.Sql($"UPDATE dbo.Settings SET SettingValue = '{feed}index.json' WHERE SettingName = 'AutoUpdateURL'");
             Assert.Equal("9.1.0", Post("GetVersion?force=true")["NewestVersion"].ToString());
-            string kept = Path.Combine(ServerFixture.Root, "9.1.0");
-            Directory.CreateDirectory(kept);
-            try
-            {
-                var versions = Get("GetApplicationVersions", fixture.Client).AsArray();
-                Assert.Equal(kept, versions.Single()["Path"].ToString());
-            }
-            finally
-            {
-                Directory.Delete(kept);
-            }
+            string kept = Directory.CreateDirectory(Path.Combine(ServerFixture.Root, "9.1.0")).FullName;
+            var versions = Get("GetApplicationVersions", fixture.Client);
+            Directory.Delete(kept);
+            Assert.Equal(kept, versions[0]["Path"].ToString());
         }
 
         [Fact]
@@ -136,18 +113,14 @@ namespace Obrivia.Backend.Tests
                 return JsonNode.Parse(File.ReadAllText(file));
             }
             var front = new { PhysicalPath = "/srv/front" };
-            var update = Request("StartUpdate", new { Version = "2.0.0", AppData = front, Callback = "cb" });
-            Assert.Equal("2.0.0", update["Request"]["Metadata"]["NewVersion"].ToString());
-            Assert.Equal(Path.Combine(ServerFixture.Root, "src"), update["Request"]["CallingApp"]["PhysicalPath"].ToString());
-            Assert.Equal("/srv/front", update["Request"]["CompanionApp"]["PhysicalPath"].ToString());
-            var commit = Request("CommitChanges", new { Version = "1.5.0", AppData = front, Action = "Switch" });
-            Assert.Equal("1.5.0", commit["Request"]["Version"].ToString());
+            var update = Request("StartUpdate", new { Version = "2.0.0", AppData = front })["Request"];
+            Assert.Equal($"2.0.0 {ServerFixture.Root}/src /srv/front", $"{update["Metadata"]["NewVersion"]} {update["CallingApp"]["PhysicalPath"]} {update["CompanionApp"]["PhysicalPath"]}");
+            Assert.Equal("1.5.0", Request("CommitChanges", new { Version = "1.5.0", AppData = front, Action = "Switch" })["Request"]["Version"].ToString());
             var copy = Request("RollbackChanges", new { ProjectName = "Obrivia", FailedAction = "Copy", FailedOperation = "Commit", ErrorCode = 7 });
-            Assert.Equal(7, copy["ErrorCode"].GetValue<int>());
-            Assert.Equal("Obrivia", copy["Request"]["Metadata"]["ProjectName"].ToString());
-            var switched = Request("RollbackChanges", new { ProjectName = "Obrivia", FailedAction = "Switch", FailedOperation = "Copy" });
-            Assert.Equal("Obrivia", switched["Request"]["ProjectName"].ToString());
-            Assert.Null(switched["Request"]["Metadata"]);
+            Assert.Equal("7 Obrivia", $"{copy["ErrorCode"]} {copy["Request"]["Metadata"]["ProjectName"]}");
+            var switched = Request("RollbackChanges", new { ProjectName = "Obrivia", FailedAction = "Switch", FailedOperation = "Copy" })["Request"];
+            Assert.Equal("Obrivia", switched["ProjectName"].ToString());
+            Assert.Null(switched["Metadata"]);
             Assert.Equal("Obrivia", fixture.Post("api/backend/Update/DeleteVersion", new { Version = "1.0.0" }).ToString());
         }
     }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Reflection;
 using OBRIVIA.Data;
 using OBRIVIA.Exceptions;
@@ -15,45 +14,32 @@ namespace OBRIVIA.UI
     public static class Process
     {
         /// <summary>
-        /// Runs a process on an object's row with its parameters, then the process it chains to (NextProcessName);
+        /// Runs a process (SQL, or a class's static method) on an object's row with its parameters, then the process it chains to (NextProcessName);
         /// lastProcessName is the process that ran before it in a chain.
         /// </summary>
         public static ProcessResult ExecProcessChain(string processName, string objectName, string objectWhere, Dictionary<string, object> processParams, string lastProcessName)
         {
-            var process = SQLUtilities.GetRows("SELECT * FROM dbo.Processes WHERE ProcessName = @processName", parameters: new { processName }).FirstOrDefault()
-                ?? throw new LocalizedException($"Process {processName} not found");
-            var parameters = new Dictionary<string, object>(processParams ?? new Dictionary<string, object>(), StringComparer.OrdinalIgnoreCase);
-            foreach (var param in SQLUtilities.GetRows("SELECT ParamName, Required, DefaultValue FROM dbo.ProcessParams WHERE ProcessName = @processName", parameters: new { processName }))
-            {
-                string name = param["ParamName"].ToString();
-                if (!Util.IsBlank(parameters.GetValueOrDefault(name))) continue;
-                if (Convert.ToInt32(param["Required"]) == 1 && param["DefaultValue"] == null) throw new LocalizedException($"Parameter {name} is required");
-                parameters[name] = param["DefaultValue"];
-            }
-            parameters["ObjectName"] = objectName;
-            parameters["ObjectWhere"] = objectWhere;
-            parameters["LastProcessName"] = lastProcessName;
-
-            ProcessResult result;
+            var process = Find("*", processName);
+            var parameters = new Dictionary<string, object>(processParams ?? new(), StringComparer.OrdinalIgnoreCase) { ["ObjectName"] = objectName, ["ObjectWhere"] = objectWhere, ["LastProcessName"] = lastProcessName };
+            foreach (var param in Params(processName).Where(p => Util.IsBlank(parameters.GetValueOrDefault(p["ParamName"].ToString()))))
+                parameters[param["ParamName"].ToString()] = Convert.ToInt32(param["Required"]) == 1 && param["DefaultValue"] == null
+                    ? throw new LocalizedException($"Parameter {param["ParamName"]} is required") : param["DefaultValue"];
+            object data;
             if (process["TypeId"].ToString() == "class")
             {
-                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(process["ClassName"].ToString())).FirstOrDefault(t => t != null)
-                    ?? throw new LocalizedException($"Class {process["ClassName"]} not found");
-                var method = type.GetMethod(process["MethodName"].ToString(), BindingFlags.Public | BindingFlags.Static)
-                    ?? throw new LocalizedException($"Method {process["MethodName"]} not found");
-                var args = method.GetParameters().Select(p => parameters.GetValueOrDefault(p.Name) is object value
+                var method = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(process["ClassName"].ToString())).FirstOrDefault(t => t != null)?.GetMethod(process["MethodName"].ToString(), BindingFlags.Public | BindingFlags.Static)
+                    ?? throw new LocalizedException($"Method {process["ClassName"]}.{process["MethodName"]} not found");
+                data = method.Invoke(null, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Select(p => parameters.GetValueOrDefault(p.Name) is object value
                     ? (p.ParameterType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType))
-                    : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
-                object data = method.Invoke(null, BindingFlags.DoNotWrapExceptions, null, args, null);
-                result = data as ProcessResult ?? new ProcessResult { Success = true, Message = process["Descrip"]?.ToString(), Data = data };
+                    : p.HasDefaultValue ? p.DefaultValue : null).ToArray(), null);
             }
             else
             {
                 string connObject = process["ObjectName"]?.ToString() ?? objectName;
                 using var dataManager = new DataManager(string.IsNullOrEmpty(connObject) ? "DataConnectionString" : EntityCollection.GetDefinition(connObject)["ConnStringId"]?.ToString());
-                var rows = dataManager.Rows(Module.Fill(process["SQL"]?.ToString(), Module.CurrentRow(objectName, objectWhere), true), parameters);
-                result = new ProcessResult { Success = true, Message = process["Descrip"]?.ToString(), Data = rows };
+                data = dataManager.Rows(Module.Fill(process["SQL"]?.ToString(), Module.CurrentRow(objectName, objectWhere), true), parameters);
             }
+            var result = data as ProcessResult ?? new ProcessResult { Success = true, Message = process["Descrip"]?.ToString(), Data = data };
             return result.Success && !Util.IsBlank(process["NextProcessName"])
                 ? ExecProcessChain(process["NextProcessName"].ToString(), objectName, objectWhere, processParams, processName) : result;
         }
@@ -69,11 +55,17 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, object> GetProcessInfoByName(string processName)
         {
-            var info = SQLUtilities.GetRows("SELECT ProcessName, Descrip, TypeId, ObjectName FROM dbo.Processes WHERE ProcessName = @processName", parameters: new { processName }).FirstOrDefault()
-                ?? throw new LocalizedException($"Process {processName} not found");
-            info["Params"] = SQLUtilities.GetRows("SELECT ParamName, Descrip, Type, Required, DefaultValue FROM dbo.ProcessParams WHERE ProcessName = @processName ORDER BY OrderNum", parameters: new { processName });
+            var info = Find("ProcessName, Descrip, TypeId, ObjectName", processName);
+            info["Params"] = Params(processName);
             return info;
         }
+
+        private static Dictionary<string, object> Find(string fields, string processName)
+            => SQLUtilities.GetRows($"SELECT {fields} FROM dbo.Processes WHERE ProcessName = @processName", parameters: new { processName }).FirstOrDefault()
+                ?? throw new LocalizedException($"Process {processName} not found");
+
+        private static List<Dictionary<string, object>> Params(string processName)
+            => SQLUtilities.GetRows("SELECT ParamName, Descrip, Type, Required, DefaultValue FROM dbo.ProcessParams WHERE ProcessName = @processName ORDER BY OrderNum", parameters: new { processName });
     }
 
     /// <summary>

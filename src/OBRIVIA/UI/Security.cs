@@ -14,11 +14,10 @@ namespace OBRIVIA.UI
         /// </summary>
         public static bool SetSecurity(string securityType, string securityKey, string securityKey2, string securityItem, bool securityItemValue, string securityId, string securityKey3)
         {
-            CheckAdministrator();
-            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Security VALUES (@securityType, @securityKey, @securityKey2, @securityKey3, @securityId, @securityItem, @value) "
+            Admin();
+            return SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Security VALUES (@securityType, @securityKey, @securityKey2, @securityKey3, @securityId, @securityItem, @value) "
                 + "ON CONFLICT (SecurityType, SecurityKey, SecurityKey2, SecurityKey3, SecurityId, SecurityItem) DO UPDATE SET SecurityItemValue = @value",
-                parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "", securityId, securityItem, value = securityItemValue ? 1 : 0 });
-            return true;
+                parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "", securityId, securityItem, value = securityItemValue ? 1 : 0 }) > 0;
         }
 
         /// <summary>
@@ -26,9 +25,8 @@ namespace OBRIVIA.UI
         /// </summary>
         public static List<Dictionary<string, object>> GetObjectKey(string securityType, string securityKey, string securityKey2, string securityKey3)
         {
-            CheckAdministrator();
-            return SQLUtilities.GetRows("SELECT SecurityId, SecurityItem, SecurityItemValue FROM dbo.Security WHERE SecurityType = @securityType AND SecurityKey = @securityKey "
-                + "AND SecurityKey2 = @securityKey2 AND SecurityKey3 = @securityKey3 ORDER BY SecurityId, SecurityItem",
+            Admin();
+            return SQLUtilities.GetRows("SELECT SecurityId, SecurityItem, SecurityItemValue FROM dbo.Security WHERE (SecurityType, SecurityKey, SecurityKey2, SecurityKey3) = (@securityType, @securityKey, @securityKey2, @securityKey3) ORDER BY 1, 2",
                 parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "" });
         }
 
@@ -38,14 +36,16 @@ namespace OBRIVIA.UI
         public static bool HasRight(string securityType, string securityKey, string securityItem)
         {
             var user = GlobalVars.ConfToken.UserSecurity;
-            return user.IsAdministrator || Convert.ToInt32(SQLUtilities.GetValueSQL("SELECT SecurityItemValue FROM dbo.Security WHERE SecurityType = @securityType AND SecurityKey = @securityKey "
-                + "AND SecurityItem = @securityItem AND SecurityId IN (@userId, @roleId) ORDER BY SecurityId = @userId DESC LIMIT 1",
-                parameters: new { securityType, securityKey, securityItem, userId = user.UserId ?? "", roleId = user.RoleId ?? "" }) ?? 0) == 1;
+            return user.IsAdministrator || Convert.ToInt32(SQLUtilities.GetValueSQL("SELECT SecurityItemValue FROM dbo.Security WHERE (SecurityType, SecurityKey, SecurityItem) = (@securityType, @securityKey, @securityItem) "
+                + "AND SecurityId IN (@userId, @roleId) ORDER BY SecurityId = @userId DESC LIMIT 1", parameters: new { securityType, securityKey, securityItem, userId = user.UserId ?? "", roleId = user.RoleId ?? "" })) == 1;
         }
 
-        private static void CheckAdministrator()
+        /// <summary>
+        /// Throws UnauthorizedAccessException unless the user is an administrator.
+        /// </summary>
+        public static void Admin()
         {
-            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators manage permissions");
+            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators can do this");
         }
     }
 }

@@ -9,6 +9,7 @@ using OBRIVIA.Utilities.General;
 using OBRIVIA.Utilities.SQL;
 using OBRIVIA.Utilities.Updater.Models;
 using OBRIVIA.Web;
+using static OBRIVIA.Backend.Models.ui.EditControllerModel;
 
 namespace OBRIVIA.UI
 {
@@ -21,17 +22,11 @@ namespace OBRIVIA.UI
 
         private static IApplicationInfoProvider App => ServiceProvider.Services.GetRequiredService<IApplicationInfoProvider>();
 
-        private static void Admin()
-        {
-            if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators can change the configuration");
-        }
-
         private static Dictionary<string, object> Params(Dictionary<string, object> storedParams)
         {
-            var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (var pair in storedParams ?? new()) if (pair.Value != null) values[pair.Key] = pair.Value.ToString();
-            if (Util.IsBlank(values.GetValueOrDefault("ObjectName"))) throw new LocalizedException("The object needs a name");
-            return values;
+            Security.Admin();
+            var values = (storedParams ?? new()).Where(p => p.Value != null).ToDictionary(p => p.Key, p => (object)p.Value.ToString(), StringComparer.OrdinalIgnoreCase);
+            return Util.IsBlank(values.GetValueOrDefault("ObjectName")) ? throw new LocalizedException("The object needs a name") : values;
         }
 
         /// <summary>
@@ -39,24 +34,15 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, object> CreateObject(Dictionary<string, object> storedParams)
         {
-            Admin();
             var values = Params(storedParams);
+            string name = values["ObjectName"].ToString();
             values.TryAdd("ConnStringId", "DataConnectionString");
-            string[] table = (values.GetValueOrDefault("TableName")?.ToString() ?? "").Split('.');
-            var columns = SQLUtilities.GetRows(@"SELECT column_name, (is_nullable = 'NO' AND column_default IS NULL)::int AS required, CASE WHEN data_type LIKE '%int%' THEN 'int'
-                WHEN data_type IN ('numeric', 'real', 'double precision') THEN 'decimal' WHEN data_type LIKE 'timestamp%' OR data_type = 'date' THEN 'date' WHEN data_type = 'boolean' THEN 'bool' ELSE 'text' END AS type
-                FROM information_schema.columns WHERE table_schema = lower(@schema) AND table_name = lower(@name) ORDER BY ordinal_position",
-                values["ConnStringId"].ToString(), new { schema = table.Length > 1 ? table[0] : "dbo", name = table[^1] });
-            if (columns.Count == 0) throw new LocalizedException($"Table {values.GetValueOrDefault("TableName")} not found");
-            values.TryAdd("Descrip", values["ObjectName"]);
-            values.TryAdd("KeyFields", columns[0]["column_name"]);
-            using var dataManager = new DataManager("ConfConnectionString", true);
-            dataManager.ExecuteNonQuery("INSERT INTO dbo.Objects (ObjectName, Descrip, TableName, KeyFields, ConnStringId) VALUES (@ObjectName, @Descrip, @TableName, @KeyFields, @ConnStringId)", values);
-            for (int i = 0; i < columns.Count; i++)
-                dataManager.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties VALUES (@objectName, @name, @name, @type, @required, @order)",
-                    new { objectName = values["ObjectName"], name = columns[i]["column_name"], type = columns[i]["type"], required = columns[i]["required"], order = i + 1 });
-            dataManager.Commit();
-            return EntityCollection.GetDefinition(values["ObjectName"].ToString());
+            values.TryAdd("Descrip", name);
+            values.TryAdd("KeyFields", SQLUtilities.GetValueSQL("SELECT attname FROM pg_attribute WHERE attrelid = to_regclass(@TableName) AND attnum = 1", values["ConnStringId"].ToString(), values)
+                ?? throw new LocalizedException($"Table {values.GetValueOrDefault("TableName")} not found"));
+            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Objects VALUES (@ObjectName, @Descrip, @TableName, @KeyFields, @ConnStringId)", parameters: values);
+            Edit.AddNewProperties(name, Edit.GetNewProperties(name).Select(c => new NewProperty { PropertyName = c["PropertyName"].ToString(), Type = c["Type"].ToString() }).ToList());
+            return EntityCollection.GetDefinition(name);
         }
 
         /// <summary>
@@ -64,7 +50,6 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, object> UpdateObject(Dictionary<string, object> storedParams)
         {
-            Admin();
             var values = Params(storedParams);
             string set = string.Join(", ", new[] { "Descrip", "TableName", "KeyFields", "ConnStringId" }.Where(values.ContainsKey).Select(f => $"{f} = @{f}"));
             if (set == "" || SQLUtilities.ExecuteNonQuery($"UPDATE dbo.Objects SET {set} WHERE ObjectName = @ObjectName", parameters: values) == 0)
@@ -77,7 +62,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static object GetDBSchema()
         {
-            Admin();
+            Security.Admin();
             return SQLUtilities.GetRows(@"SELECT table_schema || '.' || table_name AS tablename, column_name, data_type FROM information_schema.columns
                 WHERE table_schema NOT IN ('pg_catalog', 'information_schema') ORDER BY 1, ordinal_position", "DataConnectionString")
                 .GroupBy(r => r["tablename"]).Select(g => new { TableName = g.Key, Columns = g.Select(r => new { Name = r["column_name"], Type = r["data_type"] }) }).ToList();
@@ -88,9 +73,9 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, List<string>> GetSubqueriesColumns(Dictionary<string, string> subqueries, string connStringId)
         {
-            Admin();
+            Security.Admin();
             using var dataManager = new DataManager(Util.IsBlank(connStringId) ? "DataConnectionString" : connStringId);
-            return subqueries.ToDictionary(q => q.Key, q => dataManager.DataTable($"SELECT * FROM ({q.Value}) AS subquery WHERE 1 = 0").Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList());
+            return subqueries.ToDictionary(q => q.Key, q => dataManager.DataTable($"SELECT * FROM ({q.Value}) AS q WHERE 1 = 0").Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList());
         }
 
         /// <summary>
@@ -102,8 +87,7 @@ namespace OBRIVIA.UI
             var related = SQLUtilities.GetRows(@"SELECT RelationName, CASE WHEN ParentObjectName = @objectName THEN ChildObjectName ELSE ParentObjectName END AS ObjectName,
                 CASE WHEN ParentObjectName = @objectName THEN 'child' ELSE 'parent' END AS Relation, ParentKey, ChildKey, Descrip
                 FROM dbo.ObjectRelations WHERE @objectName IN (ParentObjectName, ChildObjectName) ORDER BY RelationName", parameters: new { objectName });
-            foreach (var row in related)
-                row["Properties"] = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type FROM dbo.ObjectProperties WHERE ObjectName = @name ORDER BY OrderNum", parameters: new { name = row["ObjectName"] });
+            foreach (var row in related) row["Properties"] = WA_Entity.Properties(row["ObjectName"].ToString());
             return related;
         }
 
@@ -120,7 +104,7 @@ namespace OBRIVIA.UI
         {
             ObjectName = objectName,
             Descrip = new Translator().Translate(EntityCollection.GetDefinition(objectName)["Descrip"]?.ToString()),
-            Properties = SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName })
+            Properties = WA_Entity.Properties(objectName)
         };
 
         /// <summary>
@@ -131,18 +115,15 @@ namespace OBRIVIA.UI
                 ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
 
         /// <summary>
-        /// Saves an object's view (mode "delete" removes it); its SQL, else a select of the properties from the object's table, must run.
+        /// Saves an object's view with its SQL, which must run.
         /// </summary>
         public static bool saveView(string objectName, string viewName, string mode, List<string> properties, string sql)
         {
-            Admin();
+            Security.Admin();
             if (Util.IsBlank(viewName)) throw new LocalizedException("The view needs a name");
-            if (mode == "delete") return SQLUtilities.ExecuteNonQuery("DELETE FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName }) > 0;
-            if (Util.IsBlank(sql)) sql = $"SELECT {(properties?.Count > 0 ? string.Join(", ", properties) : "*")} FROM {EntityCollection.GetDefinition(objectName)["TableName"]}";
             validateView(objectName, sql);
-            SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.ObjectViews (ObjectName, ViewName, Descrip, SQL) VALUES (@objectName, @viewName, @viewName, @sql)
-                ON CONFLICT (ObjectName, ViewName) DO UPDATE SET SQL = EXCLUDED.SQL", parameters: new { objectName, viewName, sql });
-            return true;
+            return SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.ObjectViews VALUES (@objectName, @viewName, @viewName, @sql)
+                ON CONFLICT (ObjectName, ViewName) DO UPDATE SET SQL = EXCLUDED.SQL", parameters: new { objectName, viewName, sql }) > 0;
         }
 
         /// <summary>
@@ -153,7 +134,6 @@ namespace OBRIVIA.UI
             using var dataManager = new DataManager(EntityCollection.GetDefinition(objectName)["ConnStringId"].ToString(), true);
             try
             {
-                dataManager.ExecuteNonQuery("SET TRANSACTION READ ONLY");
                 dataManager.DataTable($"SELECT * FROM ({sql}) AS vw WHERE 1 = 0");
                 return true;
             }
@@ -166,17 +146,7 @@ namespace OBRIVIA.UI
         /// <summary>
         /// Whether a view's SQL runs.
         /// </summary>
-        public static bool testView(string objectName, string sql)
-        {
-            try
-            {
-                return validateView(objectName, sql);
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
+        public static bool testView(string objectName, string sql) => Runs(() => validateView(objectName, sql));
 
         /// <summary>
         /// An object's saved filters: everyone's and the user's.
@@ -210,22 +180,16 @@ namespace OBRIVIA.UI
         /// <summary>
         /// Keeps the user's order of the searches.
         /// </summary>
-        public static bool SaveUserSearchSettingsOrder(List<string> orderedObjects)
-        {
-            using var dataManager = new DataManager("ConfConnectionString", true);
-            for (int i = 0; i < orderedObjects.Count; i++)
-                dataManager.ExecuteNonQuery(@"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, OrderNum) VALUES (@userId, @searchId, @i)
-                    ON CONFLICT (UserId, SearchId) DO UPDATE SET OrderNum = EXCLUDED.OrderNum", new { userId = UserId, searchId = orderedObjects[i], i });
-            dataManager.Commit();
-            return true;
-        }
+        public static bool SaveUserSearchSettingsOrder(List<string> orderedObjects) => orderedObjects.Select((searchId, i) => SearchSetting("OrderNum", searchId, i)).ToList().All(saved => saved);
 
         /// <summary>
         /// Keeps whether the user searches in a search's object.
         /// </summary>
-        public static bool SaveUserSearchSettingsCheck(string searchId, bool @checked)
-            => SQLUtilities.ExecuteNonQuery(@"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, Checked) VALUES (@userId, @searchId, @checked)
-                ON CONFLICT (UserId, SearchId) DO UPDATE SET Checked = EXCLUDED.Checked", parameters: new { userId = UserId, searchId, @checked = @checked ? 1 : 0 }) > 0;
+        public static bool SaveUserSearchSettingsCheck(string searchId, bool @checked) => SearchSetting("Checked", searchId, @checked ? 1 : 0);
+
+        private static bool SearchSetting(string column, string searchId, int value)
+            => SQLUtilities.ExecuteNonQuery($"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, {column}) VALUES (@userId, @searchId, @value) ON CONFLICT (UserId, SearchId) DO UPDATE SET {column} = @value",
+                parameters: new { userId = UserId, searchId, value }) > 0;
 
         /// <summary>
         /// Finds a text in the user's checked searches (or in the named object's): the first 20 matching rows of each, with their count when asked.
@@ -234,11 +198,11 @@ namespace OBRIVIA.UI
         {
             if (Util.IsBlank(findString)) throw new LocalizedException("Nothing to search");
             var results = new List<object>();
+            var find = new { find = $"%{findString}%" };
             foreach (var search in GetUserSearchSettings().Where(s => Util.IsBlank(objectName) ? Convert.ToInt32(s["Checked"]) == 1 : s["ObjectName"].ToString() == objectName))
             {
                 var definition = EntityCollection.GetDefinition(search["ObjectName"].ToString());
-                string from = $"FROM {definition["TableName"]} WHERE " + string.Join(" OR ", search["SearchFields"].ToString().Split(',').Select(f => $"CAST({f.Trim()} AS text) ILIKE @find"));
-                var find = new { find = $"%{findString}%" };
+                string from = $"FROM {definition["TableName"]} WHERE " + string.Join(" OR ", search["SearchFields"].ToString().Split(',').Select(f => $"CAST({f} AS text) ILIKE @find"));
                 using var dataManager = new DataManager(definition["ConnStringId"].ToString());
                 var rows = dataManager.Rows($"SELECT * {from} LIMIT 20", find);
                 if (rows.Count > 0)
@@ -247,13 +211,12 @@ namespace OBRIVIA.UI
             return results;
         }
 
-        private static Dictionary<string, Dictionary<string, string>> SkinVars
+        private static Dictionary<string, string> Skin(string skinId)
         {
-            get
-            {
-                if (MyCache.GetItem("SkinCacheVars") is not Dictionary<string, Dictionary<string, string>> skins) MyCache.AddItem("SkinCacheVars", skins = new());
-                return skins;
-            }
+            Security.Admin();
+            var skins = MyCache.GetItem("SkinCacheVars") as Dictionary<string, Dictionary<string, string>> ?? new();
+            MyCache.AddItem("SkinCacheVars", skins);
+            return skins.TryGetValue(skinId ?? "", out var vars) ? vars : skins[skinId ?? ""] = new();
         }
 
         /// <summary>
@@ -261,9 +224,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, string> SetSkinCacheVars(Dictionary<string, string> varValues, string skinId)
         {
-            Admin();
-            var skins = SkinVars;
-            if (!skins.TryGetValue(skinId ?? "", out var vars)) skins[skinId ?? ""] = vars = new();
+            var vars = Skin(skinId);
             foreach (var pair in varValues ?? new()) vars[pair.Key] = pair.Value;
             return vars;
         }
@@ -272,22 +233,15 @@ namespace OBRIVIA.UI
         /// Keeps a skin's cached variables in dbo.SkinVars; answers how many.
         /// </summary>
         public static int SaveSkinCacheVars(string skinId)
-        {
-            Admin();
-            if (!SkinVars.TryGetValue(skinId ?? "", out var vars)) throw new LocalizedException($"No cached variables of skin {skinId}");
-            using var dataManager = new DataManager("ConfConnectionString", true);
-            foreach (var pair in vars)
-                dataManager.ExecuteNonQuery("INSERT INTO dbo.SkinVars VALUES (@skinId, @name, @value) ON CONFLICT (SkinId, VarName) DO UPDATE SET VarValue = EXCLUDED.VarValue", new { skinId, name = pair.Key, value = pair.Value });
-            dataManager.Commit();
-            return vars.Count;
-        }
+            => Skin(skinId).Sum(pair => SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.SkinVars VALUES (@skinId, @name, @value) ON CONFLICT (SkinId, VarName) DO UPDATE SET VarValue = @value",
+                parameters: new { skinId, name = pair.Key, value = pair.Value }));
 
         /// <summary>
         /// Drops the cached skin variables.
         /// </summary>
         public static bool ResetSkinCacheVars()
         {
-            Admin();
+            Security.Admin();
             MyCache.RemoveItem("SkinCacheVars");
             return true;
         }
@@ -295,12 +249,13 @@ namespace OBRIVIA.UI
         /// <summary>
         /// Whether both databases answer.
         /// </summary>
-        public static bool IsConnectionAlive()
+        public static bool IsConnectionAlive() => new[] { "ConfConnectionString", "DataConnectionString" }.All(c => Runs(() => SQLUtilities.GetValueSQL("SELECT 1", c)));
+
+        private static bool Runs(Action action)
         {
             try
             {
-                SQLUtilities.GetValueSQL("SELECT 1");
-                SQLUtilities.GetValueSQL("SELECT 1", "DataConnectionString");
+                action();
                 return true;
             }
             catch (Exception)
@@ -325,7 +280,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static string UpdateChanges(string version, List<string> changes)
         {
-            Admin();
+            Security.Admin();
             if (!Version.TryParse(version, out var target) || target <= Version.Parse(App.CurrentVersion)) throw new LocalizedException($"Version {version} is not newer than {App.CurrentVersion}");
             using var dataManager = new DataManager("ConfConnectionString", true);
             foreach (string change in changes ?? new()) dataManager.ExecuteNonQuery(change);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Data;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -46,9 +45,8 @@ namespace OBRIVIA.UI
         /// </summary>
         public static object GetViewSchema(string objectName, string viewName)
         {
-            var definition = Check(objectName, "CanView");
-            var view = View(objectName, viewName);
-            using var dataManager = new DataManager(definition["ConnStringId"]?.ToString());
+            using var dataManager = new DataManager(Check(objectName, "CanView")["ConnStringId"]?.ToString());
+            var view = Sys.GetView(objectName, viewName);
             var table = dataManager.DataTable($"SELECT * FROM ({Module.Fill(view["SQL"].ToString(), null, true)}) AS r LIMIT 0");
             return new { ViewName = viewName, Descrip = view["Descrip"], Columns = table.Columns.Cast<DataColumn>().Select(c => new { Name = c.ColumnName, Type = c.DataType.Name }) };
         }
@@ -57,16 +55,12 @@ namespace OBRIVIA.UI
         /// A page of an object's view rows.
         /// </summary>
         public static List<Dictionary<string, object>> GetView(string objectName, string viewName, string filter, int page, int pagesize, string orderBy)
-            => Page(Check(objectName, "CanView"), Module.Fill(View(objectName, viewName)["SQL"].ToString(), null, true), filter, page, pagesize, orderBy);
+            => Page(Check(objectName, "CanView"), Module.Fill(Sys.GetView(objectName, viewName)["SQL"].ToString(), null, true), filter, page, pagesize, orderBy);
 
         /// <summary>
         /// One row, by its key (Id) or by a filter.
         /// </summary>
-        public static Dictionary<string, object> GetEntity(string objectName, string id, string filter)
-        {
-            Check(objectName, "CanView");
-            return Entity(objectName, id, filter).Values;
-        }
+        public static Dictionary<string, object> GetEntity(string objectName, string id, string filter) => Entity(objectName, "CanView", id, filter).Values;
 
         /// <summary>
         /// Inserts a row; a missing required property (dbo.ObjectProperties.Required) throws MissingFieldException with its name.
@@ -87,8 +81,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, object> UpdateEntity(string objectName, JObject row, string id, string filter)
         {
-            Check(objectName, "CanUpdate");
-            var entity = Entity(objectName, id, filter);
+            var entity = Entity(objectName, "CanUpdate", id, filter);
             foreach (var pair in Values(row)) entity[pair.Key] = pair.Value;
             entity.Update();
             return entity.Values;
@@ -99,8 +92,7 @@ namespace OBRIVIA.UI
         /// </summary>
         public static Dictionary<string, object> DeleteEntity(string objectName, string id, string filter)
         {
-            Check(objectName, "CanDelete");
-            var entity = Entity(objectName, id, filter);
+            var entity = Entity(objectName, "CanDelete", id, filter);
             entity.Delete();
             return entity.Values;
         }
@@ -109,10 +101,9 @@ namespace OBRIVIA.UI
         /// Runs a process with the body's properties as parameters, on the object's row picked by Id or filter when an object is given.
         /// </summary>
         public static ProcessResult ExecProcess(string processName, JObject row, string objectName, string id, string filter)
-        {
-            if (!Security.HasRight("process", processName, "CanExecute")) throw new UnauthorizedAccessException($"No right to execute {processName}");
-            return Process.ExecProcessChain(processName, objectName, string.IsNullOrEmpty(objectName) ? null : Where(objectName, id, filter), Values(row), null);
-        }
+            => Security.HasRight("process", processName, "CanExecute")
+                ? Process.ExecProcessChain(processName, objectName, string.IsNullOrEmpty(objectName) ? null : Where(objectName, id, filter), Values(row), null)
+                : throw new UnauthorizedAccessException($"No right to execute {processName}");
 
         /// <summary>
         /// Who is signed in: user, role, culture.
@@ -128,8 +119,7 @@ namespace OBRIVIA.UI
             foreach (var (listName, severity) in new[] { ("BlackList", Sentinel.eErrorSeverity.ESCritical), ("GreyList", Sentinel.eErrorSeverity.ESWarning) })
             {
                 var list = new BlackList(listName);
-                if (list.Check(method, arguments)) continue;
-                Sentinel.logBlackListErrors(method, arguments, severity, user.UserName, user.UserId, list.LastError);
+                if (!list.Check(method, arguments)) Sentinel.logBlackListErrors(method, arguments, severity, user.UserName, user.UserId, list.LastError);
             }
         }
 
@@ -149,15 +139,14 @@ namespace OBRIVIA.UI
         /// </summary>
         public static void UpdateWebApiLog(EntityObject webApiLog) => webApiLog.Update();
 
-        private static Dictionary<string, object> Check(string objectName, string right)
-            => Security.HasRight("object", objectName, right) ? EntityCollection.GetDefinition(objectName) : throw new UnauthorizedAccessException($"No right {right} on {objectName}");
-
-        private static List<Dictionary<string, object>> Properties(string objectName)
+        /// <summary>
+        /// An object's properties (name, description, type, required).
+        /// </summary>
+        public static List<Dictionary<string, object>> Properties(string objectName)
             => SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName });
 
-        private static Dictionary<string, object> View(string objectName, string viewName)
-            => SQLUtilities.GetRows("SELECT Descrip, SQL FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName }).FirstOrDefault()
-                ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
+        private static Dictionary<string, object> Check(string objectName, string right)
+            => Security.HasRight("object", objectName, right) ? EntityCollection.GetDefinition(objectName) : throw new UnauthorizedAccessException($"No right {right} on {objectName}");
 
         private static List<Dictionary<string, object>> Page(Dictionary<string, object> definition, string sql, string filter, int page, int pagesize, string orderBy)
         {
@@ -167,14 +156,14 @@ namespace OBRIVIA.UI
         }
 
         private static string Where(string objectName, string id, string filter)
-            => string.IsNullOrEmpty(id) ? filter : $"{new EntityObject(objectName).KeyFields.First()} = '{id.Replace("'", "''")}'";
+            => string.IsNullOrEmpty(id) ? filter : $"{EntityCollection.GetDefinition(objectName)["KeyFields"].ToString().Split(',')[0]} = '{id.Replace("'", "''")}'";
 
-        private static EntityObject Entity(string objectName, string id, string filter)
-            => new EntityObject(objectName, Where(objectName, id, filter) is string where && where.Trim() != "" ? where : throw new LocalizedException("An Id or a filter is required"));
+        private static EntityObject Entity(string objectName, string right, string id, string filter)
+            => new EntityObject(Check(objectName, right)["ObjectName"].ToString(), Where(objectName, id, filter) is string where && where.Trim() != "" ? where : throw new LocalizedException("An Id or a filter is required"));
 
         private static Dictionary<string, object> Values(JObject row)
         {
-            var values = new Dictionary<string, object>(row?.ToObject<Dictionary<string, object>>() ?? new Dictionary<string, object>(), StringComparer.OrdinalIgnoreCase);
+            var values = new Dictionary<string, object>(row?.ToObject<Dictionary<string, object>>() ?? new(), StringComparer.OrdinalIgnoreCase);
             return values.Keys.All(k => Regex.IsMatch(k, @"^\w+$")) ? values : throw new LocalizedException("Invalid field name");
         }
     }

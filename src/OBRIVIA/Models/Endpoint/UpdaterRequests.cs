@@ -4,7 +4,7 @@ using OBRIVIA.Utilities.Updater.Constants;
 namespace OBRIVIA.Models.Endpoint
 {
     /// <summary>
-    /// A request from the front: its callback, when it started, the version and the companion application.
+    /// A request from the front: its callback, start, version and companion application.
     /// </summary>
     public class BackUpdaterRequest
     {
@@ -45,27 +45,18 @@ namespace OBRIVIA.Models.Endpoint
         public AppInstanceData CompanionApp { get; set; }
     }
 
-    /// <summary>
-    /// Copy (and commit) a new version.
-    /// </summary>
     public class UpdaterUpdateRequest : UpdaterRequest
     {
         public UpdateMetadata Metadata { get; set; }
         public bool UpdateUpdaterRequired { get; set; }
     }
 
-    /// <summary>
-    /// Switch from the current version to a kept one.
-    /// </summary>
     public class UpdaterSwitchRequest : UpdaterRequest
     {
         public string CurrentVersion { get; set; }
         public string Version { get; set; }
     }
 
-    /// <summary>
-    /// Delete a kept version.
-    /// </summary>
     public class UpdaterDeleteRequest : UpdaterRequest
     {
         public string Version { get; set; }

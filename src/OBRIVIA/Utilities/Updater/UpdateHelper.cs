@@ -24,41 +24,37 @@ namespace OBRIVIA.Utilities.Updater.Helpers
     using OBRIVIA.Utilities.Updater.Constants;
 
     /// <summary>
-    /// Hands requests to the updater (a separate program): it reads them from the file the UpdaterRequestPath setting names, under the application's folder.
+    /// Hands requests to the updater (a separate program) in the file that the UpdaterRequestPath setting names under the application's folder.
     /// </summary>
     public static class UpdateHelper
     {
-        private static readonly JsonSerializerOptions options = new() { WriteIndented = true, Converters = { new JsonStringEnumConverter() } };
-
-        /// <summary>
-        /// The file where the updater reads its request; the updater's version is in version.txt beside it.
-        /// </summary>
-        public static string RequestPath(string physicalPath) => Path.Combine(physicalPath, Config.AppSettings["UpdaterRequestPath"]?.Value ?? "updater/request.json");
-
         /// <summary>
         /// Whether the updater must be updated first: the new version (a folder beside the application) ships an updater other than the application's or its companion's.
         /// </summary>
-        public static async Task<bool> SelfUpdate(string physicalPath, UpdateMetadata metadata, string companionPath)
+        public static Task<bool> SelfUpdate(string physicalPath, UpdateMetadata metadata, string companionPath)
         {
-            string shipped = await UpdaterVersion(Path.Combine(Path.GetDirectoryName(physicalPath.TrimEnd('/')), metadata.NewVersion ?? ""));
-            return shipped != null && (shipped != await UpdaterVersion(physicalPath) || companionPath != null && shipped != await UpdaterVersion(companionPath));
+            string shipped = UpdaterVersion(Path.Combine(physicalPath, "..", metadata.NewVersion ?? ""));
+            return Task.FromResult(shipped != null && new[] { physicalPath, companionPath }.Any(p => p != null && UpdaterVersion(p) != shipped));
         }
 
-        private static async Task<string> UpdaterVersion(string appPath)
+        // The updater's version: version.txt beside its request file.
+        private static string UpdaterVersion(string appPath)
         {
             string file = Path.Combine(Path.GetDirectoryName(RequestPath(appPath)), "version.txt");
-            return File.Exists(file) ? (await File.ReadAllTextAsync(file)).Trim() : null;
+            return File.Exists(file) ? File.ReadAllText(file).Trim() : null;
         }
+
+        private static string RequestPath(string physicalPath) => Path.Combine(physicalPath, Config.AppSettings["UpdaterRequestPath"].Value);
 
         /// <summary>
         /// Writes the request for the updater and keeps the operation's state in the cache.
         /// </summary>
         public static void Run(UpdaterRequest request, UpdaterOperation operation, string physicalPath, IMemoryCache memoryCache, UpdaterOperation? failedOperation = null, int? errorCode = null)
         {
-            var state = new { Operation = operation, FailedOperation = failedOperation, ErrorCode = errorCode, RequestedAt = DateTime.UtcNow, Request = (object)request };
+            var state = new { Operation = operation, FailedOperation = failedOperation, ErrorCode = errorCode, Request = (object)request };
             string file = RequestPath(physicalPath);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, JsonSerializer.Serialize(state, options));
+            File.WriteAllText(file, JsonSerializer.Serialize(state));
             memoryCache.Set(Key((request as UpdaterUpdateRequest)?.Metadata?.ProjectName ?? request.ProjectName, UpdaterRequestContext.Backend), state);
         }
 

@@ -12,21 +12,16 @@ namespace OBRIVIA.Utilities.Updater.Models
     {
         public string CurrentVersion { get; set; }
         public string NewestVersion { get; set; }
-        public bool UpdateAvailable => NewestVersion != null && Version.Parse(NewestVersion.Split('-')[0]) > Version.Parse(CurrentVersion);
 
         /// <summary>
         /// Both versions; the newest is read from the feed when not cached or when forced.
         /// </summary>
-        public static async Task<VersionHelper> Get(IApplicationInfoProvider applicationInfo, bool force)
+        public static Task<VersionHelper> Get(IApplicationInfoProvider applicationInfo, bool force)
         {
             UpdateMetadata metadata = applicationInfo.GetMetadata(MetadataRetrievalScenario.UpdateApplication);
-            string newest = force ? null : MyCache.GetItem("NewestVersion") as string;
-            if (newest == null)
-            {
-                newest = await Task.Run(() => Util.NewestVersion(metadata.NugetUrl, metadata.PackageId, metadata.PreReleaseVersions));
-                if (newest != null) MyCache.AddItem("NewestVersion", newest);
-            }
-            return new VersionHelper { CurrentVersion = metadata.CurrentVersion, NewestVersion = newest };
+            string newest = (force ? null : MyCache.GetItem("NewestVersion") as string) ?? Util.NewestVersion(metadata.NugetUrl, metadata.PackageId, metadata.PreReleaseVersions);
+            if (newest != null) MyCache.AddItem("NewestVersion", newest);
+            return Task.FromResult(new VersionHelper { CurrentVersion = metadata.CurrentVersion, NewestVersion = newest });
         }
 
         /// <summary>
@@ -36,7 +31,6 @@ namespace OBRIVIA.Utilities.Updater.Models
         {
             public string Version { get; set; }
             public string Path { get; set; }
-            public DateTime Created { get; set; }
             public bool Current { get; set; }
 
             /// <summary>
@@ -46,7 +40,7 @@ namespace OBRIVIA.Utilities.Updater.Models
             {
                 var application = new DirectoryInfo(physicalPath.TrimEnd('/'));
                 return application.Parent.GetDirectories().Where(d => System.Version.TryParse(d.Name, out _)).OrderBy(d => System.Version.Parse(d.Name))
-                    .Select(d => new VersionRecord { Version = d.Name, Path = d.FullName, Created = d.CreationTimeUtc, Current = d.FullName == application.FullName }).ToList();
+                    .Select(d => new VersionRecord { Version = d.Name, Path = d.FullName, Current = d.FullName == application.FullName }).ToList();
             }
         }
     }
