@@ -6,105 +6,85 @@ using Xunit;
 
 namespace Obrivia.Backend.Tests
 {
-    /// <summary>
-    /// Web API, processes, security, user storage, web hooks and cron jobs (issue 3).
-    /// </summary>
+    // Web API, processes, security, user storage, web hooks and cron jobs (issue 3).
     [Collection("server")]
-    public class Area3Tests
+    public class Area3Tests(ServerFixture fixture)
     {
-        private readonly ServerFixture fixture;
-
-        public Area3Tests(ServerFixture fixture) => this.fixture = fixture;
-
-        // A request as admin, as another user, or anonymous (user "").
-        private (HttpStatusCode Status, string Text) Send(HttpMethod method, string path, object body = null, string user = "admin")
+        // A request (GET, or POST with a body) as admin, as another user, or anonymous (user "").
+        private (HttpStatusCode Status, string Text) Send(string path, object body = null, string user = "admin", string method = null)
         {
-            var request = new HttpRequestMessage(method, fixture.BaseUrl + path) { Content = body == null ? null : JsonContent.Create(body) };
+            var request = new HttpRequestMessage(new HttpMethod(method ?? (body == null ? "GET" : "POST")), fixture.BaseUrl + path) { Content = body == null ? null : JsonContent.Create(body) };
             if (user != "admin" && user != "") request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn(user)["access_token"].ToString());
             var response = (user == "admin" ? fixture.Client : new HttpClient()).SendAsync(request).Result;
             return (response.StatusCode, response.Content.ReadAsStringAsync().Result);
         }
 
-        private JsonNode Get(string path) => JsonNode.Parse(Send(HttpMethod.Get, path).Text);
+        private JsonNode Json(string path, object body = null, string user = "admin") => JsonNode.Parse(Send(path, body, user).Text);
+
+        private JsonNode Exec(object body) => fixture.Post("api/backend/Process/execProcessByName", body);
 
         [Fact]
         public void WebApi_ListsSchemasViewsAndContext()
         {
             fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('Customers', 'A3Cities', 'Cities', 'SELECT Name, City FROM dbo.Customers')");
-            var list = Get("/webapi/list/Customer?IsDefined=true&orderBy=Name&pagesize=1&page=1&filter=" + Uri.EscapeDataString("Name IN ('Acme', 'Globex')"));
-            Assert.Equal("Globex", list["Rows"].AsArray().Single()["name"].ToString());
-            Assert.Null(list["Rows"][0]["createddate"]);
-            Assert.Equal(4, Get("/webapi/schema/Customer")["Properties"].AsArray().Count);
-            Assert.Contains(Get("/webapi/schema/Customers/A3Cities")["Columns"].AsArray(), c => c["Name"].ToString() == "city");
-            Assert.Equal("Valencia", Get("/webapi/list/Customers/A3Cities?filter=" + Uri.EscapeDataString("Name = 'Initech'"))[0]["city"].ToString());
-            Assert.Equal("admin", Get("/webapi/context")["UserName"].ToString());
+            var list = Json("/webapi/list/Customer?IsDefined=true&orderBy=Name&pagesize=1&page=1&filter=Name IN ('Acme', 'Globex')")["Rows"].AsArray();
+            Assert.Equal("Globex", list.Single()["name"].ToString());
+            Assert.Null(list[0]["createddate"]);
+            Assert.Equal(4, Json("/webapi/schema/Customer")["Properties"].AsArray().Count);
+            Assert.Equal("city", Json("/webapi/schema/Customers/A3Cities")["Columns"][1]["Name"].ToString());
+            Assert.Equal("Valencia", Json("/webapi/list/Customers/A3Cities?filter=Name='Initech'")[0]["city"].ToString());
+            Assert.Equal("admin", Json("/webapi/context")["UserName"].ToString());
         }
 
         [Fact]
         public void WebApi_EntityByIdAndByFilter_RequiredField()
         {
-            var inserted = JsonNode.Parse(Send(HttpMethod.Post, "/webapi/object/Customer", new { Name = "A3Hooli", City = "Girona" }).Text);
-            string id = inserted["customerid"].ToString();
-            Assert.Equal("Girona", Get($"/webapi/object/Customer/{id}")["city"].ToString());
-            string byName = "?filter=" + Uri.EscapeDataString("Name = 'A3Hooli'");
-            Send(HttpMethod.Put, "/webapi/object/Customer" + byName, new { City = "Lleida" });
-            Assert.Equal("Lleida", Get("/webapi/object/Customer" + byName)["city"].ToString());
-            Send(HttpMethod.Delete, $"/webapi/object/Customer/{id}");
+            string id = Json("/webapi/object/Customer", new { Name = "A3Hooli", City = "Girona" })["customerid"].ToString();
+            Assert.Equal("Girona", Json($"/webapi/object/Customer/{id}")["city"].ToString());
+            Send("/webapi/object/Customer?filter=Name='A3Hooli'", new { City = "Lleida" }, method: "PUT");
+            Assert.Equal("Lleida", Json("/webapi/object/Customer?filter=Name='A3Hooli'")["city"].ToString());
+            Send($"/webapi/object/Customer/{id}", method: "DELETE");
             Assert.Equal(0L, fixture.Sql("SELECT count(*) FROM dbo.Customers WHERE Name = 'A3Hooli'"));
-
-            var missing = Send(HttpMethod.Post, "/webapi/object/Customer", new { City = "Girona" });
-            Assert.Equal(HttpStatusCode.BadRequest, missing.Status);
-            Assert.Contains("Name", missing.Text);
+            Assert.Equal((HttpStatusCode.BadRequest, "Name is required"), Send("/webapi/object/Customer", new { City = "Girona" }));
         }
 
         [Fact]
         public void Security_RightsOfARole_AreHonouredByTheWebApi()
         {
-            Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Get, "/webapi/object/Customer/1", null, "demo").Status);
-            fixture.Post("api/backend/Security/SetSecurity", new { SecurityType = "object", SecurityKey = "Customer", SecurityItem = "CanView", SecurityItemValue = true, SecurityId = "user" });
-            Assert.Equal(HttpStatusCode.OK, Send(HttpMethod.Get, "/webapi/object/Customer/1", null, "demo").Status);
-            Assert.Equal("user", fixture.Post("api/backend/Security/getObjectKey", new { SecurityType = "object", SecurityKey = "Customer" })[0]["securityid"].ToString());
-
-            var refused = Send(HttpMethod.Post, "/api/backend/Security/SetSecurity", new { SecurityType = "object", SecurityKey = "Customer", SecurityItem = "CanDelete", SecurityItemValue = true, SecurityId = "user" }, "demo");
-            Assert.Contains("Only administrators", refused.Text);
+            var right = new { SecurityType = "object", SecurityKey = "Customer", SecurityItem = "CanView", SecurityItemValue = true, SecurityId = "user" };
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("/webapi/object/Customer/1", user: "demo").Status);
+            fixture.Post("api/backend/Security/SetSecurity", right);
+            Assert.Equal(HttpStatusCode.OK, Send("/webapi/object/Customer/1", user: "demo").Status);
+            Assert.Equal("user", fixture.Post("api/backend/Security/getObjectKey", right)[0]["securityid"].ToString());
+            Assert.Contains("Only administrators", Send("/api/backend/Security/SetSecurity", right, "demo").Text);
         }
 
         [Fact]
         public void Processes_ChainedSqlProcess_ClassProcess_InfoAndErrors()
         {
-            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, Descrip, TypeId, SQL, NextProcessName) VALUES
-                ('A3Move', 'Move', 'sql', 'UPDATE dbo.Customers SET City = @City WHERE CustomerId = {{CustomerId}}', 'A3Report'),
-                ('A3Report', 'Report', 'sql', 'SELECT @LastProcessName::text AS Last, City FROM dbo.Customers WHERE Name = ''A3Proc''', NULL);
-                INSERT INTO dbo.Processes (ProcessName, TypeId, ClassName, MethodName) VALUES ('A3Log', 'class', 'OBRIVIA.Utilities.General.Util', 'LogWarning');
-                INSERT INTO dbo.ProcessParams (ProcessName, ParamName, Descrip, Required) VALUES ('A3Move', 'City', 'City', 1)");
-            var id = fixture.Sql("INSERT INTO dbo.Customers (Name, City) VALUES ('A3Proc', 'Reus') RETURNING CustomerId");
-            var result = fixture.Post("api/backend/Process/execProcessByName", new { ProcessName = "A3Move", ObjectName = "Customer", ObjectWhere = $"CustomerId = {id}", ProcessParams = new { City = "Sitges" } });
-            Assert.Equal("A3Move", result["Data"][0]["last"].ToString());
-            Assert.Equal("Sitges", result["Data"][0]["city"].ToString());
-
-            var failed = fixture.Post("api/backend/Process/execProcessByName", new { ProcessName = "A3Move", ObjectName = "Customer", ObjectWhere = $"CustomerId = {id}", ProcessParams = new { } });
-            Assert.Contains("City is required", failed["Message"].ToString());
-
-            fixture.Post("api/backend/Process/execProcessByName", new { ProcessName = "A3Log", ProcessParams = new { message = "A3 class process", source = "A3" } });
-            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Message = 'A3 class process'"));
-
+            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, TypeId, SQL, NextProcessName, ClassName, MethodName) VALUES
+                ('A3Move', 'sql', 'UPDATE dbo.Customers SET City = @City WHERE CustomerId = {{CustomerId}}', 'A3Report', NULL, NULL),
+                ('A3Report', 'sql', 'SELECT @LastProcessName::text AS Last, City FROM dbo.Customers WHERE Name = ''A3Proc''', NULL, NULL, NULL),
+                ('A3Blank', 'class', NULL, NULL, 'OBRIVIA.Utilities.General.Util', 'IsBlank');
+                INSERT INTO dbo.ProcessParams (ProcessName, ParamName, Required) VALUES ('A3Move', 'City', 1)");
+            string where = "CustomerId = " + fixture.Sql("INSERT INTO dbo.Customers (Name) VALUES ('A3Proc') RETURNING CustomerId");
+            var result = Exec(new { ProcessName = "A3Move", ObjectName = "Customer", ObjectWhere = where, ProcessParams = new { City = "Sitges" } })["Data"][0];
+            Assert.Equal("A3Move Sitges", $"{result["last"]} {result["city"]}");
+            Assert.Contains("City is required", Exec(new { ProcessName = "A3Move", ObjectName = "Customer", ObjectWhere = where })["Message"].ToString());
+            Assert.True(Exec(new { ProcessName = "A3Blank", ProcessParams = new { value = " " } })["Data"].GetValue<bool>());
             Assert.Equal("City", fixture.Post("api/backend/Process/getProcessInfoByName", new { ProcessName = "A3Move" })["Params"][0]["paramname"].ToString());
         }
 
         [Fact]
         public void WebApi_ExecProcessOnARow_LogAndBlackList()
         {
-            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, TypeId, SQL) VALUES ('A3Echo', 'sql', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name');
+            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, SQL) VALUES ('A3Echo', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name');
                 UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPILog_Enabled'");
-            var exec = Send(HttpMethod.Post, "/webapi/exec/A3Echo/Customer/1", new { Text = "hi" });
+            var result = Json("/webapi/exec/A3Echo/Customer/1", new { Text = "hi" })["Data"][0];
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
-            var result = JsonNode.Parse(exec.Text);
-            Assert.Equal("hi", result["Data"][0]["echo"].ToString());
-            Assert.Equal("Acme", result["Data"][0]["name"].ToString());
+            Assert.Equal("hi Acme", $"{result["echo"]} {result["name"]}");
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/webapi/exec/A3Echo/Customer/1' AND StatusCode = 200 AND EndTimeStamp IS NOT NULL"));
-
-            var listed = Send(HttpMethod.Get, "/webapi/list/Customers?filter=" + Uri.EscapeDataString("Name <> 'drop table A3'"));
-            Assert.Equal(HttpStatusCode.OK, listed.Status);
+            Assert.Equal(HttpStatusCode.OK, Send("/webapi/list/Customers?filter=Name <> 'drop table A3'").Status);
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND LogType = 'ESCritical' AND Message LIKE '%drop table A3%'"));
         }
 
@@ -113,27 +93,26 @@ namespace Obrivia.Backend.Tests
         {
             fixture.Post("api/backend/Storage/Save", new { Properties = new { a3theme = "dark" } });
             Assert.Equal("dark", fixture.Post("api/backend/Storage/Load")["a3theme"].ToString());
-            Assert.Null(JsonNode.Parse(Send(HttpMethod.Post, "/api/backend/Storage/Load", new { }, "demo").Text)["a3theme"]);
+            Assert.DoesNotContain("a3theme", Send("/api/backend/Storage/Load", new { }, "demo").Text);
         }
 
         [Fact]
         public void WebHook_RunsItsProcessWithTheBody_RefusedWithoutAuthorization()
         {
-            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, TypeId, ObjectName, SQL) VALUES ('A3Hook', 'sql', 'sysWebApiLog', 'INSERT INTO dbo.Logs (Source, Message) VALUES (''A3Hook'', @Body) RETURNING @Order::int AS OrderNum');
+            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, SQL) VALUES ('A3Hook', 'SELECT @Order::int AS OrderNum, @Body::text AS Body');
                 INSERT INTO dbo.WebHooks VALUES ('a3open', 'Open', 'A3Hook', 0), ('a3closed', 'Closed', 'A3Hook', 1)");
-            Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Post, "/webhook/a3closed", new { Order = 7 }, "").Status);
-            var open = Send(HttpMethod.Post, "/webhook/a3open", new { Order = 7 }, "");
-            Assert.Equal(7, JsonNode.Parse(open.Text)["Data"][0]["ordernum"].GetValue<int>());
-            Assert.Equal(HttpStatusCode.OK, Send(HttpMethod.Post, "/webhook/a3closed", new { Order = 8 }).Status);
-            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'A3Hook' AND Message LIKE '%8%'"));
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("/webhook/a3closed", new { Order = 7 }, "").Status);
+            Assert.Equal(7, Json("/webhook/a3open", new { Order = 7 }, "")["Data"][0]["ordernum"].GetValue<int>());
+            Assert.Equal("{\"order\":8}", Json("/webhook/a3closed", new { Order = 8 })["Data"][0]["body"].ToString());
         }
 
         [Fact]
         public void CronJob_RunsItsProcessOnSchedule()
         {
+            string old = "SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/a3/old'";
             fixture.Sql("INSERT INTO dbo.WebApiLog (Path, StartTimeStamp) VALUES ('/a3/old', now() - interval '40 days')");
-            for (int i = 0; i < 30 && (long)fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/a3/old'") > 0; i++) Thread.Sleep(1000);
-            Assert.Equal(0L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/a3/old'"));
+            for (int i = 0; i < 30 && (long)fixture.Sql(old) > 0; i++) Thread.Sleep(1000);
+            Assert.Equal(0L, fixture.Sql(old));
         }
     }
 }

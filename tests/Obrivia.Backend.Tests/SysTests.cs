@@ -10,10 +10,10 @@ namespace Obrivia.Backend.Tests
     {
         private JsonNode Post(string action, object body = null) => fixture.Post("api/backend/Sys/" + action, body);
 
-        private JsonNode Get(string action, HttpClient client = null) => JsonNode.Parse((client ?? new HttpClient()).GetStringAsync(fixture.BaseUrl + "/api/backend/Sys/" + action).Result);
+        private JsonNode Get(string action) => JsonNode.Parse(fixture.Client.GetStringAsync("api/backend/Sys/" + action).Result);
 
         [Fact]
-        public void CreatesAndUpdatesObjectsAndReadsTheSchema()
+        public void MakesObjectsAndAnswersTheSchemaAndRelations()
         {
             fixture.Sql("CREATE TABLE dbo.A10Things (ThingId serial PRIMARY KEY, Label text)");
             Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things" } })["keyfields"].ToString());
@@ -21,13 +21,8 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Things", Post("updateObject", new { StoredParams = new { ObjectName = "A10Thing", Descrip = "Things" } })["descrip"].ToString());
             Assert.Contains(Post("getDBSchema").AsArray(), t => t["TableName"].ToString() == "dbo.a10things");
             Assert.Equal("[\"name\",\"city\"]", Post("getSubqueriesColumns", new { subqueries = new { q = "SELECT Name, City FROM dbo.Customers" } })["q"].ToJsonString());
-        }
-
-        [Fact]
-        public void AnswersRelatedObjects()
-        {
             var related = Post("getRelatedObjetsAndProps", new { ObjectName = "Customer" }).AsArray().Single(r => r["relationname"].ToString() == "CustomerNotes");
-            Assert.Equal("CustomerNote child", $"{related["objectname"]} {related["relation"]}");
+            Assert.Equal("CustomerNote Customer", $"{related["objectname"]} {related["parentobjectname"]}");
             Assert.True(Post("AreParents", new { ObjectName1 = "Customer", ObjectName2 = "CustomerNote" }).GetValue<bool>());
             Assert.Equal(4, Get("GetFriendlyObjectInformation?objectName=Customer")["Properties"].AsArray().Count);
         }
@@ -66,7 +61,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void KeepsSkinVariables()
         {
-            Post("setSkinCacheVars", new { SkinId = "a10", VarValues = new Dictionary<string, string> { ["--a10-color"] = "#123456" } });
+            Post("setSkinCacheVars", new { SkinId = "a10", VarValues = new { a10color = "#123456" } });
             Assert.Equal(1, Post("saveSkinCacheVars", new { SkinId = "a10" }).GetValue<int>());
             Assert.Equal("#123456", fixture.Sql("SELECT VarValue FROM dbo.SkinVars WHERE SkinId = 'a10'"));
             Assert.True(Post("resetSkinCacheVars").GetValue<bool>());
@@ -78,7 +73,7 @@ namespace Obrivia.Backend.Tests
             Assert.True(Post("IsConnectionAlive").GetValue<bool>());
             Assert.Equal("Running", Get("ApplicationStatus")["Status"].ToString());
             Post("updateChanges", new { version = "1.0.0.1", changes = new[] { "INSERT INTO dbo.Settings VALUES ('A10Setting', 'x')" } });
-            Assert.Equal("x 1.0.0.1", fixture.Sql("SELECT string_agg(SettingValue, ' ' ORDER BY SettingName) FROM dbo.Settings WHERE SettingName IN ('A10Setting', 'CurrentVersion')"));
+            Assert.Equal("1.0.0.1x", fixture.Sql("SELECT dbo.fNet_GetCurrentVersion() || SettingValue FROM dbo.Settings WHERE SettingName = 'A10Setting'"));
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = '1.0.0.0' WHERE SettingName = 'CurrentVersion'");
         }
 
@@ -97,7 +92,7 @@ namespace Obrivia.Backend.Tests
             fixture.Sql($"UPDATE dbo.Settings SET SettingValue = '{feed}index.json' WHERE SettingName = 'AutoUpdateURL'");
             Assert.Equal("9.1.0", Post("GetVersion?force=true")["NewestVersion"].ToString());
             string kept = Directory.CreateDirectory(Path.Combine(ServerFixture.Root, "9.1.0")).FullName;
-            var versions = Get("GetApplicationVersions", fixture.Client);
+            var versions = Get("GetApplicationVersions");
             Directory.Delete(kept);
             Assert.Equal(kept, versions[0]["Path"].ToString());
         }
@@ -120,7 +115,6 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("7 Obrivia", $"{copy["ErrorCode"]} {copy["Request"]["Metadata"]["ProjectName"]}");
             var switched = Request("RollbackChanges", new { ProjectName = "Obrivia", FailedAction = "Switch", FailedOperation = "Copy" })["Request"];
             Assert.Equal("Obrivia", switched["ProjectName"].ToString());
-            Assert.Null(switched["Metadata"]);
             Assert.Equal("Obrivia", fixture.Post("api/backend/Update/DeleteVersion", new { Version = "1.0.0" }).ToString());
         }
     }

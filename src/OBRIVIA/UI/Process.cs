@@ -8,15 +8,10 @@ using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The processes of dbo.Processes.
-    /// </summary>
+    /// <summary>The processes of dbo.Processes.</summary>
     public static class Process
     {
-        /// <summary>
-        /// Runs a process (SQL, or a class's static method) on an object's row with its parameters, then the process it chains to (NextProcessName);
-        /// lastProcessName is the process that ran before it in a chain.
-        /// </summary>
+        /// <summary>Runs a process (SQL, or a static method) on an object's row with its parameters, then its NextProcessName; lastProcessName ran before it.</summary>
         public static ProcessResult ExecProcessChain(string processName, string objectName, string objectWhere, Dictionary<string, object> processParams, string lastProcessName)
         {
             var process = Find("*", processName);
@@ -44,15 +39,11 @@ namespace OBRIVIA.UI
                 ? ExecProcessChain(process["NextProcessName"].ToString(), objectName, objectWhere, processParams, processName) : result;
         }
 
-        /// <summary>
-        /// The message for a process that failed.
-        /// </summary>
+        /// <summary>The message for a process that failed.</summary>
         public static string GetMessageException(string processName, Exception ex)
             => $"{new Translator().Translate("Error executing process")} {processName}: {ex.Message}";
 
-        /// <summary>
-        /// A process's description and its parameters (dbo.ProcessParams).
-        /// </summary>
+        /// <summary>A process's description and its parameters (dbo.ProcessParams).</summary>
         public static Dictionary<string, object> GetProcessInfoByName(string processName)
         {
             var info = Find("ProcessName, Descrip, TypeId, ObjectName", processName);
@@ -68,9 +59,7 @@ namespace OBRIVIA.UI
             => SQLUtilities.GetRows("SELECT ParamName, Descrip, Type, Required, DefaultValue FROM dbo.ProcessParams WHERE ProcessName = @processName ORDER BY OrderNum", parameters: new { processName });
     }
 
-    /// <summary>
-    /// What a process answers.
-    /// </summary>
+    /// <summary>What a process answers.</summary>
     public class ProcessResult
     {
         public bool Success { get; set; }

@@ -4,14 +4,10 @@ using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The permissions of dbo.Security: a right (SecurityItem) of a role or user (SecurityId) on an object, process, report, page or module.
-    /// </summary>
+    /// <summary>Permissions (dbo.Security): a right (SecurityItem) of a role or user (SecurityId) on a key.</summary>
     public static class Security
     {
-        /// <summary>
-        /// Sets one permission; administrators only.
-        /// </summary>
+        /// <summary>Sets one permission; administrators only.</summary>
         public static bool SetSecurity(string securityType, string securityKey, string securityKey2, string securityItem, bool securityItemValue, string securityId, string securityKey3)
         {
             Admin();
@@ -20,9 +16,7 @@ namespace OBRIVIA.UI
                 parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "", securityId, securityItem, value = securityItemValue ? 1 : 0 }) > 0;
         }
 
-        /// <summary>
-        /// The stored permissions for the keys; administrators only.
-        /// </summary>
+        /// <summary>The stored permissions for the keys; administrators only.</summary>
         public static List<Dictionary<string, object>> GetObjectKey(string securityType, string securityKey, string securityKey2, string securityKey3)
         {
             Admin();
@@ -30,9 +24,7 @@ namespace OBRIVIA.UI
                 parameters: new { securityType, securityKey, securityKey2 = securityKey2 ?? "", securityKey3 = securityKey3 ?? "" });
         }
 
-        /// <summary>
-        /// Whether the current user has a right on a key: administrators always; else the user's own permission, or its role's.
-        /// </summary>
+        /// <summary>Whether the user (administrators always), or else its role, has a right on a key.</summary>
         public static bool HasRight(string securityType, string securityKey, string securityItem)
         {
             var user = GlobalVars.ConfToken.UserSecurity;
@@ -40,9 +32,7 @@ namespace OBRIVIA.UI
                 + "AND SecurityId IN (@userId, @roleId) ORDER BY SecurityId = @userId DESC LIMIT 1", parameters: new { securityType, securityKey, securityItem, userId = user.UserId ?? "", roleId = user.RoleId ?? "" })) == 1;
         }
 
-        /// <summary>
-        /// Throws UnauthorizedAccessException unless the user is an administrator.
-        /// </summary>
+        /// <summary>Refuses (UnauthorizedAccessException) all but administrators.</summary>
         public static void Admin()
         {
             if (!GlobalVars.ConfToken.UserSecurity.IsAdministrator) throw new UnauthorizedAccessException("Only administrators can do this");

@@ -13,9 +13,7 @@ using static OBRIVIA.Backend.Models.ui.EditControllerModel;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// System administration: objects, schema, views, filters, search, skin variables, state and versions.
-    /// </summary>
+    /// <summary>System administration.</summary>
     public static class Sys
     {
         private static string UserId => GlobalVars.ConfToken.UserSecurity.UserId;
@@ -25,13 +23,11 @@ namespace OBRIVIA.UI
         private static Dictionary<string, object> Params(Dictionary<string, object> storedParams)
         {
             Security.Admin();
-            var values = (storedParams ?? new()).Where(p => p.Value != null).ToDictionary(p => p.Key, p => (object)p.Value.ToString(), StringComparer.OrdinalIgnoreCase);
+            var values = (storedParams ?? new()).ToDictionary(p => p.Key, p => (object)p.Value?.ToString(), StringComparer.OrdinalIgnoreCase);
             return Util.IsBlank(values.GetValueOrDefault("ObjectName")) ? throw new LocalizedException("The object needs a name") : values;
         }
 
-        /// <summary>
-        /// Makes an object from its stored parameters (ObjectName, TableName, Descrip, KeyFields, ConnStringId), with a property per column of its table.
-        /// </summary>
+        /// <summary>Makes an object (ObjectName, TableName, Descrip, KeyFields, ConnStringId) with a property per column.</summary>
         public static Dictionary<string, object> CreateObject(Dictionary<string, object> storedParams)
         {
             var values = Params(storedParams);
@@ -45,9 +41,7 @@ namespace OBRIVIA.UI
             return EntityCollection.GetDefinition(name);
         }
 
-        /// <summary>
-        /// Changes an object's configuration (Descrip, TableName, KeyFields, ConnStringId) from its stored parameters.
-        /// </summary>
+        /// <summary>Changes an object (Descrip, TableName, KeyFields, ConnStringId).</summary>
         public static Dictionary<string, object> UpdateObject(Dictionary<string, object> storedParams)
         {
             var values = Params(storedParams);
@@ -57,9 +51,7 @@ namespace OBRIVIA.UI
             return EntityCollection.GetDefinition(values["ObjectName"].ToString());
         }
 
-        /// <summary>
-        /// The tables of the data database with their columns.
-        /// </summary>
+        /// <summary>The tables of the data database with their columns.</summary>
         public static object GetDBSchema()
         {
             Security.Admin();
@@ -68,9 +60,7 @@ namespace OBRIVIA.UI
                 .GroupBy(r => r["tablename"]).Select(g => new { TableName = g.Key, Columns = g.Select(r => new { Name = r["column_name"], Type = r["data_type"] }) }).ToList();
         }
 
-        /// <summary>
-        /// The columns that each SQL (by name) returns on a connection.
-        /// </summary>
+        /// <summary>The columns that each SQL (by name) returns on a connection.</summary>
         public static Dictionary<string, List<string>> GetSubqueriesColumns(Dictionary<string, string> subqueries, string connStringId)
         {
             Security.Admin();
@@ -78,28 +68,21 @@ namespace OBRIVIA.UI
             return subqueries.ToDictionary(q => q.Key, q => dataManager.DataTable($"SELECT * FROM ({q.Value}) AS q WHERE 1 = 0").Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList());
         }
 
-        /// <summary>
-        /// The objects related to an object (dbo.ObjectRelations), as its parents or children, with their properties.
-        /// </summary>
+        /// <summary>An object's relations (dbo.ObjectRelations) with the related object's properties.</summary>
         public static List<Dictionary<string, object>> getRelatedObjetsAndProps(string objectName)
         {
             EntityCollection.GetDefinition(objectName);
-            var related = SQLUtilities.GetRows(@"SELECT RelationName, CASE WHEN ParentObjectName = @objectName THEN ChildObjectName ELSE ParentObjectName END AS ObjectName,
-                CASE WHEN ParentObjectName = @objectName THEN 'child' ELSE 'parent' END AS Relation, ParentKey, ChildKey, Descrip
-                FROM dbo.ObjectRelations WHERE @objectName IN (ParentObjectName, ChildObjectName) ORDER BY RelationName", parameters: new { objectName });
+            var related = SQLUtilities.GetRows(@"SELECT *, CASE WHEN ParentObjectName = @objectName THEN ChildObjectName ELSE ParentObjectName END AS ObjectName
+                FROM dbo.ObjectRelations WHERE @objectName IN (ParentObjectName, ChildObjectName) ORDER BY 1", parameters: new { objectName });
             foreach (var row in related) row["Properties"] = WA_Entity.Properties(row["ObjectName"].ToString());
             return related;
         }
 
-        /// <summary>
-        /// Whether the first object is a parent of the second.
-        /// </summary>
+        /// <summary>Whether the first object is a parent of the second.</summary>
         public static bool AreParents(string objectName1, string objectName2)
             => (bool)SQLUtilities.GetValueSQL("SELECT EXISTS (SELECT 1 FROM dbo.ObjectRelations WHERE ParentObjectName = @objectName1 AND ChildObjectName = @objectName2)", parameters: new { objectName1, objectName2 });
 
-        /// <summary>
-        /// An object's description for people, with its properties.
-        /// </summary>
+        /// <summary>An object's description for people, with its properties.</summary>
         public static object GetFriendlyObjectInformation(string objectName) => new
         {
             ObjectName = objectName,
@@ -107,16 +90,12 @@ namespace OBRIVIA.UI
             Properties = WA_Entity.Properties(objectName)
         };
 
-        /// <summary>
-        /// An object's view.
-        /// </summary>
+        /// <summary>An object's view.</summary>
         public static Dictionary<string, object> GetView(string objectName, string viewName)
             => SQLUtilities.GetRows("SELECT * FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName }).FirstOrDefault()
                 ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
 
-        /// <summary>
-        /// Saves an object's view with its SQL, which must run.
-        /// </summary>
+        /// <summary>Saves an object's view with its SQL, which must run.</summary>
         public static bool saveView(string objectName, string viewName, string mode, List<string> properties, string sql)
         {
             Security.Admin();
@@ -126,9 +105,7 @@ namespace OBRIVIA.UI
                 ON CONFLICT (ObjectName, ViewName) DO UPDATE SET SQL = EXCLUDED.SQL", parameters: new { objectName, viewName, sql }) > 0;
         }
 
-        /// <summary>
-        /// Whether a view's SQL runs on its object's connection; when it does not, an error with the database's message.
-        /// </summary>
+        /// <summary>Whether a view's SQL runs; else an error with the database's message.</summary>
         public static bool validateView(string objectName, string sql)
         {
             using var dataManager = new DataManager(EntityCollection.GetDefinition(objectName)["ConnStringId"].ToString(), true);
@@ -143,21 +120,15 @@ namespace OBRIVIA.UI
             }
         }
 
-        /// <summary>
-        /// Whether a view's SQL runs.
-        /// </summary>
+        /// <summary>Whether a view's SQL runs.</summary>
         public static bool testView(string objectName, string sql) => Runs(() => validateView(objectName, sql));
 
-        /// <summary>
-        /// An object's saved filters: everyone's and the user's.
-        /// </summary>
+        /// <summary>An object's saved filters: everyone's and the user's.</summary>
         public static List<Dictionary<string, object>> GetFilters(string objectName)
             => SQLUtilities.GetRows("SELECT FilterId, FilterName, FilterSQL, UserId IS NULL AS Generic FROM dbo.SavedFilters WHERE ObjectName = @objectName AND (UserId IS NULL OR UserId = @userId) ORDER BY FilterName",
                 parameters: new { objectName, userId = UserId });
 
-        /// <summary>
-        /// Saves a filter (a new one, or the one of searchId): for everyone when generic, else the user's; its condition from the property values (type "sql": the condition itself).
-        /// </summary>
+        /// <summary>Saves a filter (new, or searchId's), generic or the user's, from property values or (type "sql") a condition.</summary>
         public static int saveFilter(string searchId, string filterName, string objectName, string type, bool generic, object properties)
         {
             if (Util.IsBlank(filterName)) throw new LocalizedException("The filter needs a name");
@@ -170,30 +141,22 @@ namespace OBRIVIA.UI
                 ?? throw new LocalizedException($"Filter {searchId} not found"));
         }
 
-        /// <summary>
-        /// The searchable objects with the user's order and choice.
-        /// </summary>
+        /// <summary>The searchable objects with the user's order and choice.</summary>
         public static List<Dictionary<string, object>> GetUserSearchSettings()
             => SQLUtilities.GetRows(@"SELECT s.SearchId, s.ObjectName, s.Descrip, s.SearchFields, COALESCE(u.OrderNum, s.OrderNum) AS OrderNum, COALESCE(u.Checked, 1) AS Checked
                 FROM dbo.ObjectSearches s LEFT JOIN dbo.UserSearchSettings u ON u.SearchId = s.SearchId AND u.UserId = @userId ORDER BY 5, 1", parameters: new { userId = UserId });
 
-        /// <summary>
-        /// Keeps the user's order of the searches.
-        /// </summary>
+        /// <summary>Keeps the user's order of the searches.</summary>
         public static bool SaveUserSearchSettingsOrder(List<string> orderedObjects) => orderedObjects.Select((searchId, i) => SearchSetting("OrderNum", searchId, i)).ToList().All(saved => saved);
 
-        /// <summary>
-        /// Keeps whether the user searches in a search's object.
-        /// </summary>
+        /// <summary>Keeps whether the user searches in a search's object.</summary>
         public static bool SaveUserSearchSettingsCheck(string searchId, bool @checked) => SearchSetting("Checked", searchId, @checked ? 1 : 0);
 
         private static bool SearchSetting(string column, string searchId, int value)
             => SQLUtilities.ExecuteNonQuery($"INSERT INTO dbo.UserSearchSettings (UserId, SearchId, {column}) VALUES (@userId, @searchId, @value) ON CONFLICT (UserId, SearchId) DO UPDATE SET {column} = @value",
                 parameters: new { userId = UserId, searchId, value }) > 0;
 
-        /// <summary>
-        /// Finds a text in the user's checked searches (or in the named object's): the first 20 matching rows of each, with their count when asked.
-        /// </summary>
+        /// <summary>Finds a text in the user's checked searches (or the object's): 20 rows of each, and the count when asked.</summary>
         public static List<object> SearchObjects(string findString, bool enableCount, string objectName)
         {
             if (Util.IsBlank(findString)) throw new LocalizedException("Nothing to search");
@@ -219,9 +182,7 @@ namespace OBRIVIA.UI
             return skins.TryGetValue(skinId ?? "", out var vars) ? vars : skins[skinId ?? ""] = new();
         }
 
-        /// <summary>
-        /// Sets a skin's variables in the cache; answers the skin's cached variables.
-        /// </summary>
+        /// <summary>Sets a skin's variables in the cache.</summary>
         public static Dictionary<string, string> SetSkinCacheVars(Dictionary<string, string> varValues, string skinId)
         {
             var vars = Skin(skinId);
@@ -229,16 +190,12 @@ namespace OBRIVIA.UI
             return vars;
         }
 
-        /// <summary>
-        /// Keeps a skin's cached variables in dbo.SkinVars; answers how many.
-        /// </summary>
+        /// <summary>Keeps a skin's cached variables in dbo.SkinVars.</summary>
         public static int SaveSkinCacheVars(string skinId)
             => Skin(skinId).Sum(pair => SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.SkinVars VALUES (@skinId, @name, @value) ON CONFLICT (SkinId, VarName) DO UPDATE SET VarValue = @value",
                 parameters: new { skinId, name = pair.Key, value = pair.Value }));
 
-        /// <summary>
-        /// Drops the cached skin variables.
-        /// </summary>
+        /// <summary>Drops the cached skin variables.</summary>
         public static bool ResetSkinCacheVars()
         {
             Security.Admin();
@@ -246,9 +203,7 @@ namespace OBRIVIA.UI
             return true;
         }
 
-        /// <summary>
-        /// Whether both databases answer.
-        /// </summary>
+        /// <summary>Whether both databases answer.</summary>
         public static bool IsConnectionAlive() => new[] { "ConfConnectionString", "DataConnectionString" }.All(c => Runs(() => SQLUtilities.GetValueSQL("SELECT 1", c)));
 
         private static bool Runs(Action action)
@@ -264,20 +219,14 @@ namespace OBRIVIA.UI
             }
         }
 
-        /// <summary>
-        /// Who views a module's object.
-        /// </summary>
+        /// <summary>Who views a module's object.</summary>
         public static object IsObserverModule(string userId, string moduleName, string objectName, string objectWhere)
             => Page.GetSetModuleViewers(userId, moduleName, objectName, objectWhere, false);
 
-        /// <summary>
-        /// Whether the application runs with its databases, and its version.
-        /// </summary>
+        /// <summary>Whether the application runs with its databases, and its version.</summary>
         public static object ApplicationStatus() => new { Status = IsConnectionAlive() ? "Running" : "DatabaseUnavailable", Version = App.CurrentVersion };
 
-        /// <summary>
-        /// Applies a version's configuration changes (SQL statements, in one transaction) and makes it the current version.
-        /// </summary>
+        /// <summary>Applies a version's configuration changes (SQL) and makes it the current version.</summary>
         public static string UpdateChanges(string version, List<string> changes)
         {
             Security.Admin();
@@ -290,14 +239,10 @@ namespace OBRIVIA.UI
             return version;
         }
 
-        /// <summary>
-        /// The current version and the newest on the application's feed (force: not from the cache).
-        /// </summary>
+        /// <summary>The current and newest version (force: not from the cache).</summary>
         public static Task<VersionHelper> GetVersion(bool force) => VersionHelper.Get(App, force);
 
-        /// <summary>
-        /// The versions kept beside the application.
-        /// </summary>
+        /// <summary>The versions kept beside the application.</summary>
         public static Task<List<VersionHelper.VersionRecord>> GetApplicationVersions() => Task.FromResult(VersionHelper.VersionRecord.List(App.PhysicalPath));
     }
 }

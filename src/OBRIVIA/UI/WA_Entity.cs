@@ -11,14 +11,10 @@ using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// The Web API (/webapi/...): objects, views and processes, as far as the user's rights (dbo.Security) allow.
-    /// </summary>
+    /// <summary>The Web API (/webapi/...), within the user's rights.</summary>
     public static class WA_Entity
     {
-        /// <summary>
-        /// A page (from 0) of the object's rows that the filter picks; IsDefined keeps the defined properties only; withDescrips adds their descriptions.
-        /// </summary>
+        /// <summary>A page (from 0) of the rows the filter picks; isDefined: defined properties only; withDescrips: their descriptions.</summary>
         public static object GetCollection(string objectName, string filter, int page, int pagesize, string orderBy, bool withDescrips, bool isDefined)
         {
             var definition = Check(objectName, "CanView");
@@ -31,18 +27,14 @@ namespace OBRIVIA.UI
             };
         }
 
-        /// <summary>
-        /// The object's definition and properties.
-        /// </summary>
+        /// <summary>The object's definition and properties.</summary>
         public static object GetEntitySchema(string objectName)
         {
             var definition = Check(objectName, "CanView");
             return new { ObjectName = objectName, Descrip = definition["Descrip"], KeyFields = definition["KeyFields"], Properties = Properties(objectName) };
         }
 
-        /// <summary>
-        /// The columns of an object's view (dbo.ObjectViews).
-        /// </summary>
+        /// <summary>The columns of an object's view (dbo.ObjectViews).</summary>
         public static object GetViewSchema(string objectName, string viewName)
         {
             using var dataManager = new DataManager(Check(objectName, "CanView")["ConnStringId"]?.ToString());
@@ -51,20 +43,14 @@ namespace OBRIVIA.UI
             return new { ViewName = viewName, Descrip = view["Descrip"], Columns = table.Columns.Cast<DataColumn>().Select(c => new { Name = c.ColumnName, Type = c.DataType.Name }) };
         }
 
-        /// <summary>
-        /// A page of an object's view rows.
-        /// </summary>
+        /// <summary>A page of an object's view rows.</summary>
         public static List<Dictionary<string, object>> GetView(string objectName, string viewName, string filter, int page, int pagesize, string orderBy)
             => Page(Check(objectName, "CanView"), Module.Fill(Sys.GetView(objectName, viewName)["SQL"].ToString(), null, true), filter, page, pagesize, orderBy);
 
-        /// <summary>
-        /// One row, by its key (Id) or by a filter.
-        /// </summary>
+        /// <summary>One row, by its key (Id) or by a filter.</summary>
         public static Dictionary<string, object> GetEntity(string objectName, string id, string filter) => Entity(objectName, "CanView", id, filter).Values;
 
-        /// <summary>
-        /// Inserts a row; a missing required property (dbo.ObjectProperties.Required) throws MissingFieldException with its name.
-        /// </summary>
+        /// <summary>Inserts a row; a missing required property throws MissingFieldException.</summary>
         public static Dictionary<string, object> InsertEntity(string objectName, JObject row)
         {
             Check(objectName, "CanInsert");
@@ -76,9 +62,7 @@ namespace OBRIVIA.UI
             return entity.Values;
         }
 
-        /// <summary>
-        /// Updates a row, by its key (Id) or by a filter.
-        /// </summary>
+        /// <summary>Updates a row, by its key (Id) or by a filter.</summary>
         public static Dictionary<string, object> UpdateEntity(string objectName, JObject row, string id, string filter)
         {
             var entity = Entity(objectName, "CanUpdate", id, filter);
@@ -87,9 +71,7 @@ namespace OBRIVIA.UI
             return entity.Values;
         }
 
-        /// <summary>
-        /// Deletes a row, by its key (Id) or by a filter; answers the deleted row.
-        /// </summary>
+        /// <summary>Deletes a row, by its key (Id) or by a filter.</summary>
         public static Dictionary<string, object> DeleteEntity(string objectName, string id, string filter)
         {
             var entity = Entity(objectName, "CanDelete", id, filter);
@@ -97,22 +79,16 @@ namespace OBRIVIA.UI
             return entity.Values;
         }
 
-        /// <summary>
-        /// Runs a process with the body's properties as parameters, on the object's row picked by Id or filter when an object is given.
-        /// </summary>
+        /// <summary>Runs a process with the body as parameters, on the object's row picked by Id or filter.</summary>
         public static ProcessResult ExecProcess(string processName, JObject row, string objectName, string id, string filter)
             => Security.HasRight("process", processName, "CanExecute")
                 ? Process.ExecProcessChain(processName, objectName, string.IsNullOrEmpty(objectName) ? null : Where(objectName, id, filter), Values(row), null)
                 : throw new UnauthorizedAccessException($"No right to execute {processName}");
 
-        /// <summary>
-        /// Who is signed in: user, role, culture.
-        /// </summary>
+        /// <summary>Who is signed in: user, role, culture.</summary>
         public static UserSecurity GetCurrentContext() => GlobalVars.ConfToken.UserSecurity;
 
-        /// <summary>
-        /// Logs the arguments that match the black list (critical) or the grey list (warning), as the UI's Sentinel does.
-        /// </summary>
+        /// <summary>Logs the arguments that match the black or grey list, as the UI's Sentinel does.</summary>
         public static void LogBlackListErrors(string method, IDictionary<string, object> arguments)
         {
             var user = GlobalVars.ConfToken.UserSecurity;
@@ -123,9 +99,7 @@ namespace OBRIVIA.UI
             }
         }
 
-        /// <summary>
-        /// Writes the start of a call to the web API log (object sysWebApiLog).
-        /// </summary>
+        /// <summary>Logs the start of a call (object sysWebApiLog).</summary>
         public static EntityObject LogWebApi(IDictionary<string, object> arguments, string path, string method)
         {
             var log = new EntityObject("sysWebApiLog", new Dictionary<string, object> { ["Path"] = path, ["Method"] = method, ["Arguments"] = JsonSerializer.Serialize(arguments),
@@ -134,14 +108,10 @@ namespace OBRIVIA.UI
             return log;
         }
 
-        /// <summary>
-        /// Completes a call's row of the web API log.
-        /// </summary>
+        /// <summary>Completes a call's row of the web API log.</summary>
         public static void UpdateWebApiLog(EntityObject webApiLog) => webApiLog.Update();
 
-        /// <summary>
-        /// An object's properties (name, description, type, required).
-        /// </summary>
+        /// <summary>An object's properties (name, description, type, required).</summary>
         public static List<Dictionary<string, object>> Properties(string objectName)
             => SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName });
 

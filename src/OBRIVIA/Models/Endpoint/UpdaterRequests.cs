@@ -3,9 +3,7 @@ using OBRIVIA.Utilities.Updater.Constants;
 
 namespace OBRIVIA.Models.Endpoint
 {
-    /// <summary>
-    /// A request from the front: its callback, start, version and companion application.
-    /// </summary>
+    /// <summary>A request from the front: its callback, start, version and companion application.</summary>
     public class BackUpdaterRequest
     {
         public string Callback { get; set; }
@@ -33,9 +31,7 @@ namespace OBRIVIA.Models.Endpoint
         public int ErrorCode { get; set; }
     }
 
-    /// <summary>
-    /// A request for the updater.
-    /// </summary>
+    /// <summary>A request for the updater.</summary>
     public class UpdaterRequest
     {
         public string Callback { get; set; }

@@ -6,15 +6,11 @@ using OBRIVIA.Models.Setup;
 
 namespace OBRIVIA.Utilities.Updater.Constants
 {
-    /// <summary>
-    /// What the user changes: a copy of a new version (an update) or a switch to a kept version.
-    /// </summary>
+    /// <summary>A copy of a new version or a switch to a kept one.</summary>
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum UpdaterAction { Copy, Switch }
 
-    /// <summary>
-    /// The updater's step.
-    /// </summary>
+    /// <summary>The updater's step.</summary>
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum UpdaterOperation { Copy, Commit, Rollback }
 }
@@ -23,14 +19,10 @@ namespace OBRIVIA.Utilities.Updater.Helpers
 {
     using OBRIVIA.Utilities.Updater.Constants;
 
-    /// <summary>
-    /// Hands requests to the updater (a separate program) in the file that the UpdaterRequestPath setting names under the application's folder.
-    /// </summary>
+    /// <summary>Hands requests to the updater, a separate program, in the file the UpdaterRequestPath setting names.</summary>
     public static class UpdateHelper
     {
-        /// <summary>
-        /// Whether the updater must be updated first: the new version (a folder beside the application) ships an updater other than the application's or its companion's.
-        /// </summary>
+        /// <summary>Whether the new version (a folder beside the application) ships another updater than the application's or its companion's.</summary>
         public static Task<bool> SelfUpdate(string physicalPath, UpdateMetadata metadata, string companionPath)
         {
             string shipped = UpdaterVersion(Path.Combine(physicalPath, "..", metadata.NewVersion ?? ""));
@@ -46,9 +38,7 @@ namespace OBRIVIA.Utilities.Updater.Helpers
 
         private static string RequestPath(string physicalPath) => Path.Combine(physicalPath, Config.AppSettings["UpdaterRequestPath"].Value);
 
-        /// <summary>
-        /// Writes the request for the updater and keeps the operation's state in the cache.
-        /// </summary>
+        /// <summary>Writes the updater's request; the operation's state stays in the cache.</summary>
         public static void Run(UpdaterRequest request, UpdaterOperation operation, string physicalPath, IMemoryCache memoryCache, UpdaterOperation? failedOperation = null, int? errorCode = null)
         {
             var state = new { Operation = operation, FailedOperation = failedOperation, ErrorCode = errorCode, Request = (object)request };
@@ -58,9 +48,7 @@ namespace OBRIVIA.Utilities.Updater.Helpers
             memoryCache.Set(Key((request as UpdaterUpdateRequest)?.Metadata?.ProjectName ?? request.ProjectName, UpdaterRequestContext.Backend), state);
         }
 
-        /// <summary>
-        /// Ends a project's operation: drops its state.
-        /// </summary>
+        /// <summary>Ends a project's operation: drops its state.</summary>
         public static Task Stop(string projectName, UpdaterRequestContext context, IMemoryCache memoryCache)
         {
             memoryCache.Remove(Key(projectName, context));

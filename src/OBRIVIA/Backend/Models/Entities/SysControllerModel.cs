@@ -1,8 +1,6 @@
 namespace OBRIVIA.Backend.Models.Entities
 {
-    /// <summary>
-    /// The requests of SysController.
-    /// </summary>
+    /// <summary>The requests of SysController.</summary>
     public class SysControllerModel
     {
         public class ObjectRequest

@@ -5,17 +5,13 @@ using OBRIVIA.Utilities.General;
 
 namespace OBRIVIA.Utilities.Updater.Models
 {
-    /// <summary>
-    /// The application's current version and the newest one on its NuGet feed.
-    /// </summary>
+    /// <summary>The application's current version and the newest one on its NuGet feed.</summary>
     public class VersionHelper
     {
         public string CurrentVersion { get; set; }
         public string NewestVersion { get; set; }
 
-        /// <summary>
-        /// Both versions; the newest is read from the feed when not cached or when forced.
-        /// </summary>
+        /// <summary>Both versions; the newest from the feed when not cached or when forced.</summary>
         public static Task<VersionHelper> Get(IApplicationInfoProvider applicationInfo, bool force)
         {
             UpdateMetadata metadata = applicationInfo.GetMetadata(MetadataRetrievalScenario.UpdateApplication);
@@ -24,18 +20,14 @@ namespace OBRIVIA.Utilities.Updater.Models
             return Task.FromResult(new VersionHelper { CurrentVersion = metadata.CurrentVersion, NewestVersion = newest });
         }
 
-        /// <summary>
-        /// A version kept beside the application: a folder named by the version, next to the application's folder.
-        /// </summary>
+        /// <summary>A version kept beside the application (a folder named by the version).</summary>
         public class VersionRecord
         {
             public string Version { get; set; }
             public string Path { get; set; }
             public bool Current { get; set; }
 
-            /// <summary>
-            /// The versions kept beside the application's folder, oldest first.
-            /// </summary>
+            /// <summary>The versions beside the application's folder, oldest first.</summary>
             public static List<VersionRecord> List(string physicalPath)
             {
                 var application = new DirectoryInfo(physicalPath.TrimEnd('/'));
