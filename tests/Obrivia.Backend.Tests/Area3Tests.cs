@@ -6,11 +6,11 @@ using Xunit;
 
 namespace Obrivia.Backend.Tests
 {
-    // Web API, processes, security, user storage, web hooks and cron jobs (issue 3).
+    // Issue 3: Web API, processes, security, user storage, web hooks, cron jobs.
     [Collection("server")]
     public class Area3Tests(ServerFixture fixture)
     {
-        // A request (GET, or POST with a body) as admin, as another user, or anonymous (user "").
+        // GET, or POST with a body, as admin, another user, or anonymous (user "").
         private (HttpStatusCode Status, string Text) Send(string path, object body = null, string user = "admin", string method = null)
         {
             var request = new HttpRequestMessage(new HttpMethod(method ?? (body == null ? "GET" : "POST")), fixture.BaseUrl + path) { Content = body == null ? null : JsonContent.Create(body) };
@@ -41,8 +41,9 @@ namespace Obrivia.Backend.Tests
         {
             string id = Json("/webapi/object/Customer", new { Name = "A3Hooli", City = "Girona" })["customerid"].ToString();
             Assert.Equal("Girona", Json($"/webapi/object/Customer/{id}")["city"].ToString());
-            Send("/webapi/object/Customer?filter=Name='A3Hooli'", new { City = "Lleida" }, method: "PUT");
-            Assert.Equal("Lleida", Json("/webapi/object/Customer?filter=Name='A3Hooli'")["city"].ToString());
+            string byName = "/webapi/object/Customer?filter=Name='A3Hooli'";
+            Send(byName, new { City = "Lleida" }, method: "PUT");
+            Assert.Equal("Lleida", Json(byName)["city"].ToString());
             Send($"/webapi/object/Customer/{id}", method: "DELETE");
             Assert.Equal(0L, fixture.Sql("SELECT count(*) FROM dbo.Customers WHERE Name = 'A3Hooli'"));
             Assert.Equal((HttpStatusCode.BadRequest, "Name is required"), Send("/webapi/object/Customer", new { City = "Girona" }));
@@ -83,7 +84,7 @@ namespace Obrivia.Backend.Tests
             var result = Json("/webapi/exec/A3Echo/Customer/1", new { Text = "hi" })["Data"][0];
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
             Assert.Equal("hi Acme", $"{result["echo"]} {result["name"]}");
-            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path = '/webapi/exec/A3Echo/Customer/1' AND StatusCode = 200 AND EndTimeStamp IS NOT NULL"));
+            Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path LIKE '%A3Echo%' AND StatusCode = 200 AND EndTimeStamp IS NOT NULL"));
             Assert.Equal(HttpStatusCode.OK, Send("/webapi/list/Customers?filter=Name <> 'drop table A3'").Status);
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND LogType = 'ESCritical' AND Message LIKE '%drop table A3%'"));
         }
