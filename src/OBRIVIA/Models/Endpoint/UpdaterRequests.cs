@@ -3,9 +3,7 @@ using OBRIVIA.Utilities.Updater.Constants;
 
 namespace OBRIVIA.Models.Endpoint
 {
-    /// <summary>
-    /// A request from the front: its callback, when it started, the version and the companion application.
-    /// </summary>
+    /// <summary>A request from the front: its callback, start, version and companion application.</summary>
     public class BackUpdaterRequest
     {
         public string Callback { get; set; }
@@ -33,9 +31,7 @@ namespace OBRIVIA.Models.Endpoint
         public int ErrorCode { get; set; }
     }
 
-    /// <summary>
-    /// A request for the updater.
-    /// </summary>
+    /// <summary>A request for the updater.</summary>
     public class UpdaterRequest
     {
         public string Callback { get; set; }
@@ -45,27 +41,18 @@ namespace OBRIVIA.Models.Endpoint
         public AppInstanceData CompanionApp { get; set; }
     }
 
-    /// <summary>
-    /// Copy (and commit) a new version.
-    /// </summary>
     public class UpdaterUpdateRequest : UpdaterRequest
     {
         public UpdateMetadata Metadata { get; set; }
         public bool UpdateUpdaterRequired { get; set; }
     }
 
-    /// <summary>
-    /// Switch from the current version to a kept one.
-    /// </summary>
     public class UpdaterSwitchRequest : UpdaterRequest
     {
         public string CurrentVersion { get; set; }
         public string Version { get; set; }
     }
 
-    /// <summary>
-    /// Delete a kept version.
-    /// </summary>
     public class UpdaterDeleteRequest : UpdaterRequest
     {
         public string Version { get; set; }
