@@ -180,28 +180,20 @@ INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list o
 INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 
 -- == issue 5: lists, search, edit forms, views, master tables ==
--- Form layout, combos (SQL answering ValueField/DisplayField, or a view), validation and dependencies
--- (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}] run when the property changes) of object properties, process and report parameters.
-ALTER TABLE dbo.ObjectProperties ADD COLUMN DefaultValue text, ADD COLUMN Searchable integer NOT NULL DEFAULT 1, ADD COLUMN Detached integer NOT NULL DEFAULT 0,
-    ADD COLUMN PositionX integer NOT NULL DEFAULT 0, ADD COLUMN PositionY integer NOT NULL DEFAULT 0, ADD COLUMN Width integer NOT NULL DEFAULT 12, ADD COLUMN Height integer NOT NULL DEFAULT 1,
-    ADD COLUMN SQL text, ADD COLUMN ViewName varchar(100), ADD COLUMN ValueField varchar(100), ADD COLUMN DisplayField varchar(100), ADD COLUMN ValidatorSQL text, ADD COLUMN Dependencies text;
-ALTER TABLE dbo.ProcessParams ADD COLUMN PositionX integer NOT NULL DEFAULT 0, ADD COLUMN PositionY integer NOT NULL DEFAULT 0, ADD COLUMN Width integer NOT NULL DEFAULT 12,
-    ADD COLUMN Height integer NOT NULL DEFAULT 1, ADD COLUMN SQL text, ADD COLUMN ViewName varchar(100), ADD COLUMN ValueField varchar(100), ADD COLUMN DisplayField varchar(100),
-    ADD COLUMN ValidatorSQL text, ADD COLUMN Dependencies text;
+-- Form layout, combos (SQL answering ValueField/DisplayField), validation and dependencies (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}])
+-- of object properties, process and report parameters.
+ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0, ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
+    ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
+ALTER TABLE dbo.ProcessParams ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
+    ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
 CREATE TABLE dbo.ReportParams (LIKE dbo.ProcessParams INCLUDING ALL);
-ALTER TABLE dbo.ReportParams RENAME COLUMN ProcessName TO ReportName;
--- Dependencies of a search form's property (SearchId '' when no saved search).
-CREATE TABLE dbo.FilterDependencies (SearchId varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL, PropertyName varchar(100) NOT NULL, Dependencies text,
-    PRIMARY KEY (SearchId, ObjectName, PropertyName));
--- Templates of an object's lists, views and forms ({{Field}} placeholders).
-CREATE TABLE dbo.ObjectTemplates (ObjectName varchar(100) NOT NULL, TemplateId varchar(100) NOT NULL, Template text NOT NULL, PRIMARY KEY (ObjectName, TemplateId));
--- The rows a user picked into an object's bag, by key value.
-CREATE TABLE dbo.Bags (UserId varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL, KeyValue varchar(200) NOT NULL, PRIMARY KEY (UserId, ObjectName, KeyValue));
+ALTER TABLE dbo.ReportParams RENAME ProcessName TO ReportName;
+-- Dependencies of a search form's property (SearchId '' when no saved search); templates of lists, views and forms; rows in a user's bag.
+CREATE TABLE dbo.FilterDependencies (SearchId text, ObjectName text, PropertyName text, Dependencies text, PRIMARY KEY (SearchId, ObjectName, PropertyName));
+CREATE TABLE dbo.ObjectTemplates (ObjectName text, TemplateId text, Template text NOT NULL, PRIMARY KEY (ObjectName, TemplateId));
+CREATE TABLE dbo.Bags (UserId text, ObjectName text, KeyValue text, PRIMARY KEY (UserId, ObjectName, KeyValue));
 -- Master tables (in schema dbo) edited row by row; Settings is a JSON text for the client.
-CREATE TABLE dbo.MasterTables (TableName varchar(100) PRIMARY KEY, Descrip varchar(200), KeyFields varchar(200) NOT NULL, ConnStringId varchar(100) NOT NULL DEFAULT 'DataConnectionString', Settings text);
-CREATE TABLE dbo.Countries (CountryId varchar(10) PRIMARY KEY, Name varchar(100) NOT NULL);
-INSERT INTO dbo.Countries VALUES ('ES', 'Spain'), ('FR', 'France'), ('PT', 'Portugal');
-INSERT INTO dbo.MasterTables VALUES ('Countries', 'Countries', 'CountryId', 'DataConnectionString', '{"PageSize": 50}');
+CREATE TABLE dbo.MasterTables (TableName text PRIMARY KEY, Descrip text, KeyFields text NOT NULL, ConnStringId text DEFAULT 'DataConnectionString', Settings text);
 INSERT INTO dbo.ObjectTemplates VALUES ('Customer', 'view', '<h1>{{Name}}</h1><p>{{City}}</p>'), ('Customers', 'card', '<li>{{Name}} ({{City}})</li>');
 
 -- == issue 6: data modules ==

@@ -1,4 +1,3 @@
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using OBRIVIA.Data;
@@ -6,30 +5,19 @@ using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
 using OBRIVIA.Utilities.General;
 using OBRIVIA.Utilities.SQL;
-using OBRIVIA.Web;
 using static OBRIVIA.Backend.Models.ui.EditControllerModel;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>
-    /// Edit forms of objects, process and report parameters: templates, combos, designer changes, dependencies and configurations.
-    /// Properties come from dbo.ObjectProperties, dbo.ProcessParams or dbo.ReportParams by mode ("process", "report", else object).
-    /// </summary>
+    /// <summary>Edit forms of objects, process and report parameters (by mode "process", "report", else object): templates, combos, designer, dependencies, configurations.</summary>
     public static class Edit
     {
-        private const int ComboPageSize = 50;
-
-        /// <summary>
-        /// Where the properties of an object, process or report live, with its definition row.
-        /// </summary>
         private record Source(string Table, string Owner, string Name, string Value, Dictionary<string, object> Definition)
         {
             public string Conn => Definition.GetValueOrDefault("ConnStringId")?.ToString() ?? "DataConnectionString";
         }
 
-        /// <summary>
-        /// The form of an object: its properties, layout and the row's values (a new row's defaults when no where; a copy without keys when cloning).
-        /// </summary>
+        /// <summary>The form of an object: properties, layout and the row's values (a new row's defaults when no where; a copy without keys when cloning).</summary>
         public static object GetEditTemplate(string objectName, string objectWhere, string moduleName, object defaults, string templateId, bool clone)
         {
             var entity = string.IsNullOrWhiteSpace(objectWhere) ? null : new EntityObject(objectName, objectWhere);
@@ -38,56 +26,42 @@ namespace OBRIVIA.UI
             return Form(Of("object", objectName), entity?.Values, defaults, entity?.Values, entity == null || clone, template);
         }
 
-        /// <summary>
-        /// The form of a report's parameters, their defaults filled from the current object's row.
-        /// </summary>
+        /// <summary>The form of a report's parameters, defaults filled from the current object's row.</summary>
         public static object GetReportParamsTemplate(string objectName, string objectWhere, string moduleName, string reportName, object defaults)
             => Form(Of("report", reportName), null, defaults, Module.CurrentRow(objectName, objectWhere), true);
 
-        /// <summary>
-        /// The form of a process's parameters, their defaults filled from the current object's row.
-        /// </summary>
+        /// <summary>The form of a process's parameters, defaults filled from the current object's row.</summary>
         public static object GetProcessParamsTemplate(string objectName, string objectWhere, string moduleName, string processName, object defaults)
             => Form(Of("process", processName), null, defaults, Module.CurrentRow(objectName, objectWhere), true);
 
-        /// <summary>
-        /// A page of a combo's rows (the property's SQL or a protected SQL) whose display field contains the value.
-        /// </summary>
+        /// <summary>A page of a combo's rows (the property's SQL or a protected SQL) whose display field contains the value.</summary>
         public static List<Dictionary<string, object>> GetComboData(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, object value, int page, string additionalWhere)
         {
             var (s, sql, _, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, null);
-            return Rows(s.Conn, $"{sql}{(Util.IsBlank(value) ? "" : $" AND {display}::text ILIKE @like")} LIMIT {ComboPageSize} OFFSET {page * ComboPageSize}", new { like = $"%{value}%" });
+            return SQLUtilities.GetRows($"{sql}{(Util.IsBlank(value) ? "" : $" AND {display}::text ILIKE @like")} LIMIT 50 OFFSET {page * 50}", s.Conn, new { like = $"%{value}%" });
         }
 
-        /// <summary>
-        /// The display text of a combo's value.
-        /// </summary>
+        /// <summary>The display text of a combo's value.</summary>
         public static string GetComboText(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string value, int page, string additionalWhere, string sqlValueField)
         {
             var (s, sql, valueField, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, sqlValueField);
-            return Rows(s.Conn, $"SELECT {display} AS Text FROM ({sql}) AS ComboText WHERE {valueField}::text = @value", new { value }).FirstOrDefault()?["Text"]?.ToString();
+            return SQLUtilities.GetRows($"SELECT {display} AS Text FROM ({sql}) AS ComboText WHERE {valueField}::text = @value", s.Conn, new { value }).FirstOrDefault()?["Text"]?.ToString();
         }
 
-        /// <summary>
-        /// The row of an object's view whose value field holds the value (null when none).
-        /// </summary>
+        /// <summary>The row of an object's view whose value field holds the value (null when none).</summary>
         public static Dictionary<string, object> GetComboTextByView(string objectName, string viewName, string valueField, object value)
-            => Rows(Of("object", objectName).Conn, $"SELECT * FROM ({List.ViewSQL(objectName, viewName)}) AS ViewRows WHERE {List.Id(valueField)}::text = @value", new { value = value?.ToString() }).FirstOrDefault();
+            => ViewRows(objectName, viewName, $" WHERE {List.Id(valueField)}::text = @value", new { value = $"{value}" }).FirstOrDefault();
 
-        /// <summary>
-        /// A page of an object's view rows whose display field contains the value, with an additional where and filter.
-        /// </summary>
+        /// <summary>A page of an object's view rows whose display field contains the value, with an additional where and filter.</summary>
         public static List<Dictionary<string, object>> GetComboDataView(string objectName, string viewName, string displayField, object value, int page, string pageSize, string additionalWhere,
             string sqlFilter, string cnnString, bool hasSecurityObject)
         {
-            int size = int.TryParse(pageSize, out int given) && given > 0 ? given : ComboPageSize;
+            int size = int.TryParse(pageSize, out int given) && given > 0 ? given : 50;
             string where = List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", additionalWhere, sqlFilter);
-            return Rows(Of("object", objectName).Conn, $"SELECT * FROM ({List.ViewSQL(objectName, viewName)}) AS ViewRows{where} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
+            return ViewRows(objectName, viewName, $"{where} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
         }
 
-        /// <summary>
-        /// Stores the designer's positions and sizes of properties.
-        /// </summary>
+        /// <summary>Stores the designer's positions and sizes of properties.</summary>
         public static bool ResizeProperties(string mode, List<PropertyLayout> properties)
         {
             foreach (var property in properties ?? [])
@@ -98,59 +72,41 @@ namespace OBRIVIA.UI
             return true;
         }
 
-        /// <summary>
-        /// Inserts a separator row above or below a property; answers its name.
-        /// </summary>
+        /// <summary>Inserts a separator above or below a property; answers its name.</summary>
         public static string InsertSeparator(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "separator");
 
-        /// <summary>
-        /// Inserts a placeholder row above or below a property; answers its name.
-        /// </summary>
+        /// <summary>Inserts a placeholder above or below a property; answers its name.</summary>
         public static string InsertPlaceHolder(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "placeholder");
 
-        /// <summary>
-        /// The columns of an object's table that have no property yet, with the property type they would get.
-        /// </summary>
+        /// <summary>The columns of an object's table that have no property yet, with the property type they would get.</summary>
         public static List<Dictionary<string, object>> GetNewProperties(string objectName)
         {
             var s = Of("object", objectName);
             var existing = Properties(s).Select(p => p["PropertyName"].ToString().ToLower()).ToHashSet();
             string[] table = s.Definition["TableName"].ToString().ToLower().Split('.');
-            return Rows(s.Conn, "SELECT column_name AS PropertyName, data_type AS DataType FROM information_schema.columns WHERE table_schema = @schema AND table_name = @table ORDER BY ordinal_position",
-                    new { schema = table.Length > 1 ? table[0] : "dbo", table = table[^1] })
+            return SQLUtilities.GetRows("SELECT column_name AS PropertyName, data_type AS DataType FROM information_schema.columns WHERE table_schema = @schema AND table_name = @table ORDER BY ordinal_position",
+                    s.Conn, new { schema = table.Length > 1 ? table[0] : "dbo", table = table[^1] })
                 .Where(c => !existing.Contains(c["PropertyName"].ToString())).Select(c => { c["Type"] = TypeOf(c["DataType"].ToString()); return c; }).ToList();
         }
 
-        /// <summary>
-        /// Adds a column (of a SQL type) to the object's table and its property.
-        /// </summary>
+        /// <summary>Adds a column (of a SQL type) to the object's table and its property.</summary>
         public static Dictionary<string, object> AddNewFields(string objectName, string fieldName, string fieldType, string tableName)
         {
             var s = Of("object", objectName);
             if (!Regex.IsMatch(fieldType ?? "", @"^\w+( \w+)?(\(\d+(,\d+)?\))?$")) throw new LocalizedException($"Invalid type {fieldType}");
-            using (var dataManager = new DataManager(s.Conn)) dataManager.ExecuteNonQuery($"ALTER TABLE {s.Definition["TableName"]} ADD COLUMN {List.Id(fieldName)} {fieldType}");
+            SQLUtilities.ExecuteNonQuery($"ALTER TABLE {s.Definition["TableName"]} ADD COLUMN {List.Id(fieldName)} {fieldType}", s.Conn);
             return AddProperty(objectName, fieldName, fieldName, TypeOf(fieldType.ToLower()), 0);
         }
 
-        /// <summary>
-        /// Adds a property with no column behind it.
-        /// </summary>
+        /// <summary>Adds a property with no column behind it.</summary>
         public static Dictionary<string, object> AddNewDetachedProperty(string objectName, string propertyName, string propertyLabel)
-        {
-            return AddProperty(objectName, propertyName, propertyLabel, "text", 1);
-        }
+            => AddProperty(objectName, propertyName, propertyLabel, "text", 1);
 
-        /// <summary>
-        /// Adds properties for columns of the object's table (as GetNewProperties answers them); answers how many.
-        /// </summary>
+        /// <summary>Adds properties for columns of the object's table (as GetNewProperties answers them); answers how many.</summary>
         public static int AddNewProperties(string objectName, List<NewProperty> properties)
-        {
-            return (properties ?? []).Select(p => AddProperty(objectName, p.PropertyName, p.Descrip ?? p.PropertyName, p.Type ?? "text", 0)).ToList().Count;
-        }
+            => (properties ?? []).Select(p => AddProperty(objectName, p.PropertyName, p.Descrip ?? p.PropertyName, p.Type ?? "text", 0)).ToList().Count;
 
-        /// <summary>
-        /// The changes (values on a new form, visibility, combo SQL) that the dependencies of every property set, from the form's values.
-        /// </summary>
+        /// <summary>The changes (values on a new form, visibility, combo SQL) that the dependencies of every property set, from the form's values.</summary>
         public static List<Dictionary<string, object>> ProcessAllDependencies(string objectName, string processName, string reportName, bool isNew, bool isView, object properties)
         {
             var s = Of(objectName, processName, reportName);
@@ -158,84 +114,57 @@ namespace OBRIVIA.UI
             return Properties(s).SelectMany(p => Apply(s, p["Dependencies"], values, isNew && !isView)).ToList();
         }
 
-        /// <summary>
-        /// The dependencies' changes of each row of an editable list.
-        /// </summary>
+        /// <summary>The dependencies' changes of each row of an editable list.</summary>
         public static object ProcessAllListDependencies(List<ObjectRowDependency> objectRowDependency)
             => (objectRowDependency ?? []).Select(row => new { row.RowId, Changes = ProcessAllDependencies(row.ObjectName, null, null, false, false, row.Properties) }).ToList();
 
-        /// <summary>
-        /// The changes that a change of one property sets on others.
-        /// </summary>
+        /// <summary>The changes that a change of one property sets on others.</summary>
         public static List<Dictionary<string, object>> ProcessDependencies(string objectName, string processName, string reportName, string propertyName, object properties)
         {
             var s = Of(objectName, processName, reportName);
             return Apply(s, Property(s, propertyName)["Dependencies"], List.Values(properties), true);
         }
 
-        /// <summary>
-        /// The changes that a change of a search form's property sets on others.
-        /// </summary>
+        /// <summary>The changes that a change of a search form's property sets on others.</summary>
         public static List<Dictionary<string, object>> ProcessFilterDependencies(string searchId, string objectName, string propertyObjectName, string propertyName, object properties)
             => Apply(Of("object", objectName), SQLUtilities.GetValueSQL("SELECT Dependencies FROM dbo.FilterDependencies WHERE SearchId = @searchId AND ObjectName IN (@objectName, @propertyObjectName) AND PropertyName = @propertyName",
                 parameters: new { searchId = searchId ?? "", objectName, propertyObjectName = propertyObjectName ?? objectName, propertyName }), List.Values(properties), true);
 
-        /// <summary>
-        /// Checks a property's value: required, then its ValidatorSQL (which answers a message when the value is wrong).
-        /// </summary>
+        /// <summary>Checks a property's value: required, then its ValidatorSQL (which answers a message when the value is wrong).</summary>
         public static object ValidateProperty(string objectName, string processName, string reportName, string propertyName, object properties)
         {
             var s = Of(objectName, processName, reportName);
             var property = Property(s, propertyName);
             var values = List.Values(properties);
             string message = Convert.ToInt32(property["Required"]) == 1 && Util.IsBlank(values.GetValueOrDefault(propertyName)) ? $"{property["Descrip"] ?? propertyName} is required"
-                : Util.IsBlank(property["ValidatorSQL"]) ? null : Rows(s.Conn, Module.Fill(property["ValidatorSQL"].ToString(), values, true)).FirstOrDefault()?.Values.FirstOrDefault()?.ToString();
+                : Util.IsBlank(property["ValidatorSQL"]) ? null : SQLUtilities.GetValueSQL(Module.Fill(property["ValidatorSQL"].ToString(), values, true), s.Conn)?.ToString();
             return new { Valid = Util.IsBlank(message), Message = message };
         }
 
-        /// <summary>
-        /// Stores a property's dependencies (a JSON array of rules).
-        /// </summary>
+        /// <summary>Stores a property's dependencies (a JSON array of rules).</summary>
         public static bool SaveDependenciesConfig(string objectName, string processName, string reportName, string propertyName, object dependencies)
         {
             var s = Of(objectName, processName, reportName);
             return SQLUtilities.ExecuteNonQuery($"UPDATE {s.Table} SET Dependencies = @rules WHERE {s.Owner} = @owner AND {s.Name} = @propertyName",
-                parameters: new { rules = Rules(dependencies), owner = s.Value, propertyName }) > 0 ? true : throw new LocalizedException($"Property {propertyName} not found");
+                parameters: new { rules = dependencies?.ToString(), owner = s.Value, propertyName }) > 0 ? true : throw new LocalizedException($"Property {propertyName} not found");
         }
 
-        /// <summary>
-        /// Stores the dependencies of a search form's property.
-        /// </summary>
+        /// <summary>Stores the dependencies of a search form's property.</summary>
         public static bool SaveFilterDependenciesConfig(string searchId, string objectName, string propertyName, object dependencies)
-        {
-            Of("object", objectName);
-            SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.FilterDependencies VALUES (@searchId, @objectName, @propertyName, @rules) ON CONFLICT (SearchId, ObjectName, PropertyName) DO UPDATE SET Dependencies = excluded.Dependencies",
-                parameters: new { searchId = searchId ?? "", objectName, propertyName, rules = Rules(dependencies) });
-            return true;
-        }
+            => SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.FilterDependencies VALUES (@searchId, @objectName, @propertyName, @rules) ON CONFLICT (SearchId, ObjectName, PropertyName) DO UPDATE SET Dependencies = excluded.Dependencies",
+                parameters: new { searchId = searchId ?? "", objectName, propertyName, rules = dependencies?.ToString() }) > 0;
 
-        /// <summary>
-        /// An object's definition and all its properties as stored.
-        /// </summary>
+        /// <summary>An object's definition and all its properties as stored.</summary>
         public static object GetEditConfig(string objectName) => Config(Of("object", objectName));
 
-        /// <summary>
-        /// A process's definition and all its parameters as stored.
-        /// </summary>
+        /// <summary>A process's definition and all its parameters as stored.</summary>
         public static object GetProcessParamsConfig(string processName) => Config(Of("process", processName));
 
-        /// <summary>
-        /// A report's definition and all its parameters as stored.
-        /// </summary>
+        /// <summary>A report's definition and all its parameters as stored.</summary>
         public static object GetReportParamsConfig(string reportName) => Config(Of("report", reportName));
 
-        /// <summary>
-        /// A property as stored.
-        /// </summary>
-        public static Dictionary<string, object> GetPropertyBasicConfig(string objectName, string propertyName)
-        {
-            return Property(Of("object", objectName), propertyName);
-        }
+        /// <summary>A property as stored.</summary>
+        public static Dictionary<string, object> GetPropertyBasicConfig(string objectName, string propertyName) => Property(Of("object", objectName), propertyName);
 
         private static Source Of(string mode, string name)
         {
@@ -254,15 +183,13 @@ namespace OBRIVIA.UI
         private static Dictionary<string, object> Property(Source s, string propertyName)
             => Properties(s, propertyName ?? "").FirstOrDefault() ?? throw new LocalizedException($"Property {propertyName} not found");
 
-        /// <summary>
-        /// The properties with values (defaults of a new row filled from the context row, the request's defaults, then the row) and the template rendered;
-        /// a combo's SQL goes out protected, and no stored SQL otherwise.
-        /// </summary>
+        private static object Config(Source s) => new { s.Definition, Properties = Properties(s) };
+
+        /// <summary>The properties, values (a new row's defaults from the context row, then the request's, then the row) and template; combo SQL goes out protected, no stored SQL else.</summary>
         private static object Form(Source s, Dictionary<string, object> row, object defaults, Dictionary<string, object> context, bool isNew, string template = null)
         {
             var properties = Properties(s);
-            var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (var p in properties) values[p[s.Name].ToString()] = !isNew || Util.IsBlank(p["DefaultValue"]) ? null : Module.Fill(p["DefaultValue"].ToString(), context);
+            var values = properties.ToDictionary(p => p[s.Name].ToString(), p => (object)(!isNew || Util.IsBlank(p["DefaultValue"]) ? null : Module.Fill(p["DefaultValue"].ToString(), context)));
             values = List.Merge(List.Merge(values, List.Values(defaults)), row);
             foreach (var p in properties)
             {
@@ -274,9 +201,7 @@ namespace OBRIVIA.UI
             return new { Name = s.Value, IsNew = isNew, Properties = properties, Values = values, Html = template == null ? null : Module.Fill(template, values) };
         }
 
-        /// <summary>
-        /// A combo's SQL (protected, else the property's) with its filter and where, and its checked value and display fields.
-        /// </summary>
+        /// <summary>A combo's SQL (protected, else the property's) with its filter and where, and its value and display fields.</summary>
         private static (Source, string, string, string) Combo(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string additionalWhere, string valueField)
         {
             var s = Of(mode, objectName);
@@ -288,9 +213,10 @@ namespace OBRIVIA.UI
                 List.Id(valueField ?? property?["ValueField"]?.ToString() ?? "Value"), List.Id(property?["DisplayField"]?.ToString() ?? "Text"));
         }
 
-        /// <summary>
-        /// Runs the rules of a property's dependencies on the values, in order (a value set feeds the next rules).
-        /// </summary>
+        private static List<Dictionary<string, object>> ViewRows(string objectName, string viewName, string where, object parameters)
+            => SQLUtilities.GetRows($"SELECT * FROM ({List.ViewSQL(objectName, viewName)}) AS ViewRows{where}", Of("object", objectName).Conn, parameters);
+
+        /// <summary>Runs the rules of a property's dependencies on the values, in order (a value set feeds the next rules).</summary>
         private static List<Dictionary<string, object>> Apply(Source s, object rules, Dictionary<string, object> values, bool setValues)
         {
             var changes = new List<Dictionary<string, object>>();
@@ -309,18 +235,11 @@ namespace OBRIVIA.UI
             return changes;
         }
 
-        private static string Rules(object dependencies)
-        {
-            string json = dependencies == null ? null : dependencies as string ?? JsonSerializer.Serialize(dependencies);
-            return json == null || JsonNode.Parse(json) is JsonArray ? json : throw new LocalizedException("Dependencies must be a JSON array");
-        }
-
         private static Dictionary<string, object> AddProperty(string objectName, string propertyName, string descrip, string type, int detached)
         {
             if (string.IsNullOrWhiteSpace(propertyName)) throw new LocalizedException("Empty property name");
-            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, OrderNum, PositionY) VALUES (@objectName::text, @propertyName, @descrip, @type, @detached,"
-                + " (SELECT coalesce(max(OrderNum), 0) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName), (SELECT coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName))"
-                + " ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
+            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, OrderNum, PositionY) SELECT @objectName::text, @propertyName, @descrip, @type, @detached,"
+                + " coalesce(max(OrderNum), 0) + 1, coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
             return added > 0 ? Property(Of("object", objectName), propertyName) : throw new LocalizedException($"Property {propertyName} exists");
         }
 
@@ -337,17 +256,5 @@ namespace OBRIVIA.UI
         private static string TypeOf(string dataType)
             => Regex.IsMatch(dataType, "^(int|integer|bigint|smallint|serial)$") ? "int" : Regex.IsMatch(dataType, "^(numeric|real|double|money)") ? "decimal"
                 : dataType == "boolean" ? "bool" : Regex.IsMatch(dataType, "^(date|timestamp)") ? "date" : "text";
-
-        private static List<Dictionary<string, object>> Rows(string conn, string sql, object parameters = null)
-        {
-            using var dataManager = new DataManager(conn);
-            return dataManager.Rows(sql, parameters);
-        }
-
-
-        private static object Config(Source s)
-        {
-            return new { s.Definition, Properties = Properties(s) };
-        }
     }
 }

@@ -1,13 +1,22 @@
 namespace OBRIVIA.Backend.Models.ui
 {
-    /// <summary>
-    /// Requests of the EditController.
-    /// </summary>
+    /// <summary>Requests of the EditController.</summary>
     public static class EditControllerModel
     {
-        public class GetProcessParamsTemplate
+        public class GetEditConfig
         {
             public string ObjectName { get; set; }
+        }
+
+        public class GetNewProperties : GetEditConfig { }
+
+        public class GetPropertyBasicConfig : GetEditConfig
+        {
+            public string PropertyName { get; set; }
+        }
+
+        public class GetProcessParamsTemplate : GetEditConfig
+        {
             public string ObjectWhere { get; set; }
             public string ModuleName { get; set; }
             public object Defaults { get; set; }
@@ -25,11 +34,9 @@ namespace OBRIVIA.Backend.Models.ui
             public bool Clone { get; set; }
         }
 
-        public class GetComboData
+        public class GetComboData : GetPropertyBasicConfig
         {
             public string Mode { get; set; }
-            public string ObjectName { get; set; }
-            public string PropertyName { get; set; }
             public string CryptedSql { get; set; }
             public string CryptedFilter { get; set; }
             public object Value { get; set; }
@@ -42,9 +49,8 @@ namespace OBRIVIA.Backend.Models.ui
             public string SQLValueField { get; set; }
         }
 
-        public class GetComboTextByView
+        public class GetComboTextByView : GetEditConfig
         {
-            public string ObjectName { get; set; }
             public string ViewName { get; set; }
             public string ValueField { get; set; }
             public object Value { get; set; }
@@ -61,13 +67,9 @@ namespace OBRIVIA.Backend.Models.ui
             public bool HasSecurityObject { get; set; }
         }
 
-        /// <summary>
-        /// A property's place on the form; ObjectName names the object, process or report (by the request's Mode).
-        /// </summary>
-        public class PropertyLayout
+        /// <summary>A property's place on the form; ObjectName names the object, process or report (by the request's Mode).</summary>
+        public class PropertyLayout : GetPropertyBasicConfig
         {
-            public string ObjectName { get; set; }
-            public string PropertyName { get; set; }
             public int PositionX { get; set; }
             public int PositionY { get; set; }
             public int Width { get; set; }
@@ -90,19 +92,7 @@ namespace OBRIVIA.Backend.Models.ui
 
         public class InsertPlaceHolder : InsertSeparator { }
 
-        public class GetNewProperties
-        {
-            public string ObjectName { get; set; }
-        }
-
-        public class GetEditConfig : GetNewProperties { }
-
-        public class GetPropertyBasicConfig : GetNewProperties
-        {
-            public string PropertyName { get; set; }
-        }
-
-        public class AddNewFields : GetNewProperties
+        public class AddNewFields : GetEditConfig
         {
             public string FieldName { get; set; }
             public string FieldType { get; set; }
@@ -121,37 +111,14 @@ namespace OBRIVIA.Backend.Models.ui
             public string Type { get; set; }
         }
 
-        public class AddNewProperties : GetNewProperties
+        public class AddNewProperties : GetEditConfig
         {
             public List<NewProperty> Properties { get; set; }
         }
 
-        /// <summary>
-        /// A form's property and its current values (Properties: {"Field": value}).
-        /// </summary>
-        public class ProcessDependencies
+        /// <summary>A row of an editable list: its object, an id the client gives it and its values ({"Field": value}).</summary>
+        public class ObjectRowDependency : GetEditConfig
         {
-            public string ObjectName { get; set; }
-            public string ProcessName { get; set; }
-            public string ReportName { get; set; }
-            public string PropertyName { get; set; }
-            public object Properties { get; set; }
-        }
-
-        public class ValidateProperty : ProcessDependencies { }
-
-        public class ProcessAllDependencies : ProcessDependencies
-        {
-            public bool IsNew { get; set; }
-            public bool IsView { get; set; }
-        }
-
-        /// <summary>
-        /// A row of an editable list: its object, an id the client gives it and its values.
-        /// </summary>
-        public class ObjectRowDependency
-        {
-            public string ObjectName { get; set; }
             public string RowId { get; set; }
             public object Properties { get; set; }
         }
@@ -161,25 +128,16 @@ namespace OBRIVIA.Backend.Models.ui
             public List<ObjectRowDependency> ObjectRowDependency { get; set; }
         }
 
-        public class ProcessFilterDependencies
+        public class ProcessFilterDependencies : GetPropertyBasicConfig
         {
             public string SearchId { get; set; }
-            public string ObjectName { get; set; }
             public string PropertyObjectName { get; set; }
-            public string PropertyName { get; set; }
             public object Properties { get; set; }
         }
 
-        public class SaveDependenciesConfig : ProcessDependencies
-        {
-            public object Dependencies { get; set; }
-        }
-
-        public class SaveFilterDependenciesConfig
+        public class SaveFilterDependenciesConfig : GetPropertyBasicConfig
         {
             public string SearchId { get; set; }
-            public string ObjectName { get; set; }
-            public string PropertyName { get; set; }
             public object Dependencies { get; set; }
         }
 
@@ -191,6 +149,27 @@ namespace OBRIVIA.Backend.Models.ui
         public class GetReportParamsConfig
         {
             public string ReportName { get; set; }
+        }
+
+        /// <summary>A form's property (of an object, process or report) and its values ({"Field": value}).</summary>
+        public class ProcessDependencies : GetPropertyBasicConfig
+        {
+            public string ProcessName { get; set; }
+            public string ReportName { get; set; }
+            public object Properties { get; set; }
+        }
+
+        public class ValidateProperty : ProcessDependencies { }
+
+        public class ProcessAllDependencies : ProcessDependencies
+        {
+            public bool IsNew { get; set; }
+            public bool IsView { get; set; }
+        }
+
+        public class SaveDependenciesConfig : ProcessDependencies
+        {
+            public object Dependencies { get; set; }
         }
     }
 }

@@ -1,19 +1,21 @@
 namespace OBRIVIA.Backend.Models.ui
 {
-    /// <summary>
-    /// Requests of the ListController.
-    /// </summary>
+    /// <summary>Requests of the ListController.</summary>
     public static class ListControllerModel
     {
-        public class GetSearch
+        public class GetBagPage
         {
             public string ObjectName { get; set; }
             public string ObjectWhere { get; set; }
+            public string AdditionalWhere { get; set; }
+        }
+
+        public class GetSearch : GetBagPage
+        {
             public string ModuleName { get; set; }
             public string PageName { get; set; }
             public int Page { get; set; }
             public string OrderInfo { get; set; }
-            public string AdditionalWhere { get; set; }
             public string Mode { get; set; }
             public string SearchId { get; set; }
             public object FilterValues { get; set; }
@@ -43,13 +45,6 @@ namespace OBRIVIA.Backend.Models.ui
             public int Page { get; set; }
             public int PageSize { get; set; }
             public List<object> RemoveKeys { get; set; }
-        }
-
-        public class GetBagPage
-        {
-            public string ObjectName { get; set; }
-            public string ObjectWhere { get; set; }
-            public string AdditionalWhere { get; set; }
         }
 
         public class LoadFilters

@@ -1,8 +1,6 @@
 namespace OBRIVIA.Backend.Models.ui
 {
-    /// <summary>
-    /// Requests of the MasterTableController.
-    /// </summary>
+    /// <summary>Requests of the MasterTableController.</summary>
     public static class MasterTableControllerModel
     {
         public class GetSettings

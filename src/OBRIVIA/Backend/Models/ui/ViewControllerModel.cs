@@ -1,8 +1,6 @@
 namespace OBRIVIA.Backend.Models.ui
 {
-    /// <summary>
-    /// Requests of the ViewController.
-    /// </summary>
+    /// <summary>Requests of the ViewController.</summary>
     public static class ViewControllerModel
     {
         public class GetViewTemplate
