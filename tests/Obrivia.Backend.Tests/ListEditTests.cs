@@ -62,7 +62,7 @@ namespace Obrivia.Backend.Tests
         public void DesignerAndDependencies()
         {
             MakeObject("A5D");
-            Assert.Equal("id", Post("Edit/GetNewProperties", new { ObjectName = "A5D" }).AsArray().Single()["propertyname"].ToString());
+            Assert.Equal("id", Post("Edit/GetNewProperties", new { ObjectName = "A5D" }).AsArray().Single()["PropertyName"].ToString());
             Assert.Equal("text", Get("Edit/AddNewFields", new { ObjectName = "A5D", FieldName = "Notes", FieldType = "varchar(200)" }, "type"));
             Assert.Equal(DBNull.Value, fixture.Sql("SELECT Notes FROM dbo.A5D"));
             Assert.Equal("1", Get("Edit/AddNewDetachedProperty", new { ObjectName = "A5D", PropertyName = "Total", PropertyLabel = "Total amount" }, "detached"));

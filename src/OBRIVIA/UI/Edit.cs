@@ -1,3 +1,4 @@
+using System.Data;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using OBRIVIA.Data;
@@ -9,7 +10,7 @@ using static OBRIVIA.Backend.Models.ui.EditControllerModel;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>Edit forms of objects, process and report parameters (by mode "process", "report", else object): templates, combos, designer, dependencies, configurations.</summary>
+    /// <summary>Edit forms of objects, processes and reports (by mode): templates, combos, designer, dependencies.</summary>
     public static class Edit
     {
         private record Source(string Table, string Owner, string Name, string Value, Dictionary<string, object> Definition)
@@ -17,7 +18,7 @@ namespace OBRIVIA.UI
             public string Conn => Definition.GetValueOrDefault("ConnStringId")?.ToString() ?? "DataConnectionString";
         }
 
-        /// <summary>The form of an object: properties, layout and the row's values (a new row's defaults when no where; a copy without keys when cloning).</summary>
+        /// <summary>An object's form: properties, values (defaults when new; no keys when cloning) and template.</summary>
         public static object GetEditTemplate(string objectName, string objectWhere, string moduleName, object defaults, string templateId, bool clone)
         {
             var entity = string.IsNullOrWhiteSpace(objectWhere) ? null : new EntityObject(objectName, objectWhere);
@@ -26,33 +27,33 @@ namespace OBRIVIA.UI
             return Form(Of("object", objectName), entity?.Values, defaults, entity?.Values, entity == null || clone, template);
         }
 
-        /// <summary>The form of a report's parameters, defaults filled from the current object's row.</summary>
+        /// <summary>The form of a report's parameters.</summary>
         public static object GetReportParamsTemplate(string objectName, string objectWhere, string moduleName, string reportName, object defaults)
             => Form(Of("report", reportName), null, defaults, Module.CurrentRow(objectName, objectWhere), true);
 
-        /// <summary>The form of a process's parameters, defaults filled from the current object's row.</summary>
+        /// <summary>The form of a process's parameters.</summary>
         public static object GetProcessParamsTemplate(string objectName, string objectWhere, string moduleName, string processName, object defaults)
             => Form(Of("process", processName), null, defaults, Module.CurrentRow(objectName, objectWhere), true);
 
-        /// <summary>A page of a combo's rows (the property's SQL or a protected SQL) whose display field contains the value.</summary>
+        /// <summary>A page of a combo's rows whose text contains the value.</summary>
         public static List<Dictionary<string, object>> GetComboData(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, object value, int page, string additionalWhere)
         {
             var (s, sql, _, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, null);
             return SQLUtilities.GetRows($"{sql}{(Util.IsBlank(value) ? "" : $" AND {display}::text ILIKE @like")} LIMIT 50 OFFSET {page * 50}", s.Conn, new { like = $"%{value}%" });
         }
 
-        /// <summary>The display text of a combo's value.</summary>
+        /// <summary>The text of a combo's value.</summary>
         public static string GetComboText(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string value, int page, string additionalWhere, string sqlValueField)
         {
             var (s, sql, valueField, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, sqlValueField);
             return SQLUtilities.GetRows($"SELECT {display} AS Text FROM ({sql}) AS ComboText WHERE {valueField}::text = @value", s.Conn, new { value }).FirstOrDefault()?["Text"]?.ToString();
         }
 
-        /// <summary>The row of an object's view whose value field holds the value (null when none).</summary>
+        /// <summary>The row of a view whose value field holds the value.</summary>
         public static Dictionary<string, object> GetComboTextByView(string objectName, string viewName, string valueField, object value)
             => ViewRows(objectName, viewName, $" WHERE {List.Id(valueField)}::text = @value", new { value = $"{value}" }).FirstOrDefault();
 
-        /// <summary>A page of an object's view rows whose display field contains the value, with an additional where and filter.</summary>
+        /// <summary>A page of a view's rows whose display field contains the value.</summary>
         public static List<Dictionary<string, object>> GetComboDataView(string objectName, string viewName, string displayField, object value, int page, string pageSize, string additionalWhere,
             string sqlFilter, string cnnString, bool hasSecurityObject)
         {
@@ -61,7 +62,7 @@ namespace OBRIVIA.UI
             return ViewRows(objectName, viewName, $"{where} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
         }
 
-        /// <summary>Stores the designer's positions and sizes of properties.</summary>
+        /// <summary>Stores properties' positions and sizes.</summary>
         public static bool ResizeProperties(string mode, List<PropertyLayout> properties)
         {
             foreach (var property in properties ?? [])
@@ -72,41 +73,38 @@ namespace OBRIVIA.UI
             return true;
         }
 
-        /// <summary>Inserts a separator above or below a property; answers its name.</summary>
+        /// <summary>Inserts a separator; answers its name.</summary>
         public static string InsertSeparator(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "separator");
 
-        /// <summary>Inserts a placeholder above or below a property; answers its name.</summary>
+        /// <summary>Inserts a placeholder; answers its name.</summary>
         public static string InsertPlaceHolder(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "placeholder");
 
-        /// <summary>The columns of an object's table that have no property yet, with the property type they would get.</summary>
+        /// <summary>The table's columns with no property yet.</summary>
         public static List<Dictionary<string, object>> GetNewProperties(string objectName)
         {
             var s = Of("object", objectName);
-            var existing = Properties(s).Select(p => p["PropertyName"].ToString().ToLower()).ToHashSet();
-            string[] table = s.Definition["TableName"].ToString().ToLower().Split('.');
-            return SQLUtilities.GetRows("SELECT column_name AS PropertyName, data_type AS DataType FROM information_schema.columns WHERE table_schema = @schema AND table_name = @table ORDER BY ordinal_position",
-                    s.Conn, new { schema = table.Length > 1 ? table[0] : "dbo", table = table[^1] })
-                .Where(c => !existing.Contains(c["PropertyName"].ToString())).Select(c => { c["Type"] = TypeOf(c["DataType"].ToString()); return c; }).ToList();
+            var existing = Properties(s).Select(p => p["PropertyName"].ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new Dictionary<string, object> { ["PropertyName"] = c.ColumnName, ["Type"] = TypeOf(c) }).ToList();
         }
 
-        /// <summary>Adds a column (of a SQL type) to the object's table and its property.</summary>
+        /// <summary>Adds a column to the object's table and its property.</summary>
         public static Dictionary<string, object> AddNewFields(string objectName, string fieldName, string fieldType, string tableName)
         {
             var s = Of("object", objectName);
             if (!Regex.IsMatch(fieldType ?? "", @"^\w+( \w+)?(\(\d+(,\d+)?\))?$")) throw new LocalizedException($"Invalid type {fieldType}");
             SQLUtilities.ExecuteNonQuery($"ALTER TABLE {s.Definition["TableName"]} ADD COLUMN {List.Id(fieldName)} {fieldType}", s.Conn);
-            return AddProperty(objectName, fieldName, fieldName, TypeOf(fieldType.ToLower()), 0);
+            return AddProperty(objectName, fieldName, fieldName, TypeOf(Columns(s)[fieldName]), 0);
         }
 
-        /// <summary>Adds a property with no column behind it.</summary>
+        /// <summary>Adds a property with no column.</summary>
         public static Dictionary<string, object> AddNewDetachedProperty(string objectName, string propertyName, string propertyLabel)
             => AddProperty(objectName, propertyName, propertyLabel, "text", 1);
 
-        /// <summary>Adds properties for columns of the object's table (as GetNewProperties answers them); answers how many.</summary>
+        /// <summary>Adds properties for columns; answers how many.</summary>
         public static int AddNewProperties(string objectName, List<NewProperty> properties)
             => (properties ?? []).Select(p => AddProperty(objectName, p.PropertyName, p.Descrip ?? p.PropertyName, p.Type ?? "text", 0)).ToList().Count;
 
-        /// <summary>The changes (values on a new form, visibility, combo SQL) that the dependencies of every property set, from the form's values.</summary>
+        /// <summary>The changes that the dependencies of every property set.</summary>
         public static List<Dictionary<string, object>> ProcessAllDependencies(string objectName, string processName, string reportName, bool isNew, bool isView, object properties)
         {
             var s = Of(objectName, processName, reportName);
@@ -114,23 +112,23 @@ namespace OBRIVIA.UI
             return Properties(s).SelectMany(p => Apply(s, p["Dependencies"], values, isNew && !isView)).ToList();
         }
 
-        /// <summary>The dependencies' changes of each row of an editable list.</summary>
+        /// <summary>The dependencies' changes of each row of a list.</summary>
         public static object ProcessAllListDependencies(List<ObjectRowDependency> objectRowDependency)
             => (objectRowDependency ?? []).Select(row => new { row.RowId, Changes = ProcessAllDependencies(row.ObjectName, null, null, false, false, row.Properties) }).ToList();
 
-        /// <summary>The changes that a change of one property sets on others.</summary>
+        /// <summary>The changes that a change of one property sets.</summary>
         public static List<Dictionary<string, object>> ProcessDependencies(string objectName, string processName, string reportName, string propertyName, object properties)
         {
             var s = Of(objectName, processName, reportName);
             return Apply(s, Property(s, propertyName)["Dependencies"], List.Values(properties), true);
         }
 
-        /// <summary>The changes that a change of a search form's property sets on others.</summary>
+        /// <summary>The changes that a change of a search form's property sets.</summary>
         public static List<Dictionary<string, object>> ProcessFilterDependencies(string searchId, string objectName, string propertyObjectName, string propertyName, object properties)
             => Apply(Of("object", objectName), SQLUtilities.GetValueSQL("SELECT Dependencies FROM dbo.FilterDependencies WHERE SearchId = @searchId AND ObjectName IN (@objectName, @propertyObjectName) AND PropertyName = @propertyName",
                 parameters: new { searchId = searchId ?? "", objectName, propertyObjectName = propertyObjectName ?? objectName, propertyName }), List.Values(properties), true);
 
-        /// <summary>Checks a property's value: required, then its ValidatorSQL (which answers a message when the value is wrong).</summary>
+        /// <summary>Checks a value: required, then ValidatorSQL (a message when wrong).</summary>
         public static object ValidateProperty(string objectName, string processName, string reportName, string propertyName, object properties)
         {
             var s = Of(objectName, processName, reportName);
@@ -154,13 +152,13 @@ namespace OBRIVIA.UI
             => SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.FilterDependencies VALUES (@searchId, @objectName, @propertyName, @rules) ON CONFLICT (SearchId, ObjectName, PropertyName) DO UPDATE SET Dependencies = excluded.Dependencies",
                 parameters: new { searchId = searchId ?? "", objectName, propertyName, rules = dependencies?.ToString() }) > 0;
 
-        /// <summary>An object's definition and all its properties as stored.</summary>
+        /// <summary>An object's definition and properties.</summary>
         public static object GetEditConfig(string objectName) => Config(Of("object", objectName));
 
-        /// <summary>A process's definition and all its parameters as stored.</summary>
+        /// <summary>A process's definition and parameters.</summary>
         public static object GetProcessParamsConfig(string processName) => Config(Of("process", processName));
 
-        /// <summary>A report's definition and all its parameters as stored.</summary>
+        /// <summary>A report's definition and parameters.</summary>
         public static object GetReportParamsConfig(string reportName) => Config(Of("report", reportName));
 
         /// <summary>A property as stored.</summary>
@@ -185,7 +183,6 @@ namespace OBRIVIA.UI
 
         private static object Config(Source s) => new { s.Definition, Properties = Properties(s) };
 
-        /// <summary>The properties, values (a new row's defaults from the context row, then the request's, then the row) and template; combo SQL goes out protected, no stored SQL else.</summary>
         private static object Form(Source s, Dictionary<string, object> row, object defaults, Dictionary<string, object> context, bool isNew, string template = null)
         {
             var properties = Properties(s);
@@ -201,7 +198,6 @@ namespace OBRIVIA.UI
             return new { Name = s.Value, IsNew = isNew, Properties = properties, Values = values, Html = template == null ? null : Module.Fill(template, values) };
         }
 
-        /// <summary>A combo's SQL (protected, else the property's) with its filter and where, and its value and display fields.</summary>
         private static (Source, string, string, string) Combo(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string additionalWhere, string valueField)
         {
             var s = Of(mode, objectName);
@@ -216,7 +212,6 @@ namespace OBRIVIA.UI
         private static List<Dictionary<string, object>> ViewRows(string objectName, string viewName, string where, object parameters)
             => SQLUtilities.GetRows($"SELECT * FROM ({List.ViewSQL(objectName, viewName)}) AS ViewRows{where}", Of("object", objectName).Conn, parameters);
 
-        /// <summary>Runs the rules of a property's dependencies on the values, in order (a value set feeds the next rules).</summary>
         private static List<Dictionary<string, object>> Apply(Source s, object rules, Dictionary<string, object> values, bool setValues)
         {
             var changes = new List<Dictionary<string, object>>();
@@ -253,8 +248,15 @@ namespace OBRIVIA.UI
             return newName;
         }
 
-        private static string TypeOf(string dataType)
-            => Regex.IsMatch(dataType, "^(int|integer|bigint|smallint|serial)$") ? "int" : Regex.IsMatch(dataType, "^(numeric|real|double|money)") ? "decimal"
-                : dataType == "boolean" ? "bool" : Regex.IsMatch(dataType, "^(date|timestamp)") ? "date" : "text";
+        private static DataColumnCollection Columns(Source s) => List.Columns(s.Definition["TableName"].ToString(), s.Conn);
+
+        private static string TypeOf(DataColumn column) => Type.GetTypeCode(column.DataType) switch
+        {
+            TypeCode.Int16 or TypeCode.Int32 or TypeCode.Int64 => "int",
+            TypeCode.Decimal or TypeCode.Double or TypeCode.Single => "decimal",
+            TypeCode.Boolean => "bool",
+            TypeCode.DateTime => "date",
+            _ => "text"
+        };
     }
 }

@@ -1,3 +1,4 @@
+using System.Data;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -10,10 +11,10 @@ using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>Lists of an object's rows: pages, counts, searches, bags and saved filters.</summary>
+    /// <summary>Lists of an object's rows: pages, counts, searches, bags, saved filters.</summary>
     public static class List
     {
-        /// <summary>A page of an object's rows (its table or a view) with count, groups, the rows rendered and the protected SQL of later pages.</summary>
+        /// <summary>A page of an object's rows with count, groups, HTML and the protected SQL of later pages.</summary>
         public static object GetList(string objectName, string objectWhere, string moduleName, string pageName, int page, string orderInfo, string additionalWhere, string mode,
             string searchId, object filterValues, string templateId = null, string viewId = null, int pageSize = 0, string presetId = null, string groupsInfo = null, object defaults = null)
         {
@@ -30,7 +31,7 @@ namespace OBRIVIA.UI
             return list;
         }
 
-        /// <summary>The search form of an object: searchable properties of the objects on its table, its saved searches and its first rows.</summary>
+        /// <summary>The search form: searchable properties, saved searches and first rows.</summary>
         public static object GetSearch(string objectName, string objectWhere, string moduleName, string pageName, int page, string orderInfo, string additionalWhere, string mode, string searchId, object filterValues)
             => new
             {
@@ -41,7 +42,7 @@ namespace OBRIVIA.UI
                 List = GetList(objectName, objectWhere, moduleName, pageName, page, orderInfo, additionalWhere, mode, searchId, filterValues)
             };
 
-        /// <summary>Another page of a list from its protected SQL, with filter values, leaving out the rows of some keys.</summary>
+        /// <summary>Another page from the protected SQL, with filters, without some keys.</summary>
         public static object GetPageList(string objectName, string cryptedSql, int page, int pageSize, List<object> removeKeys, object filters, string moduleName, string pageName)
         {
             var module = string.IsNullOrEmpty(moduleName) ? null : new Module(moduleName);
@@ -49,11 +50,11 @@ namespace OBRIVIA.UI
             return Page(objectName, sql, new { removed = (removeKeys ?? []).Select(k => $"{k}").ToArray() }, page, pageSize, module, module?["Template"]);
         }
 
-        /// <summary>The count of a list from its protected SQL, with filter values.</summary>
+        /// <summary>The count from the protected SQL, with filters.</summary>
         public static int GetCount(string objectName, string cryptedSql, object filters, string moduleName, string pageName)
             => Convert.ToInt32(Rows(objectName, "SELECT count(*) AS Count " + From(objectName, cryptedSql, filters))[0]["Count"]);
 
-        /// <summary>The rows of an object that the user picked into its bag.</summary>
+        /// <summary>The rows in the user's bag.</summary>
         public static List<Dictionary<string, object>> GetBagPage(string objectName, string objectWhere, string additionalWhere)
         {
             var keys = SQLUtilities.GetRows("SELECT KeyValue FROM dbo.Bags WHERE UserId = @userId AND ObjectName = @objectName", parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId, objectName })
@@ -67,10 +68,10 @@ namespace OBRIVIA.UI
             => SQLUtilities.GetRows("SELECT FilterId, ObjectName, FilterName, UserId FROM dbo.SavedFilters WHERE ObjectName = @collectionName AND (UserId IS NULL OR UserId = @userId) ORDER BY FilterName",
                 parameters: new { collectionName, userId = GlobalVars.ConfToken.UserSecurity.UserId });
 
-        /// <summary>SQL protected for the client, bound to a name: only this server reads it back.</summary>
+        /// <summary>SQL protected for the client, bound to a name.</summary>
         public static string Protect(string name, string sql) => Protector(name).Protect(sql);
 
-        /// <summary>The SQL of a protected text; a text not protected here for that name (tampered) is refused.</summary>
+        /// <summary>The SQL of a protected text; a tampered one is refused.</summary>
         public static string Unprotect(string name, string text)
         {
             try
@@ -83,22 +84,19 @@ namespace OBRIVIA.UI
             }
         }
 
-        /// <summary>" WHERE (a) AND (b)" of the conditions that are not blank, or "".</summary>
+        /// <summary>" WHERE (a) AND (b)" of the conditions not blank, or "".</summary>
         public static string Where(params string[] conditions)
-        {
-            var given = conditions.Where(c => !string.IsNullOrWhiteSpace(c)).Select(c => $"({c})").ToList();
-            return given.Count == 0 ? "" : " WHERE " + string.Join(" AND ", given);
-        }
+            => string.Concat(conditions.Where(c => !string.IsNullOrWhiteSpace(c)).Select((c, i) => $"{(i == 0 ? " WHERE" : " AND")} ({c})"));
 
-        /// <summary>A name (or a comma list of names when list) checked to be plain identifiers.</summary>
+        /// <summary>A name (or a comma list) checked to be plain identifiers.</summary>
         public static string Id(string name, bool list = false)
             => name == null || Regex.IsMatch(name, list ? @"^\s*\w+(\s*,\s*\w+)*\s*$" : @"^\w+$") ? name : throw new LocalizedException($"Invalid name {name}");
 
-        /// <summary>A JSON object (text or element) as a dictionary of its values as text.</summary>
+        /// <summary>A JSON object as a dictionary of texts.</summary>
         public static Dictionary<string, object> Values(object json)
             => (Util.IsBlank(json) ? new JsonObject() : JsonNode.Parse(json.ToString()).AsObject()).ToDictionary(p => p.Key, p => (object)p.Value?.ToString(), StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>The values of a row over others (defaults), names case-insensitive.</summary>
+        /// <summary>The values of a row over others.</summary>
         public static Dictionary<string, object> Merge(IDictionary<string, object> under, IDictionary<string, object> over)
         {
             var merged = new Dictionary<string, object>(under ?? new Dictionary<string, object>(), StringComparer.OrdinalIgnoreCase);
@@ -106,16 +104,19 @@ namespace OBRIVIA.UI
             return merged;
         }
 
-        /// <summary>The template of an object by id (dbo.ObjectTemplates), else the module's.</summary>
+        /// <summary>An object's template by id, else the module's.</summary>
         public static string Template(string objectName, string templateId, Module module)
             => string.IsNullOrEmpty(templateId) ? module?["Template"]
                 : SQLUtilities.GetValueSQL("SELECT Template FROM dbo.ObjectTemplates WHERE ObjectName = @objectName AND TemplateId = @templateId", parameters: new { objectName, templateId })?.ToString()
                     ?? throw new LocalizedException($"Template {templateId} not found");
 
-        /// <summary>The SQL of an object's view (dbo.ObjectViews).</summary>
+        /// <summary>The SQL of an object's view.</summary>
         public static string ViewSQL(string objectName, string viewName)
             => SQLUtilities.GetValueSQL("SELECT SQL FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName })?.ToString()
                 ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
+
+        /// <summary>The columns of a table.</summary>
+        public static DataColumnCollection Columns(string table, string conn) => SQLUtilities.ExecuteSqlToDataTable($"SELECT * FROM {table} LIMIT 0", conn).Columns;
 
         private static Dictionary<string, object> Page(string objectName, string sql, object parameters, int page, int pageSize, Module module, string template, Dictionary<string, object> defaults = null)
         {

@@ -1,35 +1,35 @@
+using System.Data;
 using OBRIVIA.Exceptions;
 using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>Master tables (dbo.MasterTables): small tables of schema dbo edited row by row.</summary>
+    /// <summary>Master tables (dbo.MasterTables) edited row by row.</summary>
     public static class MasterTable
     {
-        /// <summary>The master table's row (keys, connection, settings) and its columns.</summary>
+        /// <summary>The master table's row and its columns.</summary>
         public static object GetSettings(string tableName)
         {
             var definition = Definition(tableName);
-            definition["Columns"] = Rows(definition, "SELECT column_name AS ColumnName, data_type AS DataType, is_nullable AS Nullable FROM information_schema.columns"
-                + " WHERE table_schema = 'dbo' AND table_name = lower(@tableName) ORDER BY ordinal_position", new { tableName });
+            definition["Columns"] = List.Columns("dbo." + tableName, definition["ConnStringId"].ToString()).Cast<DataColumn>().Select(c => new { c.ColumnName, DataType = c.DataType.Name });
             return definition;
         }
 
-        /// <summary>The rows of the master table, by its keys.</summary>
+        /// <summary>The rows of the master table.</summary>
         public static List<Dictionary<string, object>> GetTableData(string tableName)
         {
             var definition = Definition(tableName);
             return Rows(definition, $"SELECT * FROM dbo.{tableName} ORDER BY {definition["KeyFields"]}");
         }
 
-        /// <summary>Inserts a row ({"Column": value}) and answers it.</summary>
+        /// <summary>Inserts a row and answers it.</summary>
         public static Dictionary<string, object> Insert(string tableName, object values)
         {
             var fields = List.Values(values);
             return Rows(Definition(tableName), $"INSERT INTO dbo.{tableName} ({string.Join(",", fields.Keys.Select(k => List.Id(k)))}) VALUES ({string.Join(",", fields.Keys.Select(k => "@" + k))}) RETURNING *", fields)[0];
         }
 
-        /// <summary>Updates the row of the keys with the values and answers it.</summary>
+        /// <summary>Updates the row of the keys and answers it.</summary>
         public static Dictionary<string, object> Update(string tableName, object keys, object values)
         {
             var fields = List.Values(values);
@@ -43,7 +43,6 @@ namespace OBRIVIA.UI
             => SQLUtilities.GetRows("SELECT * FROM dbo.MasterTables WHERE TableName = @tableName", parameters: new { tableName }).FirstOrDefault()
                 ?? throw new LocalizedException($"Master table {tableName} not found");
 
-        /// <summary>Runs the statement on the row of the keys (a missing key matches none) and answers the row; none throws.</summary>
         private static Dictionary<string, object> ByKeys(string tableName, object keys, Dictionary<string, object> parameters, string sql)
         {
             var definition = Definition(tableName);

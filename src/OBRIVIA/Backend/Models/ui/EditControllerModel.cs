@@ -67,7 +67,7 @@ namespace OBRIVIA.Backend.Models.ui
             public bool HasSecurityObject { get; set; }
         }
 
-        /// <summary>A property's place on the form; ObjectName names the object, process or report (by the request's Mode).</summary>
+        /// <summary>ObjectName: an object, process or report, by Mode.</summary>
         public class PropertyLayout : GetPropertyBasicConfig
         {
             public int PositionX { get; set; }
@@ -116,7 +116,6 @@ namespace OBRIVIA.Backend.Models.ui
             public List<NewProperty> Properties { get; set; }
         }
 
-        /// <summary>A row of an editable list: its object, an id the client gives it and its values ({"Field": value}).</summary>
         public class ObjectRowDependency : GetEditConfig
         {
             public string RowId { get; set; }
@@ -151,7 +150,6 @@ namespace OBRIVIA.Backend.Models.ui
             public string ReportName { get; set; }
         }
 
-        /// <summary>A form's property (of an object, process or report) and its values ({"Field": value}).</summary>
         public class ProcessDependencies : GetPropertyBasicConfig
         {
             public string ProcessName { get; set; }
