@@ -180,19 +180,18 @@ INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list o
 INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 
 -- == issue 5: lists, search, edit forms, views, master tables ==
--- Form layout, combos (SQL answering ValueField/DisplayField), validation and dependencies (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}])
--- of object properties, process and report parameters.
+-- Layout, combos, validation and dependencies (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}]) of properties and parameters.
 ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0, ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
     ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
 ALTER TABLE dbo.ProcessParams ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
     ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
 CREATE TABLE dbo.ReportParams (LIKE dbo.ProcessParams INCLUDING ALL);
 ALTER TABLE dbo.ReportParams RENAME ProcessName TO ReportName;
--- Dependencies of a search form's property (SearchId '' when no saved search); templates of lists, views and forms; rows in a user's bag.
+-- Search form dependencies (SearchId '' when none), templates of lists, views and forms, rows in a user's bag.
 CREATE TABLE dbo.FilterDependencies (SearchId text, ObjectName text, PropertyName text, Dependencies text, PRIMARY KEY (SearchId, ObjectName, PropertyName));
 CREATE TABLE dbo.ObjectTemplates (ObjectName text, TemplateId text, Template text NOT NULL, PRIMARY KEY (ObjectName, TemplateId));
 CREATE TABLE dbo.Bags (UserId text, ObjectName text, KeyValue text, PRIMARY KEY (UserId, ObjectName, KeyValue));
--- Master tables (in schema dbo) edited row by row; Settings is a JSON text for the client.
+-- Master tables (in schema dbo) edited row by row; Settings: JSON for the client.
 CREATE TABLE dbo.MasterTables (TableName text PRIMARY KEY, Descrip text, KeyFields text NOT NULL, ConnStringId text DEFAULT 'DataConnectionString', Settings text);
 INSERT INTO dbo.ObjectTemplates VALUES ('Customer', 'view', '<h1>{{Name}}</h1><p>{{City}}</p>'), ('Customers', 'card', '<li>{{Name}} ({{City}})</li>');
 

@@ -13,10 +13,7 @@ namespace OBRIVIA.UI
     /// <summary>Edit forms of objects, processes and reports (by mode): templates, combos, designer, dependencies.</summary>
     public static class Edit
     {
-        private record Source(string Table, string Owner, string Name, string Value, Dictionary<string, object> Definition)
-        {
-            public string Conn => Definition.GetValueOrDefault("ConnStringId")?.ToString() ?? "DataConnectionString";
-        }
+        private record Source(string Table, string Owner, string Name, string Value, Dictionary<string, object> Definition, string Conn);
 
         /// <summary>An object's form: properties, values (defaults when new; no keys when cloning) and template.</summary>
         public static object GetEditTemplate(string objectName, string objectWhere, string moduleName, object defaults, string templateId, bool clone)
@@ -46,7 +43,7 @@ namespace OBRIVIA.UI
         public static string GetComboText(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string value, int page, string additionalWhere, string sqlValueField)
         {
             var (s, sql, valueField, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, sqlValueField);
-            return SQLUtilities.GetRows($"SELECT {display} AS Text FROM ({sql}) AS ComboText WHERE {valueField}::text = @value", s.Conn, new { value }).FirstOrDefault()?["Text"]?.ToString();
+            return SQLUtilities.GetValueSQL($"SELECT {display} FROM ({sql}) AS ComboText WHERE {valueField}::text = @value", s.Conn, new { value })?.ToString();
         }
 
         /// <summary>The row of a view whose value field holds the value.</summary>
@@ -80,11 +77,11 @@ namespace OBRIVIA.UI
         public static string InsertPlaceHolder(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "placeholder");
 
         /// <summary>The table's columns with no property yet.</summary>
-        public static List<Dictionary<string, object>> GetNewProperties(string objectName)
+        public static object GetNewProperties(string objectName)
         {
             var s = Of("object", objectName);
             var existing = Properties(s).Select(p => p["PropertyName"].ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new Dictionary<string, object> { ["PropertyName"] = c.ColumnName, ["Type"] = TypeOf(c) }).ToList();
+            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new { PropertyName = c.ColumnName, Type = TypeOf(c) }).ToList();
         }
 
         /// <summary>Adds a column to the object's table and its property.</summary>
@@ -168,7 +165,7 @@ namespace OBRIVIA.UI
         {
             var (table, owner, ownerTable) = mode?.ToLower() switch { "process" => ("ProcessParams", "ProcessName", "Processes"), "report" => ("ReportParams", "ReportName", "Reports"), _ => ("ObjectProperties", "ObjectName", "Objects") };
             var definition = SQLUtilities.GetRows($"SELECT * FROM dbo.{ownerTable} WHERE {owner} = @name", parameters: new { name }).FirstOrDefault() ?? throw new LocalizedException($"{owner[..^4]} {name} not found");
-            return new Source("dbo." + table, owner, table == "ObjectProperties" ? "PropertyName" : "ParamName", name, definition);
+            return new Source("dbo." + table, owner, table == "ObjectProperties" ? "PropertyName" : "ParamName", name, definition, definition.GetValueOrDefault("ConnStringId")?.ToString() ?? "DataConnectionString");
         }
 
         private static Source Of(string objectName, string processName, string reportName)
@@ -224,7 +221,6 @@ namespace OBRIVIA.UI
                 if (setValues && Sql("ValueSQL") is string valueSql) values[property] = change["Value"] = dataManager.ExecuteScalar(valueSql);
                 if (Sql("VisibleSQL") is string visibleSql) change["Visible"] = Convert.ToBoolean(dataManager.ExecuteScalar(visibleSql));
                 if (Sql("ComboSQL") is string comboSql) change["CryptedSql"] = List.Protect(s.Value, comboSql);
-                if (Sql("ComboFilter") is string comboFilter) change["CryptedFilter"] = List.Protect(s.Value, comboFilter);
                 changes.Add(change);
             }
             return changes;
@@ -233,8 +229,8 @@ namespace OBRIVIA.UI
         private static Dictionary<string, object> AddProperty(string objectName, string propertyName, string descrip, string type, int detached)
         {
             if (string.IsNullOrWhiteSpace(propertyName)) throw new LocalizedException("Empty property name");
-            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, OrderNum, PositionY) SELECT @objectName::text, @propertyName, @descrip, @type, @detached,"
-                + " coalesce(max(OrderNum), 0) + 1, coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
+            int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, PositionY) SELECT @objectName::text, @propertyName, @descrip, @type, @detached,"
+                + " coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
             return added > 0 ? Property(Of("object", objectName), propertyName) : throw new LocalizedException($"Property {propertyName} exists");
         }
 
@@ -250,13 +246,7 @@ namespace OBRIVIA.UI
 
         private static DataColumnCollection Columns(Source s) => List.Columns(s.Definition["TableName"].ToString(), s.Conn);
 
-        private static string TypeOf(DataColumn column) => Type.GetTypeCode(column.DataType) switch
-        {
-            TypeCode.Int16 or TypeCode.Int32 or TypeCode.Int64 => "int",
-            TypeCode.Decimal or TypeCode.Double or TypeCode.Single => "decimal",
-            TypeCode.Boolean => "bool",
-            TypeCode.DateTime => "date",
-            _ => "text"
-        };
+        private static string TypeOf(DataColumn column)
+            => Type.GetTypeCode(column.DataType) switch { >= TypeCode.Int16 and <= TypeCode.UInt64 => "int", >= TypeCode.Single and <= TypeCode.Decimal => "decimal", TypeCode.Boolean => "bool", TypeCode.DateTime => "date", _ => "text" };
     }
 }

@@ -57,10 +57,9 @@ namespace OBRIVIA.UI
         /// <summary>The rows in the user's bag.</summary>
         public static List<Dictionary<string, object>> GetBagPage(string objectName, string objectWhere, string additionalWhere)
         {
-            var keys = SQLUtilities.GetRows("SELECT KeyValue FROM dbo.Bags WHERE UserId = @userId AND ObjectName = @objectName", parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId, objectName })
-                .Select(row => row["KeyValue"].ToString()).ToArray();
+            var keys = SQLUtilities.GetValueSQL("SELECT array_agg(KeyValue) FROM dbo.Bags WHERE UserId = @userId AND ObjectName = @objectName", parameters: new { userId = GlobalVars.ConfToken.UserSecurity.UserId, objectName });
             var entity = new EntityObject(objectName);
-            return Rows(objectName, $"SELECT * FROM {entity.TableName}{Where($"{entity.KeyFields[0]}::text = ANY(@keys)", objectWhere, additionalWhere)}", new { keys });
+            return Rows(objectName, $"SELECT * FROM {entity.TableName}{Where($"{entity.KeyFields[0]}::text = ANY(@keys::text[])", objectWhere, additionalWhere)}", new { keys });
         }
 
         /// <summary>The saved filters of a collection: everyone's and the user's.</summary>

@@ -67,7 +67,6 @@ namespace OBRIVIA.Backend.Models.ui
             public bool HasSecurityObject { get; set; }
         }
 
-        /// <summary>ObjectName: an object, process or report, by Mode.</summary>
         public class PropertyLayout : GetPropertyBasicConfig
         {
             public int PositionX { get; set; }
