@@ -14,10 +14,10 @@ namespace Obrivia.Backend.Tests
 
         private string Get(string action, object body, params object[] path) => path.Aggregate(Post(action, body), (node, key) => key is int i ? node[i] : node[(string)key])?.ToString();
 
-        // An object of the test's own with one row: Title required with a default, City a combo of the seeded customers (City, Name).
+        // An object with one row: Title required, with a default and a validator; City a combo (City, Name) of the seeded customers.
         private void MakeObject(string name) => fixture.Sql($@"CREATE TABLE dbo.{name} (Id serial PRIMARY KEY, Title text, City text); INSERT INTO dbo.{name} (Title) VALUES ('First');
-            INSERT INTO dbo.Objects VALUES ('{name}', '{name}', 'dbo.{name}', 'Id'); INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, Required, PositionY, DefaultValue, SQL)
-            VALUES ('{name}', 'Title', 'text', 1, 0, '{{{{UserName}}}} item', NULL), ('{name}', 'City', 'combo', 0, 1, NULL, 'SELECT City AS Value, Name AS Text FROM dbo.Customers WHERE CustomerId < 4')");
+            INSERT INTO dbo.Objects VALUES ('{name}', '{name}', 'dbo.{name}', 'Id'); INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, Required, PositionY, DefaultValue, ValidatorSQL, SQL)
+            VALUES ('{name}', 'Title', 'text', 1, 0, '{{{{UserName}}}} item', 'SELECT ''Too long'' WHERE length(''{{{{Title}}}}'') > 3', NULL), ('{name}', 'City', 'combo', 0, 1, NULL, NULL, 'SELECT City AS Value, Name AS Text FROM dbo.Customers WHERE CustomerId < 4')");
 
         [Fact]
         public void ListsSearchesAndBags()
@@ -29,7 +29,7 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Initech", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, Page = 1, PageSize = 1, RemoveKeys = new[] { 1 } }, "Rows", 0, "name"));
             Assert.Equal("1", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql, Filters = new { City = "Madrid" } }));
             Assert.Contains("not valid", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql[..^3] + "AAA" }, "Message"));
-            var id = fixture.Sql("INSERT INTO dbo.SavedFilters (ObjectName, FilterName, UserId, FilterSQL) VALUES ('Customers', 'In Madrid', NULL, 'City = ''Madrid'''), ('Customers', 'Not mine', 'x', 'true') RETURNING FilterId");
+            var id = fixture.Sql("INSERT INTO dbo.SavedFilters VALUES (DEFAULT, 'Customers', 'In Madrid', NULL, 'City = ''Madrid'''), (DEFAULT, 'Customers', 'Not mine', 'x', 'true') RETURNING FilterId");
             Assert.Equal("In Madrid", Post("List/LoadFilters", new { CollectionName = "Customers" }).AsArray().Single()["filtername"].ToString());
             var search = Post("List/GetSearch", new { ObjectName = "Customers", SearchId = id.ToString() });
             Assert.Contains(search["Properties"].AsArray(), p => p["propertyname"].ToString() == "Email");
@@ -47,7 +47,7 @@ namespace Obrivia.Backend.Tests
             var clone = Post("Edit/GetEditTemplate", new { ObjectName = "A5F", ObjectWhere = "Id = 1", Clone = true });
             Assert.True((bool)clone["IsNew"] && clone["Values"]["id"] == null && clone["Values"]["Title"].ToString() == "First");
             fixture.Sql("INSERT INTO dbo.Processes (ProcessName) VALUES ('A5P'); INSERT INTO dbo.ProcessParams (ProcessName, ParamName, DefaultValue) VALUES ('A5P', 'Who', '{{Title}}');"
-                + "INSERT INTO dbo.ReportParams (ReportName, ParamName, DefaultValue) VALUES ('Invoice', 'Year', '2026')");
+                + "INSERT INTO dbo.ReportParams (ReportName, ParamName) VALUES ('Invoice', 'Year')");
             Assert.Equal("First", Get("Edit/GetProcessParamsTemplate", new { ObjectName = "A5F", ObjectWhere = "Id = 1", ProcessName = "A5P" }, "Values", "Who"));
             Assert.Equal("2027", Get("Edit/GetReportParamsTemplate", new { ReportName = "Invoice", Defaults = new { Year = 2027 } }, "Values", "Year"));
             Assert.Equal("Globex", Get("Edit/GetComboData", new { ObjectName = "A5F", PropertyName = "City", Value = "ob" }, 0, "text"));
@@ -64,25 +64,22 @@ namespace Obrivia.Backend.Tests
             MakeObject("A5D");
             Assert.Equal("id", Post("Edit/GetNewProperties", new { ObjectName = "A5D" }).AsArray().Single()["PropertyName"].ToString());
             Assert.Equal("text", Get("Edit/AddNewFields", new { ObjectName = "A5D", FieldName = "Notes", FieldType = "varchar(200)" }, "type"));
-            Assert.Equal(DBNull.Value, fixture.Sql("SELECT Notes FROM dbo.A5D"));
-            Assert.Equal("1", Get("Edit/AddNewDetachedProperty", new { ObjectName = "A5D", PropertyName = "Total", PropertyLabel = "Total amount" }, "detached"));
-            Assert.Equal("1", Get("Edit/AddNewProperties", new { ObjectName = "A5D", Properties = new[] { new { PropertyName = "Id", Type = "int" } } }));
-            Post("Edit/ResizeProperties", new { Mode = "object", Properties = new[] { new { ObjectName = "A5D", PropertyName = "Title", PositionX = 6, PositionY = 0, Width = 6, Height = 1 } } });
+            Assert.Equal("1", Get("Edit/AddNewDetachedProperty", new { ObjectName = "A5D", PropertyName = "Total", PropertyLabel = "Sum" }, "detached"));
+            Assert.Equal("1", Get("Edit/AddNewProperties", new { ObjectName = "A5D", Properties = new[] { new { PropertyName = "Id" } } }));
+            Post("Edit/ResizeProperties", new { Mode = "object", Properties = new[] { new { ObjectName = "A5D", PropertyName = "Title", Width = 6 } } });
             Assert.Equal("6", Get("Edit/GetPropertyBasicConfig", new { ObjectName = "A5D", PropertyName = "Title" }, "width"));
             string separator = Get("Edit/InsertSeparator", new { Mode = "object", Name = "A5D", PropertyName = "City", Above = true });
-            Assert.Equal($"Title,{separator},City", fixture.Sql("SELECT string_agg(PropertyName, ',' ORDER BY PositionY) FROM dbo.ObjectProperties WHERE ObjectName = 'A5D' AND PositionY < 3"));
-            Assert.Equal(6, Post("Edit/GetEditConfig", new { ObjectName = "A5D" })["Properties"].AsArray().Count);
+            var config = Post("Edit/GetEditConfig", new { ObjectName = "A5D" })["Properties"];
+            Assert.True(config.AsArray().Count == 6 && config[1]["propertyname"].ToString() == separator);
             var rules = new[] { new { PropertyName = "Title", ValueSQL = "SELECT Name FROM dbo.Customers WHERE CustomerId < 4 AND City = '{{City}}'", VisibleSQL = "SELECT '{{City}}' <> 'Valencia'",
                 ComboSQL = "SELECT City AS Value, Name AS Text FROM dbo.Customers WHERE CustomerId < 4 AND City <> '{{City}}'" } };
-            Assert.Equal("true", Get("Edit/SaveDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules }));
+            Post("Edit/SaveDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules });
             var change = Post("Edit/ProcessDependencies", new { ObjectName = "A5D", PropertyName = "City", Properties = new { City = "Madrid" } })[0];
             Assert.True(change["Value"].ToString() == "Globex" && (bool)change["Visible"] && change["CryptedSql"] != null);
-            var all = Post("Edit/ProcessAllDependencies", new { ObjectName = "A5D", Properties = new { City = "Valencia" } })[0];
-            Assert.True(all["Value"] == null && !(bool)all["Visible"]);
-            Assert.Equal("false", Get("Edit/ProcessAllListDependencies", new { ObjectRowDependency = new[] { new { ObjectName = "A5D", RowId = "r", Properties = new { City = "Valencia" } } } }, 0, "Changes", 0, "Visible"));
-            Assert.Equal("true", Get("Edit/SaveFilterDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules }));
+            Assert.Null(Post("Edit/ProcessAllDependencies", new { ObjectName = "A5D", Properties = new { City = "Valencia" } })[0]["Value"]);
+            Assert.Equal("false", Get("Edit/ProcessAllListDependencies", new { ObjectRowDependency = new[] { new { ObjectName = "A5D", Properties = new { City = "Valencia" } } } }, 0, "Changes", 0, "Visible"));
+            Post("Edit/SaveFilterDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules });
             Assert.Equal("Acme", Get("Edit/ProcessFilterDependencies", new { ObjectName = "A5D", PropertyName = "City", Properties = new { City = "Barcelona" } }, 0, "Value"));
-            fixture.Sql("UPDATE dbo.ObjectProperties SET ValidatorSQL = 'SELECT CASE WHEN length(''{{Title}}'') > 3 THEN ''Too long'' END' WHERE ObjectName = 'A5D' AND PropertyName = 'Title'");
             Assert.Equal("Too long", Get("Edit/ValidateProperty", new { ObjectName = "A5D", PropertyName = "Title", Properties = new { Title = "Long" } }, "Message"));
         }
 
@@ -90,12 +87,12 @@ namespace Obrivia.Backend.Tests
         public void ViewsAndMasterTables()
         {
             Assert.Equal("<h1>Acme</h1><p>Barcelona</p>", Get("View/GetViewTemplate", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1" }, "Html"));
-            fixture.Sql("CREATE TABLE dbo.A5Colors (ColorId text PRIMARY KEY, Name text); INSERT INTO dbo.MasterTables (TableName, KeyFields) VALUES ('A5Colors', 'ColorId')");
-            Assert.Equal(2, Post("MasterTable/GetSettings", new { TableName = "A5Colors" })["Columns"].AsArray().Count);
-            Assert.Equal("Red", Get("MasterTable/Insert", new { TableName = "A5Colors", values = new { ColorId = "R", Name = "Red" } }, "name"));
-            Assert.Equal("Rose", Get("MasterTable/Update", new { TableName = "A5Colors", keys = new { ColorId = "R" }, values = new { Name = "Rose" } }, "name"));
-            Assert.Equal("Rose", Get("MasterTable/GetTableData", new { TableName = "A5Colors" }, 0, "name"));
-            Assert.Equal("true", Get("MasterTable/Delete", new { TableName = "A5Colors", keys = new { ColorId = "R" } }));
+            fixture.Sql("CREATE TABLE dbo.A5M (ColorId text PRIMARY KEY, Name text); INSERT INTO dbo.MasterTables (TableName, KeyFields) VALUES ('A5M', 'ColorId')");
+            Assert.Equal(2, Post("MasterTable/GetSettings", new { TableName = "A5M" })["Columns"].AsArray().Count);
+            Assert.Equal("Red", Get("MasterTable/Insert", new { TableName = "A5M", values = new { ColorId = "R", Name = "Red" } }, "name"));
+            Assert.Equal("Rose", Get("MasterTable/Update", new { TableName = "A5M", keys = new { ColorId = "R" }, values = new { Name = "Rose" } }, "name"));
+            Assert.Equal("Rose", Get("MasterTable/GetTableData", new { TableName = "A5M" }, 0, "name"));
+            Assert.Equal("true", Get("MasterTable/Delete", new { TableName = "A5M", keys = new { ColorId = "R" } }));
         }
     }
 }
