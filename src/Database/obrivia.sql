@@ -181,10 +181,9 @@ INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '
 
 -- == issue 5: lists, search, edit forms, views, master tables ==
 -- Layout, combos, validation and dependencies (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}]) of properties and parameters.
-ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0, ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
-    ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
-ALTER TABLE dbo.ProcessParams ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0, ADD Width int DEFAULT 12, ADD Height int DEFAULT 1,
-    ADD SQL text, ADD ViewName text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text;
+ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0;
+DO $$ BEGIN FOR i IN 1..2 LOOP EXECUTE 'ALTER TABLE dbo.' || (ARRAY['ObjectProperties', 'ProcessParams'])[i] || ' ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0,
+    ADD Width int DEFAULT 12, ADD Height int DEFAULT 1, ADD SQL text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text'; END LOOP; END $$;
 CREATE TABLE dbo.ReportParams (LIKE dbo.ProcessParams INCLUDING ALL);
 ALTER TABLE dbo.ReportParams RENAME ProcessName TO ReportName;
 -- Search form dependencies (SearchId '' when none), templates of lists, views and forms, rows in a user's bag.

@@ -36,7 +36,7 @@ namespace OBRIVIA.UI
         public static List<Dictionary<string, object>> GetComboData(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, object value, int page, string additionalWhere)
         {
             var (s, sql, _, display) = Combo(mode, objectName, propertyName, cryptedSql, cryptedFilter, additionalWhere, null);
-            return SQLUtilities.GetRows($"{sql}{(Util.IsBlank(value) ? "" : $" AND {display}::text ILIKE @like")} LIMIT 50 OFFSET {page * 50}", s.Conn, new { like = $"%{value}%" });
+            return SQLUtilities.GetRows($"{sql} AND {display}::text ILIKE @like LIMIT 50 OFFSET {page * 50}", s.Conn, new { like = $"%{value}%" });
         }
 
         /// <summary>The text of a combo's value.</summary>
@@ -54,7 +54,7 @@ namespace OBRIVIA.UI
         public static List<Dictionary<string, object>> GetComboDataView(string objectName, string viewName, string displayField, object value, int page, string pageSize, string additionalWhere,
             string sqlFilter, string cnnString, bool hasSecurityObject)
         {
-            int size = int.TryParse(pageSize, out int given) && given > 0 ? given : 50;
+            int size = int.Parse(pageSize) is int given and > 0 ? given : 50;
             string where = List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", additionalWhere, sqlFilter);
             return ViewRows(objectName, viewName, $"{where} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
         }
@@ -211,9 +211,8 @@ namespace OBRIVIA.UI
 
         private static List<Dictionary<string, object>> Apply(Source s, object rules, Dictionary<string, object> values, bool setValues)
         {
-            var changes = new List<Dictionary<string, object>>();
             using var dataManager = new DataManager(s.Conn);
-            foreach (var rule in JsonNode.Parse(Util.IsBlank(rules) ? "[]" : rules.ToString(), new JsonNodeOptions { PropertyNameCaseInsensitive = true }).AsArray())
+            return JsonNode.Parse(Util.IsBlank(rules) ? "[]" : rules.ToString(), new JsonNodeOptions { PropertyNameCaseInsensitive = true }).AsArray().Select(rule =>
             {
                 string property = rule["PropertyName"]?.ToString();
                 var change = new Dictionary<string, object> { ["PropertyName"] = property };
@@ -221,16 +220,14 @@ namespace OBRIVIA.UI
                 if (setValues && Sql("ValueSQL") is string valueSql) values[property] = change["Value"] = dataManager.ExecuteScalar(valueSql);
                 if (Sql("VisibleSQL") is string visibleSql) change["Visible"] = Convert.ToBoolean(dataManager.ExecuteScalar(visibleSql));
                 if (Sql("ComboSQL") is string comboSql) change["CryptedSql"] = List.Protect(s.Value, comboSql);
-                changes.Add(change);
-            }
-            return changes;
+                return change;
+            }).ToList();
         }
 
         private static Dictionary<string, object> AddProperty(string objectName, string propertyName, string descrip, string type, int detached)
         {
-            if (string.IsNullOrWhiteSpace(propertyName)) throw new LocalizedException("Empty property name");
             int added = SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Descrip, Type, Detached, PositionY) SELECT @objectName::text, @propertyName, @descrip, @type, @detached,"
-                + " coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName, descrip, type, detached });
+                + " coalesce(max(PositionY), -1) + 1 FROM dbo.ObjectProperties WHERE ObjectName = @objectName ON CONFLICT DO NOTHING", parameters: new { objectName, propertyName = List.Id(propertyName ?? ""), descrip, type, detached });
             return added > 0 ? Property(Of("object", objectName), propertyName) : throw new LocalizedException($"Property {propertyName} exists");
         }
 

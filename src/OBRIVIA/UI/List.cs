@@ -35,7 +35,7 @@ namespace OBRIVIA.UI
         public static object GetSearch(string objectName, string objectWhere, string moduleName, string pageName, int page, string orderInfo, string additionalWhere, string mode, string searchId, object filterValues)
             => new
             {
-                Properties = SQLUtilities.GetRows("SELECT * FROM (SELECT DISTINCT ON (PropertyName) ObjectName, PropertyName, Descrip, Type, OrderNum, ViewName, ValueField, DisplayField FROM dbo.ObjectProperties"
+                Properties = SQLUtilities.GetRows("SELECT * FROM (SELECT DISTINCT ON (PropertyName) ObjectName, PropertyName, Descrip, Type, OrderNum, ValueField, DisplayField FROM dbo.ObjectProperties"
                     + " WHERE ObjectName IN (SELECT b.ObjectName FROM dbo.Objects a JOIN dbo.Objects b USING (TableName) WHERE a.ObjectName = @objectName)"
                     + " AND Searchable = 1 AND Detached = 0 AND Type NOT IN ('separator', 'placeholder')) AS p ORDER BY OrderNum", parameters: new { objectName }),
                 Searches = LoadFilters(objectName),
