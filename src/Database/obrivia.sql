@@ -180,17 +180,17 @@ INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list o
 INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 
 -- == issue 5: lists, search, edit forms, views, master tables ==
--- Layout, combos, validation and dependencies (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}]) of properties and parameters.
+-- Form layout, combos, validation and dependency rules (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}]).
 ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0;
 DO $$ BEGIN FOR i IN 1..2 LOOP EXECUTE 'ALTER TABLE dbo.' || (ARRAY['ObjectProperties', 'ProcessParams'])[i] || ' ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0,
     ADD Width int DEFAULT 12, ADD Height int DEFAULT 1, ADD SQL text, ADD ValueField text, ADD DisplayField text, ADD ValidatorSQL text, ADD Dependencies text'; END LOOP; END $$;
 CREATE TABLE dbo.ReportParams (LIKE dbo.ProcessParams INCLUDING ALL);
 ALTER TABLE dbo.ReportParams RENAME ProcessName TO ReportName;
--- Search form dependencies (SearchId '' when none), templates of lists, views and forms, rows in a user's bag.
+-- Search form dependencies (SearchId '' when none), templates, bags.
 CREATE TABLE dbo.FilterDependencies (SearchId text, ObjectName text, PropertyName text, Dependencies text, PRIMARY KEY (SearchId, ObjectName, PropertyName));
 CREATE TABLE dbo.ObjectTemplates (ObjectName text, TemplateId text, Template text NOT NULL, PRIMARY KEY (ObjectName, TemplateId));
 CREATE TABLE dbo.Bags (UserId text, ObjectName text, KeyValue text, PRIMARY KEY (UserId, ObjectName, KeyValue));
--- Master tables (in schema dbo) edited row by row; Settings: JSON for the client.
+-- Master tables (schema dbo) edited row by row.
 CREATE TABLE dbo.MasterTables (TableName text PRIMARY KEY, Descrip text, KeyFields text NOT NULL, ConnStringId text DEFAULT 'DataConnectionString', Settings text);
 INSERT INTO dbo.ObjectTemplates VALUES ('Customer', 'view', '<h1>{{Name}}</h1><p>{{City}}</p>'), ('Customers', 'card', '<li>{{Name}} ({{City}})</li>');
 

@@ -14,7 +14,7 @@ namespace Obrivia.Backend.Tests
 
         private string Get(string action, object body, params object[] path) => path.Aggregate(Post(action, body), (node, key) => key is int i ? node[i] : node[(string)key])?.ToString();
 
-        // An object with one row: Title required, with a default and a validator; City a combo (City, Name) of the seeded customers.
+        // One row; Title required, with a default and a validator; City a combo of the customers.
         private void MakeObject(string name) => fixture.Sql($@"CREATE TABLE dbo.{name} (Id serial PRIMARY KEY, Title text, City text); INSERT INTO dbo.{name} (Title) VALUES ('First');
             INSERT INTO dbo.Objects VALUES ('{name}', '{name}', 'dbo.{name}', 'Id'); INSERT INTO dbo.ObjectProperties (ObjectName, PropertyName, Type, Required, PositionY, DefaultValue, ValidatorSQL, SQL)
             VALUES ('{name}', 'Title', 'text', 1, 0, '{{{{UserName}}}} item', 'SELECT ''Too long'' WHERE length(''{{{{Title}}}}'') > 3', NULL), ('{name}', 'City', 'combo', 0, 1, NULL, NULL, 'SELECT City AS Value, Name AS Text FROM dbo.Customers WHERE CustomerId < 4')");
@@ -72,7 +72,7 @@ namespace Obrivia.Backend.Tests
             var config = Post("Edit/GetEditConfig", new { ObjectName = "A5D" })["Properties"];
             Assert.True(config.AsArray().Count == 6 && config[1]["propertyname"].ToString() == separator);
             var rules = new[] { new { PropertyName = "Title", ValueSQL = "SELECT Name FROM dbo.Customers WHERE CustomerId < 4 AND City = '{{City}}'", VisibleSQL = "SELECT '{{City}}' <> 'Valencia'",
-                ComboSQL = "SELECT City AS Value, Name AS Text FROM dbo.Customers WHERE CustomerId < 4 AND City <> '{{City}}'" } };
+                ComboSQL = "SELECT City AS Value FROM dbo.Customers" } };
             Post("Edit/SaveDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules });
             var change = Post("Edit/ProcessDependencies", new { ObjectName = "A5D", PropertyName = "City", Properties = new { City = "Madrid" } })[0];
             Assert.True(change["Value"].ToString() == "Globex" && (bool)change["Visible"] && change["CryptedSql"] != null);

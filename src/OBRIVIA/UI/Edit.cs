@@ -10,7 +10,7 @@ using static OBRIVIA.Backend.Models.ui.EditControllerModel;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>Edit forms of objects, processes and reports (by mode): templates, combos, designer, dependencies.</summary>
+    /// <summary>Edit forms of objects, processes and reports: templates, combos, designer, dependencies.</summary>
     public static class Edit
     {
         private record Source(string Table, string Owner, string Name, string Value, Dictionary<string, object> Definition, string Conn);
@@ -55,8 +55,7 @@ namespace OBRIVIA.UI
             string sqlFilter, string cnnString, bool hasSecurityObject)
         {
             int size = int.Parse(pageSize) is int given and > 0 ? given : 50;
-            string where = List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", additionalWhere, sqlFilter);
-            return ViewRows(objectName, viewName, $"{where} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
+            return ViewRows(objectName, viewName, $"{List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", additionalWhere, sqlFilter)} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
         }
 
         /// <summary>Stores properties' positions and sizes.</summary>
@@ -81,7 +80,7 @@ namespace OBRIVIA.UI
         {
             var s = Of("object", objectName);
             var existing = Properties(s).Select(p => p["PropertyName"].ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new { PropertyName = c.ColumnName, Type = TypeOf(c) }).ToList();
+            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new { PropertyName = c.ColumnName, Type = TypeOf(c) });
         }
 
         /// <summary>Adds a column to the object's table and its property.</summary>
@@ -123,7 +122,7 @@ namespace OBRIVIA.UI
         /// <summary>The changes that a change of a search form's property sets.</summary>
         public static List<Dictionary<string, object>> ProcessFilterDependencies(string searchId, string objectName, string propertyObjectName, string propertyName, object properties)
             => Apply(Of("object", objectName), SQLUtilities.GetValueSQL("SELECT Dependencies FROM dbo.FilterDependencies WHERE SearchId = @searchId AND ObjectName IN (@objectName, @propertyObjectName) AND PropertyName = @propertyName",
-                parameters: new { searchId = searchId ?? "", objectName, propertyObjectName = propertyObjectName ?? objectName, propertyName }), List.Values(properties), true);
+                parameters: new { searchId = searchId ?? "", objectName, propertyObjectName, propertyName }), List.Values(properties), true);
 
         /// <summary>Checks a value: required, then ValidatorSQL (a message when wrong).</summary>
         public static object ValidateProperty(string objectName, string processName, string reportName, string propertyName, object properties)
@@ -131,7 +130,7 @@ namespace OBRIVIA.UI
             var s = Of(objectName, processName, reportName);
             var property = Property(s, propertyName);
             var values = List.Values(properties);
-            string message = Convert.ToInt32(property["Required"]) == 1 && Util.IsBlank(values.GetValueOrDefault(propertyName)) ? $"{property["Descrip"] ?? propertyName} is required"
+            string message = $"{property["Required"]}" == "1" && Util.IsBlank(values.GetValueOrDefault(propertyName)) ? $"{property["Descrip"] ?? propertyName} is required"
                 : Util.IsBlank(property["ValidatorSQL"]) ? null : SQLUtilities.GetValueSQL(Module.Fill(property["ValidatorSQL"].ToString(), values, true), s.Conn)?.ToString();
             return new { Valid = Util.IsBlank(message), Message = message };
         }
@@ -192,7 +191,7 @@ namespace OBRIVIA.UI
                 p.Remove("ValidatorSQL");
                 p.Remove("Dependencies");
             }
-            return new { Name = s.Value, IsNew = isNew, Properties = properties, Values = values, Html = template == null ? null : Module.Fill(template, values) };
+            return new { IsNew = isNew, Properties = properties, Values = values, Html = template == null ? null : Module.Fill(template, values) };
         }
 
         private static (Source, string, string, string) Combo(string mode, string objectName, string propertyName, string cryptedSql, string cryptedFilter, string additionalWhere, string valueField)
