@@ -76,11 +76,11 @@ namespace OBRIVIA.UI
         public static string InsertPlaceHolder(string mode, string name, string propertyName, bool above) => InsertRow(mode, name, propertyName, above, "placeholder");
 
         /// <summary>The table's columns with no property yet.</summary>
-        public static object GetNewProperties(string objectName)
+        public static List<NewProperty> GetNewProperties(string objectName)
         {
             var s = Of("object", objectName);
             var existing = Properties(s).Select(p => p["PropertyName"].ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new { PropertyName = c.ColumnName, Type = TypeOf(c) });
+            return Columns(s).Cast<DataColumn>().Where(c => !existing.Contains(c.ColumnName)).Select(c => new NewProperty { PropertyName = c.ColumnName, Type = TypeOf(c) }).ToList();
         }
 
         /// <summary>Adds a column to the object's table and its property.</summary>

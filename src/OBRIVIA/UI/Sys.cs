@@ -37,7 +37,7 @@ namespace OBRIVIA.UI
             values.TryAdd("KeyFields", SQLUtilities.GetValueSQL("SELECT attname FROM pg_attribute WHERE attrelid = to_regclass(@TableName) AND attnum = 1", values["ConnStringId"].ToString(), values)
                 ?? throw new LocalizedException($"Table {values.GetValueOrDefault("TableName")} not found"));
             SQLUtilities.ExecuteNonQuery("INSERT INTO dbo.Objects VALUES (@ObjectName, @Descrip, @TableName, @KeyFields, @ConnStringId)", parameters: values);
-            Edit.AddNewProperties(name, Edit.GetNewProperties(name).Select(c => new NewProperty { PropertyName = c["PropertyName"].ToString(), Type = c["Type"].ToString() }).ToList());
+            Edit.AddNewProperties(name, Edit.GetNewProperties(name));
             return EntityCollection.GetDefinition(name);
         }
 
