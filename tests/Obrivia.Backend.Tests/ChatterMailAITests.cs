@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Net;
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json;
@@ -128,8 +127,7 @@ namespace Obrivia.Backend.Tests
         {
             fixture.Sql($@"INSERT INTO dbo.AspNetUsers (Id, CultureId, RoleId, UserName, NormalizedUserName, EmailConfirmed, PasswordHash, SecurityStamp, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount)
                 SELECT 'id-{userName}', CultureId, RoleId, '{userName}', UPPER('{userName}'), true, PasswordHash, SecurityStamp, false, false, false, 0 FROM dbo.AspNetUsers WHERE UserName = 'demo' ON CONFLICT DO NOTHING");
-            var client = new HttpClient { BaseAddress = new Uri(fixture.BaseUrl + "/api/backend/") };
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn(userName)["access_token"].ToString());
+            var client = fixture.ClientFor(userName, "/api/backend/");
             return (action, body) => JsonNode.Parse(client.PostAsJsonAsync(action, body).Result.Content.ReadAsStringAsync().Result);
         }
     }

@@ -120,8 +120,7 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void LocalizedExceptionIsAnsweredTranslatedWithStackTraceOnlyForAdministrators()
         {
-            var demo = new HttpClient { BaseAddress = new Uri(fixture.BaseUrl) };
-            demo.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", fixture.SignIn("demo")["access_token"].ToString());
+            var demo = fixture.ClientFor("demo");
             var body = new { ModuleName = "NoSuchModule", ObjectName = "Customer", ObjectWhere = "CustomerId = 1" };
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'StackTraceEnabled'");
             try

@@ -43,17 +43,26 @@ namespace Obrivia.Backend.Tests
             start.Environment["Kestrel__Endpoints__Http__Url"] = BaseUrl;
             start.Environment["ASPNETCORE_ENVIRONMENT"] = "Development";
             process = Process.Start(start);
-            Client = new HttpClient { BaseAddress = new Uri(BaseUrl) };
             for (int i = 0; ; i++)
             {
                 try
                 {
-                    if (Client.GetAsync("/swagger/v1/swagger.json").Result.IsSuccessStatusCode) break;
+                    if (new HttpClient().GetAsync(BaseUrl + "/swagger/v1/swagger.json").Result.IsSuccessStatusCode) break;
                 }
                 catch (Exception) when (i < 120) { }
                 Thread.Sleep(500);
             }
-            Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SignIn("admin")["access_token"].ToString());
+            Client = ClientFor("admin");
+        }
+
+        /// <summary>
+        /// A client signed in as a user, based at the given path of the program.
+        /// </summary>
+        public HttpClient ClientFor(string userName, string path = "")
+        {
+            var client = new HttpClient { BaseAddress = new Uri(BaseUrl + path) };
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SignIn(userName)["access_token"].ToString());
+            return client;
         }
 
         /// <summary>
