@@ -51,8 +51,8 @@ namespace Obrivia.Backend.Tests
         {
             string adminId = fixture.Sql("SELECT id FROM dbo.aspnetusers WHERE username = 'admin'").ToString();
             fixture.Sql($"INSERT INTO dbo.Tasks (Title, StartDate, UserId) VALUES ('Mine', '2031-03-02', '{adminId}'), ('Theirs', '2031-03-02', 'someone');"
-                + "INSERT INTO dbo.ObjectViews VALUES ('Tasks', 'Timed', 'Timed', 'SELECT *, ''red'' AS Colour, ''08:15'' AS StartHour FROM dbo.Tasks')");
-            var events = fixture.Post("api/backend/Scheduler/GetSchedulerResult", new { ObjectName = "Tasks", ViewName = "Timed", Start = "2031-03-01", End = "2031-04-01", StartDate = "StartDate",
+                + "INSERT INTO dbo.ObjectViews VALUES ('Tasks', 'Timed', 'Timed', 'SELECT *, ''red'' AS Colour, StartDate::date AS Day, ''08:15''::time AS StartHour FROM dbo.Tasks')");
+            var events = fixture.Post("api/backend/Scheduler/GetSchedulerResult", new { ObjectName = "Tasks", ViewName = "Timed", Start = "2031-03-01", End = "2031-04-01", StartDate = "Day",
                 StartTime = "StartHour", DescripTemplate = "{{Title}}", Color = "Colour", UserIdField = "UserId", TokenDefault = true }).AsArray();
             Assert.Equal(new[] { "Mine" }, Titles(events, "Html"));
             Assert.Equal("2031-03-02T08:15:00", events[0]["Start"].ToString());
@@ -105,6 +105,11 @@ namespace Obrivia.Backend.Tests
             Assert.Empty(fixture.Post("api/backend/Planner/GetCellCards", new { PlannerModeId = "TasksPlanner", CellDay = "2026-12-08", CellRowId = "2" }).AsArray());
             Assert.Equal(new[] { "Plan 2027" }, Titles(fixture.Post("api/backend/Planner/GetDraggableCards", new { ModeCardId = "TasksPlanner", Defaults = new { Status = "todo" } })));
             Assert.Empty(fixture.Post("api/backend/Planner/GetDraggableCards", new { ModeCardId = "TasksPlanner", GroupFilter = "Status = 'done'" }).AsArray());
+
+            fixture.Sql("INSERT INTO dbo.Objects VALUES ('TaskDays', 'Days', '(SELECT *, StartDate::date AS Day FROM dbo.Tasks) AS t', 'TaskId'); INSERT INTO dbo.Modules SELECT 'DaysPlanner', TypeId, 'TaskDays',"
+                + " Title, SQL, Template, '{\"DateField\": \"Day\", \"GroupField\": \"CustomerId\"}' FROM dbo.Modules WHERE ModuleName = 'TasksPlanner'");
+            var days = fixture.Post("api/backend/Planner/GetPlanner", new { ModuleName = "DaysPlanner", PlannerInitDate = "2026-12-09", PlannerInitMode = "week" })["Groups"];
+            Assert.Equal(new[] { "Visit Globex" }, Titles(days[1]["Cells"][2]));
         }
     }
 }

@@ -31,12 +31,18 @@ namespace OBRIVIA.Utilities.SQL
             => ToRows(ExecuteSqlToDataTable(sql, connStringId, parameters));
 
         /// <summary>
-        /// The rows of a table as dictionaries (names case-insensitive), as they go out as JSON.
+        /// The rows of a table as dictionaries (names case-insensitive), as they go out as JSON; dates and times as DateTime and TimeSpan.
         /// </summary>
         public static List<Dictionary<string, object>> ToRows(DataTable table)
             => table.Rows.Cast<DataRow>().Select(ToDictionary).ToList();
 
         public static Dictionary<string, object> ToDictionary(DataRow row)
-            => row.Table.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => row[c] == DBNull.Value ? null : row[c], StringComparer.OrdinalIgnoreCase);
+            => row.Table.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => row[c] switch
+            {
+                DBNull => null,
+                DateOnly date => date.ToDateTime(TimeOnly.MinValue),
+                TimeOnly time => time.ToTimeSpan(),
+                var value => value
+            }, StringComparer.OrdinalIgnoreCase);
     }
 }
