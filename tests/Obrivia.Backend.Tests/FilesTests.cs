@@ -55,7 +55,7 @@ namespace Obrivia.Backend.Tests
         }
 
         private JsonNode Img(string action, string name = null, string base64 = null, int? id = null, string classId = null, bool ignore = false)
-            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = "1", Name = name, Base64 = base64, ImageId = id,
+            => Post(action.Contains('/') ? action : "ImageManager/" + action, new { ObjectName = "Customer", ObjectId = 1, Name = name, Base64 = base64, ImageId = id,
                 imageClassId = classId, IgnoreIfExists = ignore, MainImage = true });
 
         [Fact]
@@ -133,8 +133,13 @@ namespace Obrivia.Backend.Tests
         {
             string dir = fixture.WorkDir;
             File.WriteAllText(dir + "/once.txt", "once");
-            fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/once.txt', 'old.txt', now() - interval '1 day', false)");
-            Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().PostAsJsonAsync(fixture.BaseUrl + "/api/backend/Download/GetDownload", new { id = "once" }).Result.StatusCode);
+            fixture.Sql($"INSERT INTO dbo.Downloads VALUES ('once', '{dir}/once.txt', 'once.txt', NULL, true), ('old', '{dir}/once.txt', 'old.txt', now() - interval '1 day', false), ('guest', '{dir}/once.txt', 'guest.txt', NULL, false)");
+            HttpResponseMessage Guest() => new HttpClient().PostAsJsonAsync(fixture.BaseUrl + "/api/backend/Download/GetDownload", new { id = "guest" }).Result;
+            Assert.Equal(HttpStatusCode.Unauthorized, Guest().StatusCode);
+            fixture.Sql("INSERT INTO dbo.Settings VALUES ('AllowGuest', 'true')");
+            var guest = Guest();
+            fixture.Sql("DELETE FROM dbo.Settings WHERE SettingName = 'AllowGuest'");
+            Assert.Equal("once", guest.Content.ReadAsStringAsync().Result);
             Assert.Equal(HttpStatusCode.InternalServerError, Download("old").StatusCode);
             var response = Download("once");
             Assert.Equal("once.txt", response.Content.Headers.ContentDisposition.FileName);

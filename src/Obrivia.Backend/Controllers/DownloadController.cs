@@ -25,6 +25,7 @@ namespace OBRIVIA.Backend.Controllers
         [BlacklistCheck]
         [Compress]
         [HttpPost]
+        [Microsoft.AspNetCore.Authorization.AllowAnonymous]
         public async Task<IActionResult> GetDownload([FromBody] DownloadParams downloadParams)
         {
             if (!Config.AppSettings.Contains("AllowGuest") || Config.AppSettings["AllowGuest"].Value.ToString().ToLower() != "true")

@@ -3,7 +3,7 @@ namespace OBRIVIA.Models.ui.DocumentManagerControllerModel
     public class DocumentRequest
     {
         public string ObjectName { get; set; }
-        public string ObjectId { get; set; }
+        public object ObjectId { get; set; }
         public string DocGuid { get; set; }
         public string CategoryId { get; set; }
         public string AdditionalWhere { get; set; }

@@ -5,7 +5,7 @@ namespace flxInterfaces.Models.ui
         public class ObjectImages
         {
             public string ObjectName { get; set; }
-            public string ObjectId { get; set; }
+            public object ObjectId { get; set; }
             public string AdditionalWhere { get; set; }
             public string imageClassId { get; set; }
         }
