@@ -29,6 +29,10 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Initech", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, Page = 1, PageSize = 1, RemoveKeys = new[] { 1 } }, "Rows", 0, "name"));
             Assert.Equal("1", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql, Filters = new { City = "Madrid" } }));
             Assert.Contains("not valid", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql[..^3] + "AAA" }, "Message"));
+            fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('Customers', 'A5Names', 'Names', 'SELECT Name FROM dbo.Customers WHERE CustomerId < 4')");
+            string viewSql = Get("List/GetList", new { ObjectName = "Customers", ViewId = "A5Names", OrderInfo = "Name", PageSize = 1 }, "CryptedSql");
+            Assert.Equal("Globex", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = viewSql, Page = 1, PageSize = 1 }, "Rows", 0, "name"));
+            Assert.Contains("\"nosuchcolumn\" does not exist", Get("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "NoSuchColumn = 1" }, "Message"));
             var id = fixture.Sql("INSERT INTO dbo.SavedFilters VALUES (DEFAULT, 'Customers', 'In Madrid', NULL, 'City = ''Madrid'''), (DEFAULT, 'Customers', 'Not mine', 'x', 'true') RETURNING FilterId");
             Assert.Equal("In Madrid", Post("List/LoadFilters", new { CollectionName = "Customers" }).AsArray().Single()["filtername"].ToString());
             var search = Post("List/GetSearch", new { ObjectName = "Customers", SearchId = id.ToString() });

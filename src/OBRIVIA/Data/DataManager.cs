@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using Npgsql;
 using NpgsqlTypes;
+using OBRIVIA.Exceptions;
 using OBRIVIA.Utilities.SQL;
 
 namespace OBRIVIA.Data
@@ -31,7 +32,7 @@ namespace OBRIVIA.Data
         public DataTable DataTable(string sql, object parameters = null)
         {
             var table = new DataTable();
-            new NpgsqlDataAdapter(Command(sql, parameters)).Fill(table);
+            Run(() => new NpgsqlDataAdapter(Command(sql, parameters)).Fill(table));
             return table;
         }
 
@@ -42,11 +43,11 @@ namespace OBRIVIA.Data
 
         public object ExecuteScalar(string sql, object parameters = null)
         {
-            object value = Command(sql, parameters).ExecuteScalar();
+            object value = Run(() => Command(sql, parameters).ExecuteScalar());
             return value == DBNull.Value ? null : value;
         }
 
-        public int ExecuteNonQuery(string sql, object parameters = null) => Command(sql, parameters).ExecuteNonQuery();
+        public int ExecuteNonQuery(string sql, object parameters = null) => Run(() => Command(sql, parameters).ExecuteNonQuery());
 
         public void Commit()
         {
@@ -62,6 +63,15 @@ namespace OBRIVIA.Data
         }
 
         public void Dispose() => Close();
+
+        /// <summary>
+        /// Runs a command; an error of the database (mostly from what a user typed) is raised with its message, to be shown.
+        /// </summary>
+        private static T Run<T>(Func<T> command)
+        {
+            try { return command(); }
+            catch (PostgresException e) { throw new LocalizedException(e.MessageText, inner: e); }
+        }
 
         private NpgsqlCommand Command(string sql, object parameters)
         {

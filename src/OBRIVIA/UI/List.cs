@@ -46,7 +46,7 @@ namespace OBRIVIA.UI
         public static object GetPageList(string objectName, string cryptedSql, int page, int pageSize, List<object> removeKeys, object filters, string moduleName, string pageName)
         {
             var module = string.IsNullOrEmpty(moduleName) ? null : new Module(moduleName);
-            string sql = "SELECT * " + From(objectName, cryptedSql, filters, $"{new EntityObject(objectName).KeyFields[0]}::text <> ALL(@removed)");
+            string sql = "SELECT * " + From(objectName, cryptedSql, filters, removeKeys?.Count > 0 ? $"{new EntityObject(objectName).KeyFields[0]}::text <> ALL(@removed)" : null);
             return Page(objectName, sql, new { removed = (removeKeys ?? []).Select(k => $"{k}").ToArray() }, page, pageSize, module, module?["Template"]);
         }
 
