@@ -47,7 +47,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
         }
 
@@ -69,7 +69,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
 
         }
@@ -92,7 +92,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
         }
 
@@ -114,7 +114,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
         }
 
@@ -137,7 +137,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
 
         }
@@ -167,7 +167,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
 
 
@@ -193,7 +193,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
         }
 
@@ -215,7 +215,7 @@ namespace OBRIVIA.Backend.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest(e);
+                return BadRequest(e.Message);
             }
         }
 
@@ -294,7 +294,7 @@ namespace OBRIVIA.Backend.Controllers
                     EntityObject? webApiLog = actionExecutedContext.HttpContext.Items["WebApiLog"] as EntityObject;
                     if (webApiLog != null)
                     {
-                        webApiLog["StatusCode"] = actionExecutedContext.HttpContext.Response?.StatusCode;
+                        webApiLog["StatusCode"] = (actionExecutedContext.Result as Microsoft.AspNetCore.Mvc.Infrastructure.IStatusCodeActionResult)?.StatusCode ?? actionExecutedContext.HttpContext.Response?.StatusCode;
                         webApiLog["Exception"] = actionExecutedContext.Exception?.Message.ToString() ?? string.Empty;
                         webApiLog["EndTimeStamp"] = DateTime.Now;
                         WA_Entity.UpdateWebApiLog(webApiLog);

@@ -82,9 +82,12 @@ namespace Obrivia.Backend.Tests
             fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, SQL) VALUES ('A3Echo', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name');
                 UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPILog_Enabled'");
             var result = Json("/webapi/exec/A3Echo/Customer/1", new { Text = "hi" })["Data"][0];
-            fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
             Assert.Equal("hi Acme", $"{result["echo"]} {result["name"]}");
+            var unknown = Send("/webapi/object/A3None/1");
+            fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
+            Assert.Equal((HttpStatusCode.BadRequest, "Object A3None not found"), unknown);
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.WebApiLog WHERE Path LIKE '%A3Echo%' AND StatusCode = 200 AND EndTimeStamp IS NOT NULL"));
+            Assert.Equal(400, fixture.Sql("SELECT StatusCode FROM dbo.WebApiLog WHERE Path LIKE '%A3None%'"));
             Assert.Equal(HttpStatusCode.OK, Send("/webapi/list/Customers?filter=Name <> 'drop table A3'").Status);
             Assert.Equal(1L, fixture.Sql("SELECT count(*) FROM dbo.Logs WHERE Source = 'Sentinel' AND LogType = 'ESCritical' AND Message LIKE '%drop table A3%'"));
         }
