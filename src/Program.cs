@@ -296,7 +296,7 @@ namespace OBRIVIA.Backend
                                {
                                    basic.Username = "admin";
                                    basic.Password = null;
-                               }).WithHttpBearerAuthentication(bearer => { bearer.Token = null; }).WithOpenApiRoutePattern("/webapi")
+                               }).WithHttpBearerAuthentication(bearer => { bearer.Token = null; }).WithOpenApiRoutePattern("/openapi/{documentName}.json")
                                );
             }
 

@@ -20,7 +20,8 @@ namespace Obrivia.Backend.Tests
         {
             Assert.True(File.Exists(Path.Combine(fixture.WorkDir, "conf/appsettings.json")));
             Assert.Contains("Obrivia Backend Controllers", fixture.Client.GetStringAsync("/swagger/v1/swagger.json").Result);
-            Assert.Equal(HttpStatusCode.OK, fixture.Client.GetAsync("/scalar").Result.StatusCode);
+            Assert.Contains("/openapi/v1.json`", fixture.Client.GetStringAsync("/scalar").Result);
+            Assert.Contains("/webapi/object/{ObjectName}", fixture.Client.GetStringAsync("/openapi/v1.json").Result);
         }
 
         [Fact]
