@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using OBRIVIA.Data;
-using OBRIVIA.Exceptions;
 using OBRIVIA.Objects;
-using OBRIVIA.Utilities.SQL;
 using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
@@ -28,14 +25,8 @@ namespace OBRIVIA.UI
         /// The rows of an object, or of one of its views (dbo.ObjectViews), that the conditions pick.
         /// </summary>
         internal static List<Dictionary<string, object>> Rows(string objectName, string viewName, string orderBy, params string[] conditions)
-        {
-            string where = Where(conditions);
-            if (string.IsNullOrEmpty(viewName)) return new EntityCollection(objectName, where, GlobalVars.ConfToken, orderBy).Select(e => e.Values).ToList();
-            string sql = SQLUtilities.GetValueSQL("SELECT SQL FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName })?.ToString()
-                ?? throw new LocalizedException($"View {viewName} not found");
-            using var dataManager = new DataManager(EntityCollection.GetDefinition(objectName)["ConnStringId"]?.ToString());
-            return dataManager.Rows($"SELECT * FROM ({sql}) AS ViewRows" + (where == "" ? "" : $" WHERE {where}") + (string.IsNullOrEmpty(orderBy) ? "" : $" ORDER BY {orderBy}"));
-        }
+            => string.IsNullOrEmpty(viewName) ? new EntityCollection(objectName, Where(conditions), GlobalVars.ConfToken, orderBy).Select(e => e.Values).ToList()
+                : Edit.ViewRows(objectName, viewName, List.Where(conditions) + (string.IsNullOrEmpty(orderBy) ? "" : $" ORDER BY {orderBy}"), null);
 
         /// <summary>
         /// Cards: each row with the where that picks it by the keys (the object's, when none are named) and its template filled (Html).

@@ -205,7 +205,7 @@ namespace OBRIVIA.UI
                 List.Id(valueField ?? property?["ValueField"]?.ToString() ?? "Value"), List.Id(property?["DisplayField"]?.ToString() ?? "Text"));
         }
 
-        private static List<Dictionary<string, object>> ViewRows(string objectName, string viewName, string where, object parameters)
+        internal static List<Dictionary<string, object>> ViewRows(string objectName, string viewName, string where, object parameters)
             => SQLUtilities.GetRows($"SELECT * FROM ({List.ViewSQL(objectName, viewName)}) AS ViewRows{where}", Of("object", objectName).Conn, parameters);
 
         private static List<Dictionary<string, object>> Apply(Source s, object rules, Dictionary<string, object> values, bool setValues)

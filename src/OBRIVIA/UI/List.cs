@@ -110,9 +110,7 @@ namespace OBRIVIA.UI
                     ?? throw new LocalizedException($"Template {templateId} not found");
 
         /// <summary>The SQL of an object's view.</summary>
-        public static string ViewSQL(string objectName, string viewName)
-            => SQLUtilities.GetValueSQL("SELECT SQL FROM dbo.ObjectViews WHERE ObjectName = @objectName AND ViewName = @viewName", parameters: new { objectName, viewName })?.ToString()
-                ?? throw new LocalizedException($"View {viewName} of {objectName} not found");
+        public static string ViewSQL(string objectName, string viewName) => Sys.GetView(objectName, viewName)["SQL"].ToString();
 
         /// <summary>The columns of a table.</summary>
         public static DataColumnCollection Columns(string table, string conn) => SQLUtilities.ExecuteSqlToDataTable($"SELECT * FROM {table} LIMIT 0", conn).Columns;

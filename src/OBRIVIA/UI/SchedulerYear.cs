@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using OBRIVIA.Utilities.SQL;
-using OBRIVIA.Web;
 
 namespace OBRIVIA.UI
 {
@@ -26,7 +25,6 @@ namespace OBRIVIA.UI
         /// The filter combo's options: the saved searches of the module's object, everyone's and the user's.
         /// </summary>
         public static List<Dictionary<string, object>> GetSchedulerCombo(string moduleName)
-            => SQLUtilities.GetRows("SELECT FilterId AS Value, FilterName AS Text FROM dbo.SavedFilters WHERE ObjectName = @objectName AND (UserId IS NULL OR UserId = @userId) ORDER BY FilterName",
-                parameters: new { objectName = new Module(moduleName)["ObjectName"], userId = GlobalVars.ConfToken.UserSecurity.UserId });
+            => List.LoadFilters(new Module(moduleName)["ObjectName"]).Select(f => new Dictionary<string, object> { ["value"] = f["FilterId"], ["text"] = f["FilterName"] }).ToList();
     }
 }
