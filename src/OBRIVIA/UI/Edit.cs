@@ -243,6 +243,6 @@ namespace OBRIVIA.UI
         private static DataColumnCollection Columns(Source s) => List.Columns(s.Definition["TableName"].ToString(), s.Conn);
 
         private static string TypeOf(DataColumn column)
-            => Type.GetTypeCode(column.DataType) switch { >= TypeCode.Int16 and <= TypeCode.UInt64 => "int", >= TypeCode.Single and <= TypeCode.Decimal => "decimal", TypeCode.Boolean => "bool", TypeCode.DateTime => "date", _ => "text" };
+            => Type.GetTypeCode(column.DataType) switch { >= TypeCode.Int16 and <= TypeCode.UInt64 => "int", >= TypeCode.Single and <= TypeCode.Decimal => "decimal", TypeCode.Boolean => "bool", TypeCode.DateTime => "date", _ => column.DataType == typeof(DateOnly) ? "date" : "text" };
     }
 }
