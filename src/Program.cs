@@ -129,7 +129,8 @@ namespace OBRIVIA.Backend
             builder.Services.AddSingleton<JwtSecretManager>();
             var secretKey = "";
 
-            using (var serviceScope = builder.Services.BuildServiceProvider().CreateScope())
+            using (var provider = builder.Services.BuildServiceProvider())
+            using (var serviceScope = provider.CreateScope())
             {
                 var secretManager = serviceScope.ServiceProvider.GetRequiredService<JwtSecretManager>();
                 secretKey = secretManager.GetOrGenerateSecretKey();
@@ -279,11 +280,12 @@ namespace OBRIVIA.Backend
                         if (originHeader == "")
                         {
                             originHeader = context.Connection.RemoteIpAddress.ToString();
-                            if (originHeader != null && originHeader != webApiOrigins)
-                            {
-                                await context.Response.WriteAsync("Origin not allowed.");
-                                return;
-                            }
+                        }
+                        if (originHeader != null && originHeader != webApiOrigins)
+                        {
+                            context.Response.StatusCode = 403;
+                            await context.Response.WriteAsync("Origin not allowed.");
+                            return;
                         }
                     }
                 }

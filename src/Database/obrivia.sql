@@ -120,8 +120,8 @@ INSERT INTO dbo.Roles VALUES ('admin', 'Administrators', true), ('user', 'Users'
 -- Users admin and demo; first password of both: Obrivia#2026
 INSERT INTO dbo.AspNetUsers (Id, CultureId, RoleId, UserName, NormalizedUserName, Email, NormalizedEmail, EmailConfirmed, PasswordHash, SecurityStamp, ConcurrencyStamp,
     PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount) VALUES
-    ('00000000-0000-0000-0000-000000000001', 'en-US', 'admin', 'admin', 'ADMIN', 'admin@obrivia.local', 'ADMIN@OBRIVIA.LOCAL', true, 'AKLJewIomydP3nzudfe1GQWPtEPqDtfV522wj7r78YqqtZ5im1W8L88by44kzhs5vA==', 'ADMINSTAMP', 'admin', false, false, false, 0),
-    ('00000000-0000-0000-0000-000000000002', 'es-ES', 'user', 'demo', 'DEMO', 'demo@obrivia.local', 'DEMO@OBRIVIA.LOCAL', true, 'AKLJewIomydP3nzudfe1GQWPtEPqDtfV522wj7r78YqqtZ5im1W8L88by44kzhs5vA==', 'DEMOSTAMP', 'demo', false, false, false, 0);
+    ('00000000-0000-0000-0000-000000000001', 'en-US', 'admin', 'admin', 'ADMIN', 'admin@obrivia.local', 'ADMIN@OBRIVIA.LOCAL', true, 'AKLJewIomydP3nzudfe1GQWPtEPqDtfV522wj7r78YqqtZ5im1W8L88by44kzhs5vA==', 'ADMINSTAMP', 'admin', false, false, true, 0),
+    ('00000000-0000-0000-0000-000000000002', 'es-ES', 'user', 'demo', 'DEMO', 'demo@obrivia.local', 'DEMO@OBRIVIA.LOCAL', true, 'AKLJewIomydP3nzudfe1GQWPtEPqDtfV522wj7r78YqqtZ5im1W8L88by44kzhs5vA==', 'DEMOSTAMP', 'demo', false, false, true, 0);
 INSERT INTO dbo.Objects VALUES ('Customer', 'Customer', 'dbo.Customers', 'CustomerId', 'DataConnectionString'), ('Customers', 'Customers', 'dbo.Customers', 'CustomerId', 'DataConnectionString'),
     ('sysReports', 'Reports', 'dbo.Reports', 'ReportName', 'ConfConnectionString');
 INSERT INTO dbo.ObjectProperties VALUES ('Customer', 'CustomerId', 'Id', 'int', 0, 1), ('Customer', 'Name', 'Name', 'text', 1, 2), ('Customer', 'City', 'City', 'text', 0, 3),

@@ -102,7 +102,7 @@ namespace OBRIVIA.Backend.Controllers
         [WebAPILog]
         [Microsoft.AspNetCore.Authorization.Authorize(AuthenticationSchemes = "Bearer")]
         [EnableCors("WebApiPolicy")]
-        public ActionResult GetView(string ObjectName, string ViewName, string filter = "", int page = 5000, int pagesize = 0, string orderBy = "")
+        public ActionResult GetView(string ObjectName, string ViewName, string filter = "", int page = 0, int pagesize = 5000, string orderBy = "")
         {
             try
             {

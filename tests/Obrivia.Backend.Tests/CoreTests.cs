@@ -34,6 +34,23 @@ namespace Obrivia.Backend.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, Refresh(token["refresh_token"].ToString()).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, Status(token["access_token"].ToString()));
             Assert.Equal(401, (int)fixture.SignIn("admin", "wrong")["status"]);
+            string expired = fixture.SignIn("admin")["refresh_token"].ToString();
+            fixture.Sql($"UPDATE dbo.ApiTokens SET Expires = now() at time zone 'utc' - interval '1 minute' WHERE RefreshToken = '{expired}'");
+            Assert.Equal(HttpStatusCode.Unauthorized, Refresh(expired).StatusCode);
+        }
+
+        [Fact]
+        public void LocksOutAUserAfterFiveWrongPasswords()
+        {
+            try
+            {
+                for (int i = 0; i < 5; i++) fixture.SignIn("demo", "wrong");
+                Assert.Equal(401, (int)fixture.SignIn("demo")["status"]);
+            }
+            finally
+            {
+                fixture.Sql("UPDATE dbo.AspNetUsers SET LockoutEnd = NULL, AccessFailedCount = 0 WHERE UserName = 'demo'");
+            }
         }
 
         [Fact]
@@ -45,16 +62,21 @@ namespace Obrivia.Backend.Tests
         }
 
         [Fact]
-        public void TokenIsForbiddenWhileWebApiIsDisabled()
+        public void TokenIsForbiddenWhileWebApiIsDisabledOrToAnotherOrigin()
         {
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPI_Enabled'");
             try
             {
                 Assert.Equal(403, (int)fixture.SignIn("admin")["status"]);
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = CASE SettingName WHEN 'WebAPI_Enabled' THEN 'true' ELSE 'http://app.example' END WHERE SettingName IN ('WebAPI_Enabled', 'WebAPI_Origins')");
+                HttpStatusCode From(string origin) => new HttpClient { DefaultRequestHeaders = { { "Origin", origin } } }.GetAsync(fixture.BaseUrl + "/webapi/context").Result.StatusCode;
+                Assert.Equal(HttpStatusCode.Forbidden, From("http://other.example"));
+                Assert.Equal(HttpStatusCode.Unauthorized, From("http://app.example"));
+                Assert.Equal(403, (int)fixture.SignIn("admin")["status"]);
             }
             finally
             {
-                fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPI_Enabled'");
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = CASE SettingName WHEN 'WebAPI_Enabled' THEN 'true' ELSE '*' END WHERE SettingName IN ('WebAPI_Enabled', 'WebAPI_Origins')");
             }
         }
 
@@ -84,9 +106,12 @@ namespace Obrivia.Backend.Tests
                 Assert.False((bool)fixture.Post("api/backend/Maintenance/GetStatus")["Enabled"]);
                 versions = "[\"1.0.0.0\",\"1.2.0\",\"2.0.0-beta\"]";
                 Assert.True((bool)fixture.Post("api/backend/Maintenance/GetStatus")["Enabled"]);
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = '1.0.0.0-beta' WHERE SettingName = 'CurrentVersion'");
+                Assert.True((bool)fixture.Post("api/backend/Maintenance/GetStatus")["Enabled"]);
             }
             finally
             {
+                fixture.Sql("UPDATE dbo.Settings SET SettingValue = '1.0.0.0' WHERE SettingName = 'CurrentVersion'");
                 fixture.Sql("UPDATE dbo.DbConnectionStrings SET NugetUrl = NULL");
                 listener.Stop();
             }

@@ -33,6 +33,8 @@ namespace Obrivia.Backend.Tests
             string viewSql = Get("List/GetList", new { ObjectName = "Customers", ViewId = "A5Names", OrderInfo = "Name", PageSize = 1 }, "CryptedSql");
             Assert.Equal("Globex", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = viewSql, Page = 1, PageSize = 1 }, "Rows", 0, "name"));
             Assert.Contains("\"nosuchcolumn\" does not exist", Get("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "NoSuchColumn = 1" }, "Message"));
+            Assert.Equal("Initech", Get("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "CustomerId < 4", OrderInfo = "Name desc" }, "Rows", 0, "name"));
+            Assert.Equal("Invalid name CustomerId / 0", Get("List/GetList", new { ObjectName = "Customers", OrderInfo = "CustomerId / 0" }, "Message"));
             var id = fixture.Sql("INSERT INTO dbo.SavedFilters VALUES (DEFAULT, 'Customers', 'In Madrid', NULL, 'City = ''Madrid'''), (DEFAULT, 'Customers', 'Not mine', 'x', 'true') RETURNING FilterId");
             Assert.Equal("In Madrid", Post("List/LoadFilters", new { CollectionName = "Customers" }).AsArray().Single()["filtername"].ToString());
             var search = Post("List/GetSearch", new { ObjectName = "Customers", SearchId = id.ToString() });
@@ -57,6 +59,7 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Globex", Get("Edit/GetComboData", new { ObjectName = "A5F", PropertyName = "City", Value = "ob" }, 0, "text"));
             Assert.Equal("Initech", Get("Edit/GetComboText", new { ObjectName = "A5F", PropertyName = "City", Value = "Valencia" }));
             Assert.Equal("Acme", Get("Edit/GetComboData", new { ObjectName = "A5F", CryptedSql = form["Properties"][1]["CryptedSql"].ToString(), AdditionalWhere = "Value = 'Barcelona'" }, 0, "text"));
+            Assert.Equal("Invalid condition upper(Value) = 'X'", Get("Edit/GetComboData", new { ObjectName = "A5F", PropertyName = "City", AdditionalWhere = "upper(Value) = 'X'" }, "Message"));
             fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('A5F', 'Cities', NULL, 'SELECT CustomerId, City FROM dbo.Customers WHERE CustomerId < 4')");
             Assert.Equal("Madrid", Get("Edit/GetComboTextByView", new { ObjectName = "A5F", ViewName = "Cities", ValueField = "CustomerId", Value = "2" }, "city"));
             Assert.Equal("Valencia", Get("Edit/GetComboDataView", new { ObjectName = "A5F", ViewName = "Cities", DisplayField = "City", Value = "v" }, 0, "city"));

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -34,6 +35,10 @@ namespace Obrivia.Backend.Tests
             Post("saveView", new { ObjectName = "Customer", ViewName = "A10Cities", SQL = sql });
             Assert.Equal(sql, Post("getView", new { ObjectName = "Customer", ViewName = "A10Cities" })["sql"].ToString());
             Assert.Contains("does not run", Post("validateView", new { ObjectName = "Customer", SQL = "SELECT Nope FROM dbo.Customers" })["Message"].ToString());
+            Assert.True((bool)Post("testView", new { ObjectName = "Customer", SQL = sql }));
+            var demo = fixture.ClientFor("demo", "/api/backend/Sys/");
+            Assert.Contains("Only administrators", demo.PostAsJsonAsync("validateView", new { ObjectName = "Customer", SQL = sql }).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(HttpStatusCode.InternalServerError, demo.PostAsJsonAsync("testView", new { ObjectName = "Customer", SQL = sql }).Result.StatusCode);
         }
 
         [Fact]

@@ -81,9 +81,8 @@ namespace OBRIVIA.Identity
 
         public async Task<TokenResponse> RefreshTokenAsync(string refreshToken)
         {
-            var row = SQLUtilities.GetRows("SELECT TokenId, UserId FROM dbo.ApiTokens WHERE RefreshToken = @refreshToken AND Revoked = 0", parameters: new { refreshToken }).FirstOrDefault();
-            if (row == null) return null;
-            SQLUtilities.ExecuteNonQuery("UPDATE dbo.ApiTokens SET Revoked = 1 WHERE TokenId = @tokenId", parameters: new { tokenId = row["TokenId"] });
+            var row = SQLUtilities.GetRows("SELECT TokenId, UserId FROM dbo.ApiTokens WHERE RefreshToken = @refreshToken AND Revoked = 0 AND Expires > now() at time zone 'utc'", parameters: new { refreshToken }).FirstOrDefault();
+            if (row == null || SQLUtilities.ExecuteNonQuery("UPDATE dbo.ApiTokens SET Revoked = 1 WHERE TokenId = @tokenId AND Revoked = 0", parameters: new { tokenId = row["TokenId"] }) == 0) return null;
             validation.Revoke(row["TokenId"].ToString());
             var user = await userManager.FindByIdAsync(row["UserId"].ToString());
             return user == null ? null : await GetTokenAsync(user.UserName);

@@ -55,7 +55,7 @@ namespace OBRIVIA.UI
             string sqlFilter, string cnnString, bool hasSecurityObject)
         {
             int size = int.Parse(pageSize) is int given and > 0 ? given : 50;
-            return ViewRows(objectName, viewName, $"{List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", additionalWhere, sqlFilter)} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
+            return ViewRows(objectName, viewName, $"{List.Where(Util.IsBlank(value) ? null : $"{List.Id(displayField)}::text ILIKE @like", List.Condition(additionalWhere), List.Condition(sqlFilter))} LIMIT {size} OFFSET {page * size}", new { like = $"%{value}%" });
         }
 
         /// <summary>Stores properties' positions and sizes.</summary>
@@ -200,7 +200,7 @@ namespace OBRIVIA.UI
             var property = string.IsNullOrEmpty(propertyName) ? null : Property(s, propertyName);
             string sql = !string.IsNullOrEmpty(cryptedSql) ? List.Unprotect(objectName, cryptedSql)
                 : Module.Fill(property?["SQL"]?.ToString() ?? throw new LocalizedException($"Property {propertyName} has no SQL"), null, true);
-            string where = List.Where("TRUE", string.IsNullOrEmpty(cryptedFilter) ? null : List.Unprotect(objectName, cryptedFilter), additionalWhere);
+            string where = List.Where("TRUE", string.IsNullOrEmpty(cryptedFilter) ? null : List.Unprotect(objectName, cryptedFilter), List.Condition(additionalWhere));
             return (s, $"SELECT * FROM ({sql}) AS ComboRows{where}",
                 List.Id(valueField ?? property?["ValueField"]?.ToString() ?? "Value"), List.Id(property?["DisplayField"]?.ToString() ?? "Text"));
         }

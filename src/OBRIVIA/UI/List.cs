@@ -22,7 +22,7 @@ namespace OBRIVIA.UI
             string from = string.IsNullOrEmpty(viewId) ? EntityCollection.GetDefinition(objectName)["TableName"].ToString() : $"({ViewSQL(objectName, viewId)}) AS ViewRows";
             string preset = string.IsNullOrEmpty(presetId) ? null : module?.Settings["Presets"]?[presetId]?.ToString() ?? throw new LocalizedException($"Preset {presetId} not found");
             from += Where(objectWhere, additionalWhere, Module.FilterWhere(searchId, filterValues), preset);
-            string order = string.Join(", ", new[] { Id(groupsInfo, true), orderInfo }.Where(o => !string.IsNullOrWhiteSpace(o)));
+            string order = string.Join(", ", new[] { Id(groupsInfo, true), Id(orderInfo, true) }.Where(o => !string.IsNullOrWhiteSpace(o)));
             string sql = $"SELECT * FROM {from}" + (order == "" ? "" : $" ORDER BY {order}");
             var list = Page(objectName, sql, null, page, pageSize, module, Template(objectName, templateId, module), Values(defaults));
             list["Count"] = Convert.ToInt32(Rows(objectName, $"SELECT count(*) AS Count FROM {from}")[0]["Count"]);
@@ -87,9 +87,13 @@ namespace OBRIVIA.UI
         public static string Where(params string[] conditions)
             => string.Concat(conditions.Where(c => !string.IsNullOrWhiteSpace(c)).Select((c, i) => $"{(i == 0 ? " WHERE" : " AND")} ({c})"));
 
-        /// <summary>A name (or a comma list) checked to be plain identifiers.</summary>
+        /// <summary>A name (or a comma list, maybe blank, each maybe asc or desc) checked to be plain identifiers.</summary>
         public static string Id(string name, bool list = false)
-            => name == null || Regex.IsMatch(name, list ? @"^\s*\w+(\s*,\s*\w+)*\s*$" : @"^\w+$") ? name : throw new LocalizedException($"Invalid name {name}");
+            => name == null || Regex.IsMatch(name, list ? @"^\s*(\w+(\s+(?i:asc|desc))?(\s*,\s*\w+(\s+(?i:asc|desc))?)*)?\s*$" : @"^\w+$") ? name : throw new LocalizedException($"Invalid name {name}");
+
+        /// <summary>A condition of the client's on its own rows: refused when it holds a subquery, a function call, a comment or a second statement.</summary>
+        public static string Condition(string text)
+            => text == null || !Regex.IsMatch(text, @"(?i)\bselect\b|;|--|/\*|\b(?!(in|and|or|not)\b)\w+\s*\(") ? text : throw new LocalizedException($"Invalid condition {text}");
 
         /// <summary>A JSON object as a dictionary of texts.</summary>
         public static Dictionary<string, object> Values(object json)

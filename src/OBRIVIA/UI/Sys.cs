@@ -108,6 +108,7 @@ namespace OBRIVIA.UI
         /// <summary>Whether a view's SQL runs; else an error with the database's message.</summary>
         public static bool validateView(string objectName, string sql)
         {
+            Security.Admin();
             using var dataManager = new DataManager(EntityCollection.GetDefinition(objectName)["ConnStringId"].ToString(), true);
             try
             {
@@ -120,8 +121,12 @@ namespace OBRIVIA.UI
             }
         }
 
-        /// <summary>Whether a view's SQL runs.</summary>
-        public static bool testView(string objectName, string sql) => Runs(() => validateView(objectName, sql));
+        /// <summary>Whether a view's SQL runs; administrators only.</summary>
+        public static bool testView(string objectName, string sql)
+        {
+            Security.Admin();
+            return Runs(() => validateView(objectName, sql));
+        }
 
         /// <summary>An object's saved filters: everyone's and the user's.</summary>
         public static List<Dictionary<string, object>> GetFilters(string objectName)

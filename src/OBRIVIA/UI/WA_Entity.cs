@@ -121,12 +121,12 @@ namespace OBRIVIA.UI
         private static List<Dictionary<string, object>> Page(Dictionary<string, object> definition, string sql, string filter, int page, int pagesize, string orderBy)
         {
             using var dataManager = new DataManager(definition["ConnStringId"]?.ToString());
-            return dataManager.Rows($"SELECT * FROM ({sql}) AS r" + (string.IsNullOrWhiteSpace(filter) ? "" : $" WHERE {filter}")
-                + (string.IsNullOrWhiteSpace(orderBy) ? "" : $" ORDER BY {orderBy}") + (pagesize > 0 ? $" LIMIT {pagesize} OFFSET {Math.Max(page, 0) * pagesize}" : ""));
+            return dataManager.Rows($"SELECT * FROM ({sql}) AS r" + (string.IsNullOrWhiteSpace(filter) ? "" : $" WHERE {List.Condition(filter)}")
+                + (string.IsNullOrWhiteSpace(orderBy) ? "" : $" ORDER BY {List.Id(orderBy, true)}") + (pagesize > 0 ? $" LIMIT {pagesize} OFFSET {Math.Max(page, 0) * pagesize}" : ""));
         }
 
         private static string Where(string objectName, string id, string filter)
-            => string.IsNullOrEmpty(id) ? filter : $"{EntityCollection.GetDefinition(objectName)["KeyFields"].ToString().Split(',')[0]} = '{id.Replace("'", "''")}'";
+            => string.IsNullOrEmpty(id) ? List.Condition(filter) : $"{EntityCollection.GetDefinition(objectName)["KeyFields"].ToString().Split(',')[0]} = '{id.Replace("'", "''")}'";
 
         private static EntityObject Entity(string objectName, string right, string id, string filter)
             => new EntityObject(Check(objectName, right)["ObjectName"].ToString(), Where(objectName, id, filter) is string where && where.Trim() != "" ? where : throw new LocalizedException("An Id or a filter is required"));

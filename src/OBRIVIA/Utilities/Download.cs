@@ -19,7 +19,7 @@ namespace OBRIVIA.Utilities
 
         /// <summary>Makes a download token for a file and answers it.</summary>
         public static string CreateToken(string path, string name, DateTime? expiredDate = null, bool deleteAfterDownload = false)
-            => SQLUtilities.GetValueSQL("INSERT INTO dbo.Downloads VALUES (md5(random()::text), @path, @name, @expiredDate, @deleteAfterDownload) RETURNING Token",
+            => SQLUtilities.GetValueSQL("INSERT INTO dbo.Downloads VALUES (replace(gen_random_uuid()::text, '-', ''), @path, @name, @expiredDate, @deleteAfterDownload) RETURNING Token",
                 parameters: new { path, name, expiredDate, deleteAfterDownload }).ToString();
     }
 }

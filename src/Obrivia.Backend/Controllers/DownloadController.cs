@@ -95,8 +95,8 @@ namespace OBRIVIA.Backend.Controllers
                         var splitted = size.Split('x');
                         if (splitted.Length == 2)
                         {
-                            width = int.Parse(splitted[0]);
-                            height = int.Parse(splitted[1]);
+                            int.TryParse(splitted[0], out width);
+                            int.TryParse(splitted[1], out height);
                         }
                     }
 
@@ -108,11 +108,11 @@ namespace OBRIVIA.Backend.Controllers
                     }
                     else
                     {
-                        return File(System.IO.File.OpenRead(downloadInfo.Path), contentType,
+                        return File(new FileStream(downloadInfo.Path, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete), contentType,
                            System.IO.Path.GetFileName(downloadInfo.Name));
                     }
                 }
-                FileStream fileToDownload = System.IO.File.OpenRead(downloadInfo.Path);
+                FileStream fileToDownload = new FileStream(downloadInfo.Path, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete);
 
                 Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider provider = new FileExtensionContentTypeProvider();
 

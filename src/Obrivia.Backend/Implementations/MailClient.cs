@@ -32,6 +32,7 @@ namespace OBRIVIA.Backend.Implementations
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 return client;

@@ -15,7 +15,7 @@ namespace obriviaControllers.Identity
         public async Task<ActionResult> Token([FromForm] string username, [FromForm] string password, [FromServices] ApplicationSignInManager<ApplicationUser> signInManager, [FromServices] ITokenClaimsService tokens)
         {
             var user = await signInManager.UserManager.FindByNameAsync(username ?? "");
-            if (user == null || !(await signInManager.CheckPasswordSignInAsync(user, password ?? "", false)).Succeeded)
+            if (user == null || !(await signInManager.CheckPasswordSignInAsync(user, password ?? "", true)).Succeeded)
                 return Unauthorized(new { error = "invalid_grant" });
             return Ok(await tokens.GetTokenAsync(user.UserName));
         }

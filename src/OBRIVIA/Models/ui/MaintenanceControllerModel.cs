@@ -7,7 +7,7 @@ namespace OBRIVIA.Models.ui
         public string NugetUrl { get; set; }
         public string CurrentVersion { get; set; }
         public string NewVersion { get; set; }
-        public bool UpdateAvailable => NewVersion != null && Version.Parse(NewVersion.Split('-')[0]) > Version.Parse(CurrentVersion);
+        public bool UpdateAvailable => NewVersion != null && (CurrentVersion == null || Version.Parse(NewVersion.Split('-')[0]) > Version.Parse(CurrentVersion.Split('-')[0]));
     }
 
     public class MaintenanceControllerModel

@@ -309,7 +309,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         [BlacklistCheck]
         [Compress]
         [HttpPost]
-        public static bool testView(SysControllerModel.testView testView)
+        public bool testView(SysControllerModel.testView testView)
         {
             return OBRIVIA.UI.Sys.testView(testView.ObjectName, testView.SQL);
         }
