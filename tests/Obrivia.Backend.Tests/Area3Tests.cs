@@ -32,7 +32,7 @@ namespace Obrivia.Backend.Tests
             Assert.Null(list[0]["createddate"]);
             Assert.Equal(4, Json("/webapi/schema/Customer")["Properties"].AsArray().Count);
             Assert.Equal("city", Json("/webapi/schema/Customers/A3Cities")["Columns"][1]["Name"].ToString());
-            Assert.Equal("Valencia", Json("/webapi/list/Customers/A3Cities?filter=Name='Initech'")[0]["city"].ToString());
+            Assert.Equal("Valencia", Json("/webapi/list/Customers/A3Cities?filter=Name IN ('Initech', 'Acme (Spain)')")[0]["city"].ToString());
             Assert.Single(Json("/webapi/list/Customers/A3Cities?pagesize=1").AsArray());
             Assert.Equal((HttpStatusCode.BadRequest, "Invalid condition CustomerId IN (SELECT 1)"), Send("/webapi/list/Customers?filter=CustomerId IN (SELECT 1)"));
             Assert.Equal("admin", Json("/webapi/context")["UserName"].ToString());

@@ -78,6 +78,7 @@ namespace Obrivia.Backend.Tests
             string separator = Get("Edit/InsertSeparator", new { Mode = "object", Name = "A5D", PropertyName = "City", Above = true });
             var config = Post("Edit/GetEditConfig", new { ObjectName = "A5D" })["Properties"];
             Assert.True(config.AsArray().Count == 6 && config[1]["propertyname"].ToString() == separator);
+            Assert.True(fixture.Client.GetAsync("/webapi/list/A5D?IsDefined=true").Result.IsSuccessStatusCode);
             Assert.Equal("date", Get("Edit/AddNewFields", new { ObjectName = "A5D", FieldName = "Due", FieldType = "date" }, "type"));
             var rules = new[] { new { PropertyName = "Title", ValueSQL = "SELECT Name FROM dbo.Customers WHERE CustomerId < 4 AND City = '{{City}}'", VisibleSQL = "SELECT '{{City}}' <> 'Valencia'",
                 ComboSQL = "SELECT City AS Value FROM dbo.Customers" } };

@@ -91,9 +91,9 @@ namespace OBRIVIA.UI
         public static string Id(string name, bool list = false)
             => name == null || Regex.IsMatch(name, list ? @"^\s*(\w+(\s+(?i:asc|desc))?(\s*,\s*\w+(\s+(?i:asc|desc))?)*)?\s*$" : @"^\w+$") ? name : throw new LocalizedException($"Invalid name {name}");
 
-        /// <summary>A condition of the client's on its own rows: refused when it holds a subquery, a function call, a comment or a second statement.</summary>
+        /// <summary>A condition of the client's on its own rows: refused when, outside its plain quoted texts, it holds a subquery, a function call, a comment or a second statement.</summary>
         public static string Condition(string text)
-            => text == null || !Regex.IsMatch(text, @"(?i)\bselect\b|;|--|/\*|\b(?!(in|and|or|not)\b)\w+\s*\(") ? text : throw new LocalizedException($"Invalid condition {text}");
+            => text == null || !Regex.IsMatch(Regex.Replace(text, "'([^']|'')*'", "''"), @"(?i)\bselect\b|;|--|/\*|(\b(?!(in|and|or|not)\b)\w+|"")\s*\(|\be'|\$") ? text : throw new LocalizedException($"Invalid condition {text}");
 
         /// <summary>A JSON object as a dictionary of texts.</summary>
         public static Dictionary<string, object> Values(object json)

@@ -111,9 +111,9 @@ namespace OBRIVIA.UI
         /// <summary>Completes a call's row of the web API log.</summary>
         public static void UpdateWebApiLog(EntityObject webApiLog) => webApiLog.Update();
 
-        /// <summary>An object's properties (name, description, type, required).</summary>
+        /// <summary>An object's properties that are columns (name, description, type, required).</summary>
         public static List<Dictionary<string, object>> Properties(string objectName)
-            => SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName ORDER BY OrderNum", parameters: new { objectName });
+            => SQLUtilities.GetRows("SELECT PropertyName, Descrip, Type, Required FROM dbo.ObjectProperties WHERE ObjectName = @objectName AND Detached = 0 AND Type NOT IN ('separator', 'placeholder') ORDER BY OrderNum", parameters: new { objectName });
 
         private static Dictionary<string, object> Check(string objectName, string right)
             => Security.HasRight("object", objectName, right) ? EntityCollection.GetDefinition(objectName) : throw new UnauthorizedAccessException($"No right {right} on {objectName}");
