@@ -59,7 +59,7 @@ namespace OBRIVIA.Backend
             {
                 if (!string.IsNullOrEmpty(kestrelUrl))
                 {
-                    var uri = new Uri(kestrelUrl);
+                    var uri = new Uri(kestrelUrl.Replace("://*", "://localhost").Replace("://+", "://localhost"));
                     options.Configure();
                     options.ListenAnyIP(uri.Port);
                 }

@@ -225,7 +225,7 @@ namespace OBRIVIA.Backend.Controllers
         [WebAPILog]
         [Microsoft.AspNetCore.Authorization.Authorize(AuthenticationSchemes = "Bearer")]
         [EnableCors("WebApiPolicy")]
-        public ActionResult ExecProcess(string ProcessName, [Microsoft.AspNetCore.Mvc.FromBody] System.Text.Json.JsonDocument data, string ObjectName = "", string Id = "", string filter = "")
+        public ActionResult ExecProcess(string ProcessName, [Microsoft.AspNetCore.Mvc.FromBody(EmptyBodyBehavior = Microsoft.AspNetCore.Mvc.ModelBinding.EmptyBodyBehavior.Allow)] System.Text.Json.JsonDocument data, string ObjectName = "", string Id = "", string filter = "")
         {
             string scriptJson = "";
             JObject row = new JObject();

@@ -81,10 +81,11 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void WebApi_ExecProcessOnARow_LogAndBlackList()
         {
-            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, SQL) VALUES ('A3Echo', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name');
+            fixture.Sql(@"INSERT INTO dbo.Processes (ProcessName, SQL) VALUES ('A3Echo', 'SELECT @Text::text AS Echo, ''{{Name}}'' AS Name'), ('A3Name', 'SELECT ''{{Name}}'' AS Name');
                 UPDATE dbo.Settings SET SettingValue = 'true' WHERE SettingName = 'WebAPILog_Enabled'");
             var result = Json("/webapi/exec/A3Echo/Customer/1", new { Text = "hi" })["Data"][0];
             Assert.Equal("hi Acme", $"{result["echo"]} {result["name"]}");
+            Assert.Contains("\"name\":\"Acme\"", Send("/webapi/exec/A3Name/Customer/1", method: "POST").Text);
             var unknown = Send("/webapi/object/A3None/1");
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = 'false' WHERE SettingName = 'WebAPILog_Enabled'");
             Assert.Equal((HttpStatusCode.BadRequest, "Object A3None not found"), unknown);

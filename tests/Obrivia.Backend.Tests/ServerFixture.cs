@@ -40,7 +40,7 @@ namespace Obrivia.Backend.Tests
             var start = new ProcessStartInfo("dotnet", Path.Combine(Root, $"src/bin/{configuration}/net10.0/Obrivia.Backend.dll")) { WorkingDirectory = WorkDir };
             start.Environment["ConnectionStrings__ConfConnectionString"] = ConnectionString;
             start.Environment["ConnectionStrings__DataConnectionString"] = ConnectionString;
-            start.Environment["Kestrel__Endpoints__Http__Url"] = BaseUrl;
+            start.Environment["Kestrel__Endpoints__Http__Url"] = BaseUrl.Replace("127.0.0.1", "*");
             start.Environment["ASPNETCORE_ENVIRONMENT"] = "Development";
             process = Process.Start(start);
             for (int i = 0; ; i++)

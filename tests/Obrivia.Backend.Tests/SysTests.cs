@@ -17,7 +17,7 @@ namespace Obrivia.Backend.Tests
         public void MakesObjectsAndAnswersTheSchemaAndRelations()
         {
             fixture.Sql("CREATE TABLE dbo.A10Things (ThingId serial PRIMARY KEY, Label text)");
-            Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things" } })["keyfields"].ToString());
+            Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things", ConnStringId = (string)null } })["keyfields"].ToString());
             Assert.Equal(2L, fixture.Sql("SELECT count(*) FROM dbo.ObjectProperties WHERE ObjectName = 'A10Thing'"));
             Assert.Equal("Things", Post("updateObject", new { StoredParams = new { ObjectName = "A10Thing", Descrip = "Things" } })["descrip"].ToString());
             Assert.Contains(Post("getDBSchema").AsArray(), t => t["TableName"].ToString() == "dbo.a10things");
