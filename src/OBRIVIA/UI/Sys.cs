@@ -23,7 +23,7 @@ namespace OBRIVIA.UI
         private static Dictionary<string, object> Params(Dictionary<string, object> storedParams)
         {
             Security.Admin();
-            var values = (storedParams ?? new()).Where(p => p.Value != null).ToDictionary(p => p.Key, p => (object)p.Value?.ToString(), StringComparer.OrdinalIgnoreCase);
+            var values = (storedParams ?? new()).Where(p => p.Value != null).ToDictionary(p => p.Key, p => (object)p.Value.ToString(), StringComparer.OrdinalIgnoreCase);
             return Util.IsBlank(values.GetValueOrDefault("ObjectName")) ? throw new LocalizedException("The object needs a name") : values;
         }
 
