@@ -133,7 +133,7 @@ INSERT INTO dbo.Reports VALUES ('CustomerList', 'Customer list', 'devexpress',
     '<XtraReportsLayoutSerializer Name="CustomerList"><ComponentStorage><Item1 ObjectType="DevExpress.DataAccess.ObjectBinding.ObjectDataSource" Name="objectDataSource1" DataSource="Microsoft.Extensions.Configuration.IConfiguration, Microsoft.Extensions.Configuration.Abstractions" /></ComponentStorage></XtraReportsLayoutSerializer>'),
     ('Invoice', 'Invoice', 'crystal', NULL);
 
--- == issue 3: Web API, processes, security, user storage, web hooks, cron jobs ==
+-- == Web API, processes, security, user storage, web hooks, cron jobs ==
 -- A process may chain to the next one.
 ALTER TABLE dbo.Processes ADD COLUMN NextProcessName varchar(100);
 -- Permissions: a right (SecurityItem, e.g. CanView, CanInsert, CanUpdate, CanDelete, CanExecute) of a role or user (SecurityId) on an object, process, report, page or module.
@@ -149,7 +149,7 @@ INSERT INTO dbo.Processes (ProcessName, Descrip, TypeId, ObjectName, SQL) VALUES
     ('PurgeWebApiLog', 'Purge the web API log older than 30 days', 'sql', 'sysWebApiLog', 'DELETE FROM dbo.WebApiLog WHERE StartTimeStamp < now() - interval ''30 days''');
 INSERT INTO dbo.CronJobs VALUES ('PurgeWebApiLog', '0/10 * * * * ?', 'PurgeWebApiLog', 1);
 
--- == issue 4: pages, navigation, menus, notices ==
+-- == Pages, navigation, menus, notices ==
 ALTER TABLE dbo.Pages ADD COLUMN LayoutName varchar(100), ADD COLUMN Defaults text;
 CREATE TABLE dbo.ModuleViewers (ModuleName varchar(100) NOT NULL, ObjectName varchar(100) NOT NULL DEFAULT '', ObjectWhere text NOT NULL DEFAULT '', UserId varchar(100) NOT NULL,
     ViewDate timestamp NOT NULL DEFAULT now(), PRIMARY KEY (ModuleName, ObjectName, ObjectWhere, UserId));
@@ -174,7 +174,7 @@ INSERT INTO dbo.Notices (UserId, Title) VALUES ('00000000-0000-0000-0000-0000000
 INSERT INTO dbo.HelpTexts VALUES ('customers', 'en-US', 'Customers', 'The list of customers.'), ('customers', 'es-ES', 'Clientes', 'La lista de clientes.');
 INSERT INTO dbo.ExternalApps VALUES ('Grafana', NULL, 'http://127.0.0.1:3000', '{{UserName}}', NULL);
 
--- == issue 5: lists, search, edit forms, views, master tables ==
+-- == Lists, search, edit forms, views, master tables ==
 -- Form layout, combos, validation and dependency rules (JSON [{"PropertyName", "ValueSQL", "VisibleSQL", "ComboSQL"}]).
 ALTER TABLE dbo.ObjectProperties ADD DefaultValue text, ADD Searchable int DEFAULT 1, ADD Detached int DEFAULT 0;
 DO $$ BEGIN FOR i IN 1..2 LOOP EXECUTE 'ALTER TABLE dbo.' || (ARRAY['ObjectProperties', 'ProcessParams'])[i] || ' ADD PositionX int DEFAULT 0, ADD PositionY int DEFAULT 0,
@@ -189,7 +189,7 @@ CREATE TABLE dbo.Bags (UserId text, ObjectName text, KeyValue text, PRIMARY KEY 
 CREATE TABLE dbo.MasterTables (TableName text PRIMARY KEY, Descrip text, KeyFields text NOT NULL, ConnStringId text DEFAULT 'DataConnectionString', Settings text);
 INSERT INTO dbo.ObjectTemplates VALUES ('Customer', 'view', '<h1>{{Name}}</h1><p>{{City}}</p>'), ('Customers', 'card', '<li>{{Name}} ({{City}})</li>');
 
--- == issue 6: data modules ==
+-- == Data modules ==
 -- Named chart settings; the kinds of timeline items; notes of customers (timeline and relations); positions of cities (map).
 CREATE TABLE dbo.ChartSettings (ChartSettingName varchar(100) PRIMARY KEY, Settings text NOT NULL);
 CREATE TABLE dbo.TimelineItems (ItemType varchar(50) PRIMARY KEY, Descrip varchar(200), Icon varchar(100), Color varchar(20), OrderNum integer NOT NULL DEFAULT 0);
@@ -215,7 +215,7 @@ INSERT INTO dbo.Modules VALUES ('CustomerCard', 'html', 'Customer', 'Customer', 
     ('CustomerNetwork', 'network', 'Customer', 'Network', NULL, NULL, '{"Customer":"{{Name}}","CustomerNote":"{{Note}}"}'),
     ('CustomerRelations', 'objectrelations', 'Customer', 'Related', NULL, '<a>{{Descrip}} ({{Count}})</a>', '{"list":"<li>{{Descrip}}: {{Count}}</li>"}');
 
--- == issue 7: boards and calendars ==
+-- == Boards and calendars ==
 -- Holidays of the year views (ModuleName null: every view's).
 CREATE TABLE dbo.Holidays (HolidayId serial PRIMARY KEY, ModuleName varchar(100), HolidayDate date NOT NULL, Descrip varchar(200));
 INSERT INTO dbo.Holidays (HolidayDate, Descrip) VALUES ('2026-01-01', 'New Year''s Day'), ('2026-12-25', 'Christmas Day');
@@ -232,7 +232,7 @@ INSERT INTO dbo.Modules (ModuleName, TypeId, ObjectName, Title, SQL, Template, S
     ('TasksPlanner', 'planner', 'Tasks', 'Tasks by customer', 'SELECT CustomerId, Name FROM dbo.Customers ORDER BY Name', '{{Title}}',
         '{"DateField": "StartDate", "GroupField": "CustomerId", "OrderBy": "StartDate"}');
 
--- == issue 8: files, images, documents, uploads, downloads ==
+-- == Files, images, documents, uploads, downloads ==
 CREATE TABLE dbo.Downloads (Token varchar(50) PRIMARY KEY, Path text NOT NULL, Name varchar(260), ExpiredDate timestamp, DeleteAfterDownload boolean NOT NULL DEFAULT false);
 CREATE TABLE dbo.ImageClassifications (ImageClassId varchar(50) PRIMARY KEY, Descrip varchar(200));
 CREATE TABLE dbo.Images (ImageId serial PRIMARY KEY, ImageSet varchar(20) NOT NULL, ObjectName varchar(100) NOT NULL, ObjectId varchar(100) NOT NULL, Name varchar(260) NOT NULL,
@@ -248,7 +248,7 @@ INSERT INTO dbo.ImageClassifications VALUES ('general', 'General'), ('product', 
 INSERT INTO dbo.DocumentCategories VALUES ('general', 'General', NULL), ('contract', 'Contracts', 'Customer');
 INSERT INTO dbo.Modules (ModuleName, TypeId, Title, Settings) VALUES ('CustomerUploads', 'upload', 'Uploads', '{"Folder": "uploads", "Extensions": "pdf,png,txt"}');
 
--- == issue 9: chatter, mail, AI assistant, tests runner ==
+-- == Chatter, mail, AI assistant, tests runner ==
 CREATE TABLE dbo.ChatterMessages (MessageId serial PRIMARY KEY, ObjectName varchar(100) NOT NULL, ObjectId varchar(200) NOT NULL, ParentMessageId integer REFERENCES dbo.ChatterMessages ON DELETE CASCADE,
     UserId varchar(100) NOT NULL, Content text NOT NULL, ContentMarked text, Attachments text, Mentions text, ChatterLink text, CreatedDate timestamp NOT NULL DEFAULT now(), ModifiedDate timestamp);
 -- A user's mail account: AuthType 'password' (UserName, Password) or 'oauth' (tokens renewed at TokenEndpoint).
@@ -267,7 +267,7 @@ INSERT INTO dbo.Modules (ModuleName, TypeId, ObjectName, Title, Settings) VALUES
 INSERT INTO dbo.AIAssistantSettings VALUES ('default', 'Assistant', 'http://127.0.0.1:7130/v1/chat/completions', 'local-key', 'gpt-4o-mini', 'You are the assistant of Obrivia.');
 INSERT INTO dbo.Tests (TestName, ClassName, Descrip) VALUES ('GetMailFolders', 'OBRIVIA.UI.Mail', 'The user''s mail account answers over IMAP');
 
--- == issue 10: system administration and updates ==
+-- == System administration and updates ==
 -- Searchable objects (the text is looked for in SearchFields), each user's order and choice of them; saved skin variables.
 CREATE TABLE dbo.ObjectSearches (SearchId text PRIMARY KEY, ObjectName text NOT NULL, Descrip text, SearchFields text NOT NULL, OrderNum integer);
 CREATE TABLE dbo.UserSearchSettings (UserId text, SearchId text, OrderNum integer, Checked integer, PRIMARY KEY (UserId, SearchId));

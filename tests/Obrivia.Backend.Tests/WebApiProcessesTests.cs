@@ -6,9 +6,8 @@ using Xunit;
 
 namespace Obrivia.Backend.Tests
 {
-    // Issue 3: Web API, processes, security, user storage, web hooks, cron jobs.
     [Collection("server")]
-    public class Area3Tests(ServerFixture fixture)
+    public class WebApiProcessesTests(ServerFixture fixture)
     {
         // GET, or POST with a body, as admin, another user, or anonymous (user "").
         private (HttpStatusCode Status, string Text) Send(string path, object body = null, string user = "admin", string method = null)
