@@ -1,5 +1,5 @@
-// Stand-ins for the logging aspects of PostSharp (PostSharp.Patterns.Diagnostics) and JustLogIt (JustLogIt.Aspects):
-// plain attributes, since their weavers, which would add the logging at build time, are not here.
+// Stand-in for the logging aspect of PostSharp (PostSharp.Patterns.Diagnostics):
+// a plain attribute, since its weaver, which would add the logging at build time, is not here.
 namespace PostSharp.Patterns.Diagnostics
 {
     [AttributeUsage(AttributeTargets.All)]
@@ -7,10 +7,4 @@ namespace PostSharp.Patterns.Diagnostics
     {
         public bool AttributeExclude { get; set; }
     }
-}
-
-namespace JustLogIt.Aspects
-{
-    [AttributeUsage(AttributeTargets.All)]
-    public class LogAttribute : Attribute { }
 }

@@ -6,7 +6,7 @@ using OBRIVIA.UI;
 using OBRIVIA.Utilities.General;
 using Microsoft.AspNetCore.Mvc;
 using OBRIVIA.Backend.Models.ui;
-using JustLogIt.Aspects;
+using PostSharp.Patterns.Diagnostics;
 using Newtonsoft.Json.Linq;
 
 namespace OBRIVIA.Backend.Controllers.ui

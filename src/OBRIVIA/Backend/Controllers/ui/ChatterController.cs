@@ -6,7 +6,7 @@ using OBRIVIA.Backend.Models;
 using OBRIVIA.UI;
 using OBRIVIA.Backend.Models.ui;
 using OBRIVIA.Utilities.General;
-using JustLogIt.Aspects;
+using PostSharp.Patterns.Diagnostics;
 using static OBRIVIA.UI.Chatter;
 
 namespace OBRIVIA.Backend.Controllers.ui
