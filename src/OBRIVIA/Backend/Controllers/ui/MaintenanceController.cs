@@ -14,6 +14,6 @@ namespace OBRIVIA.Backend.Controllers.ui
         /// Get whether a database update is available.
         /// </summary>
         [HttpPost]
-        public ActionResult GetStatus([FromServices] Maintenance maintenance) => Json(maintenance.InitializeAsync());
+        public ActionResult GetStatus([FromServices] Maintenance maintenance) => Json(maintenance.GetStatus());
     }
 }

@@ -12,7 +12,7 @@ namespace OBRIVIA.Backend.Services.Maintenance
         private readonly IApplicationInfoProvider _appInfo;
         private readonly IConfiguration _cfg;
         public Maintenance(IApplicationInfoProvider appInfo, IConfiguration cfg) { _appInfo = appInfo; _cfg = cfg; }
-        public MaintenanceControllerModel.MaintenanceStatusResponse InitializeAsync (System.Threading.CancellationToken ct = default)
+        public MaintenanceControllerModel.MaintenanceStatusResponse GetStatus(System.Threading.CancellationToken ct = default)
         {
             bool enabled = false;
             string confConn = "";
