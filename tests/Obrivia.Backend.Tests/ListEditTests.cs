@@ -29,8 +29,8 @@ namespace Obrivia.Backend.Tests
             Assert.Equal("Initech", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = sql, Page = 1, PageSize = 1, RemoveKeys = new[] { 1 } }, "Rows", 0, "name"));
             Assert.Equal("1", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql, Filters = new { City = "Madrid" } }));
             Assert.Contains("not valid", Get("List/GetCount", new { ObjectName = "Customers", CryptedSql = sql[..^3] + "AAA" }, "Message"));
-            fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('Customers', 'A5Names', 'Names', 'SELECT Name FROM dbo.Customers WHERE CustomerId < 4')");
-            string viewSql = Get("List/GetList", new { ObjectName = "Customers", ViewId = "A5Names", OrderInfo = "Name", PageSize = 1 }, "CryptedSql");
+            fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('Customers', 'TestNames', 'Names', 'SELECT Name FROM dbo.Customers WHERE CustomerId < 4')");
+            string viewSql = Get("List/GetList", new { ObjectName = "Customers", ViewId = "TestNames", OrderInfo = "Name", PageSize = 1 }, "CryptedSql");
             Assert.Equal("Globex", Get("List/GetPageList", new { ObjectName = "Customers", CryptedSql = viewSql, Page = 1, PageSize = 1 }, "Rows", 0, "name"));
             Assert.Contains("\"nosuchcolumn\" does not exist", Get("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "NoSuchColumn = 1" }, "Message"));
             Assert.Equal("Initech", Get("List/GetList", new { ObjectName = "Customers", AdditionalWhere = "CustomerId < 4", OrderInfo = "Name desc" }, "Rows", 0, "name"));
@@ -47,61 +47,61 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void FormsAndCombos()
         {
-            MakeObject("A5F");
-            var form = Post("Edit/GetEditTemplate", new { ObjectName = "A5F" });
+            MakeObject("TestForm");
+            var form = Post("Edit/GetEditTemplate", new { ObjectName = "TestForm" });
             Assert.True((bool)form["IsNew"] && form["Values"]["Title"].ToString() == "admin item" && form["Properties"][1]["sql"] == null);
-            var clone = Post("Edit/GetEditTemplate", new { ObjectName = "A5F", ObjectWhere = "Id = 1", Clone = true });
+            var clone = Post("Edit/GetEditTemplate", new { ObjectName = "TestForm", ObjectWhere = "Id = 1", Clone = true });
             Assert.True((bool)clone["IsNew"] && clone["Values"]["id"] == null && clone["Values"]["Title"].ToString() == "First");
-            fixture.Sql("INSERT INTO dbo.Processes (ProcessName) VALUES ('A5P'); INSERT INTO dbo.ProcessParams (ProcessName, ParamName, DefaultValue) VALUES ('A5P', 'Who', '{{Title}}');"
+            fixture.Sql("INSERT INTO dbo.Processes (ProcessName) VALUES ('TestParams'); INSERT INTO dbo.ProcessParams (ProcessName, ParamName, DefaultValue) VALUES ('TestParams', 'Who', '{{Title}}');"
                 + "INSERT INTO dbo.ReportParams (ReportName, ParamName) VALUES ('Invoice', 'Year')");
-            Assert.Equal("First", Get("Edit/GetProcessParamsTemplate", new { ObjectName = "A5F", ObjectWhere = "Id = 1", ProcessName = "A5P" }, "Values", "Who"));
+            Assert.Equal("First", Get("Edit/GetProcessParamsTemplate", new { ObjectName = "TestForm", ObjectWhere = "Id = 1", ProcessName = "TestParams" }, "Values", "Who"));
             Assert.Equal("2027", Get("Edit/GetReportParamsTemplate", new { ReportName = "Invoice", Defaults = new { Year = 2027 } }, "Values", "Year"));
-            Assert.Equal("Globex", Get("Edit/GetComboData", new { ObjectName = "A5F", PropertyName = "City", Value = "ob" }, 0, "text"));
-            Assert.Equal("Initech", Get("Edit/GetComboText", new { ObjectName = "A5F", PropertyName = "City", Value = "Valencia" }));
-            Assert.Equal("Acme", Get("Edit/GetComboData", new { ObjectName = "A5F", CryptedSql = form["Properties"][1]["CryptedSql"].ToString(), AdditionalWhere = "Value = 'Barcelona'" }, 0, "text"));
-            Assert.Equal("Invalid condition upper(Value) = 'X'", Get("Edit/GetComboData", new { ObjectName = "A5F", PropertyName = "City", AdditionalWhere = "upper(Value) = 'X'" }, "Message"));
-            fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('A5F', 'Cities', NULL, 'SELECT CustomerId, City FROM dbo.Customers WHERE CustomerId < 4')");
-            Assert.Equal("Madrid", Get("Edit/GetComboTextByView", new { ObjectName = "A5F", ViewName = "Cities", ValueField = "CustomerId", Value = "2" }, "city"));
-            Assert.Equal("Valencia", Get("Edit/GetComboDataView", new { ObjectName = "A5F", ViewName = "Cities", DisplayField = "City", Value = "v" }, 0, "city"));
+            Assert.Equal("Globex", Get("Edit/GetComboData", new { ObjectName = "TestForm", PropertyName = "City", Value = "ob" }, 0, "text"));
+            Assert.Equal("Initech", Get("Edit/GetComboText", new { ObjectName = "TestForm", PropertyName = "City", Value = "Valencia" }));
+            Assert.Equal("Acme", Get("Edit/GetComboData", new { ObjectName = "TestForm", CryptedSql = form["Properties"][1]["CryptedSql"].ToString(), AdditionalWhere = "Value = 'Barcelona'" }, 0, "text"));
+            Assert.Equal("Invalid condition upper(Value) = 'X'", Get("Edit/GetComboData", new { ObjectName = "TestForm", PropertyName = "City", AdditionalWhere = "upper(Value) = 'X'" }, "Message"));
+            fixture.Sql("INSERT INTO dbo.ObjectViews VALUES ('TestForm', 'Cities', NULL, 'SELECT CustomerId, City FROM dbo.Customers WHERE CustomerId < 4')");
+            Assert.Equal("Madrid", Get("Edit/GetComboTextByView", new { ObjectName = "TestForm", ViewName = "Cities", ValueField = "CustomerId", Value = "2" }, "city"));
+            Assert.Equal("Valencia", Get("Edit/GetComboDataView", new { ObjectName = "TestForm", ViewName = "Cities", DisplayField = "City", Value = "v" }, 0, "city"));
         }
 
         [Fact]
         public void DesignerAndDependencies()
         {
-            MakeObject("A5D");
-            Assert.Equal("id", Post("Edit/GetNewProperties", new { ObjectName = "A5D" }).AsArray().Single()["PropertyName"].ToString());
-            Assert.Equal("text", Get("Edit/AddNewFields", new { ObjectName = "A5D", FieldName = "Notes", FieldType = "varchar(200)" }, "type"));
-            Assert.Equal("1", Get("Edit/AddNewDetachedProperty", new { ObjectName = "A5D", PropertyName = "Total", PropertyLabel = "Sum" }, "detached"));
-            Assert.Equal("1", Get("Edit/AddNewProperties", new { ObjectName = "A5D", Properties = new[] { new { PropertyName = "Id" } } }));
-            Post("Edit/ResizeProperties", new { Mode = "object", Properties = new[] { new { ObjectName = "A5D", PropertyName = "Title", Width = 6 } } });
-            Assert.Equal("6", Get("Edit/GetPropertyBasicConfig", new { ObjectName = "A5D", PropertyName = "Title" }, "width"));
-            string separator = Get("Edit/InsertSeparator", new { Mode = "object", Name = "A5D", PropertyName = "City", Above = true });
-            var config = Post("Edit/GetEditConfig", new { ObjectName = "A5D" })["Properties"];
+            MakeObject("TestDesign");
+            Assert.Equal("id", Post("Edit/GetNewProperties", new { ObjectName = "TestDesign" }).AsArray().Single()["PropertyName"].ToString());
+            Assert.Equal("text", Get("Edit/AddNewFields", new { ObjectName = "TestDesign", FieldName = "Notes", FieldType = "varchar(200)" }, "type"));
+            Assert.Equal("1", Get("Edit/AddNewDetachedProperty", new { ObjectName = "TestDesign", PropertyName = "Total", PropertyLabel = "Sum" }, "detached"));
+            Assert.Equal("1", Get("Edit/AddNewProperties", new { ObjectName = "TestDesign", Properties = new[] { new { PropertyName = "Id" } } }));
+            Post("Edit/ResizeProperties", new { Mode = "object", Properties = new[] { new { ObjectName = "TestDesign", PropertyName = "Title", Width = 6 } } });
+            Assert.Equal("6", Get("Edit/GetPropertyBasicConfig", new { ObjectName = "TestDesign", PropertyName = "Title" }, "width"));
+            string separator = Get("Edit/InsertSeparator", new { Mode = "object", Name = "TestDesign", PropertyName = "City", Above = true });
+            var config = Post("Edit/GetEditConfig", new { ObjectName = "TestDesign" })["Properties"];
             Assert.True(config.AsArray().Count == 6 && config[1]["propertyname"].ToString() == separator);
-            Assert.True(fixture.Client.GetAsync("/webapi/list/A5D?IsDefined=true").Result.IsSuccessStatusCode);
-            Assert.Equal("date", Get("Edit/AddNewFields", new { ObjectName = "A5D", FieldName = "Due", FieldType = "date" }, "type"));
+            Assert.True(fixture.Client.GetAsync("/webapi/list/TestDesign?IsDefined=true").Result.IsSuccessStatusCode);
+            Assert.Equal("date", Get("Edit/AddNewFields", new { ObjectName = "TestDesign", FieldName = "Due", FieldType = "date" }, "type"));
             var rules = new[] { new { PropertyName = "Title", ValueSQL = "SELECT Name FROM dbo.Customers WHERE CustomerId < 4 AND City = '{{City}}'", VisibleSQL = "SELECT '{{City}}' <> 'Valencia'",
                 ComboSQL = "SELECT City AS Value FROM dbo.Customers" } };
-            Post("Edit/SaveDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules });
-            var change = Post("Edit/ProcessDependencies", new { ObjectName = "A5D", PropertyName = "City", Properties = new { City = "Madrid" } })[0];
+            Post("Edit/SaveDependenciesConfig", new { ObjectName = "TestDesign", PropertyName = "City", Dependencies = rules });
+            var change = Post("Edit/ProcessDependencies", new { ObjectName = "TestDesign", PropertyName = "City", Properties = new { City = "Madrid" } })[0];
             Assert.True(change["Value"].ToString() == "Globex" && (bool)change["Visible"] && change["CryptedSql"] != null);
-            Assert.Null(Post("Edit/ProcessAllDependencies", new { ObjectName = "A5D", Properties = new { City = "Valencia" } })[0]["Value"]);
-            Assert.Equal("false", Get("Edit/ProcessAllListDependencies", new { ObjectRowDependency = new[] { new { ObjectName = "A5D", Properties = new { City = "Valencia" } } } }, 0, "Changes", 0, "Visible"));
-            Post("Edit/SaveFilterDependenciesConfig", new { ObjectName = "A5D", PropertyName = "City", Dependencies = rules });
-            Assert.Equal("Acme", Get("Edit/ProcessFilterDependencies", new { ObjectName = "A5D", PropertyName = "City", Properties = new { City = "Barcelona" } }, 0, "Value"));
-            Assert.Equal("Too long", Get("Edit/ValidateProperty", new { ObjectName = "A5D", PropertyName = "Title", Properties = new { Title = "Long" } }, "Message"));
+            Assert.Null(Post("Edit/ProcessAllDependencies", new { ObjectName = "TestDesign", Properties = new { City = "Valencia" } })[0]["Value"]);
+            Assert.Equal("false", Get("Edit/ProcessAllListDependencies", new { ObjectRowDependency = new[] { new { ObjectName = "TestDesign", Properties = new { City = "Valencia" } } } }, 0, "Changes", 0, "Visible"));
+            Post("Edit/SaveFilterDependenciesConfig", new { ObjectName = "TestDesign", PropertyName = "City", Dependencies = rules });
+            Assert.Equal("Acme", Get("Edit/ProcessFilterDependencies", new { ObjectName = "TestDesign", PropertyName = "City", Properties = new { City = "Barcelona" } }, 0, "Value"));
+            Assert.Equal("Too long", Get("Edit/ValidateProperty", new { ObjectName = "TestDesign", PropertyName = "Title", Properties = new { Title = "Long" } }, "Message"));
         }
 
         [Fact]
         public void ViewsAndMasterTables()
         {
             Assert.Equal("<h1>Acme</h1><p>Barcelona</p>", Get("View/GetViewTemplate", new { ObjectName = "Customer", ObjectWhere = "CustomerId = 1" }, "Html"));
-            fixture.Sql("CREATE TABLE dbo.A5M (ColorId text PRIMARY KEY, Name text); INSERT INTO dbo.MasterTables (TableName, KeyFields) VALUES ('A5M', 'ColorId')");
-            Assert.Equal(2, Post("MasterTable/GetSettings", new { TableName = "A5M" })["Columns"].AsArray().Count);
-            Assert.Equal("Red", Get("MasterTable/Insert", new { TableName = "A5M", values = new { ColorId = "R", Name = "Red" } }, "name"));
-            Assert.Equal("Rose", Get("MasterTable/Update", new { TableName = "A5M", keys = new { ColorId = "R" }, values = new { Name = "Rose" } }, "name"));
-            Assert.Equal("Rose", Get("MasterTable/GetTableData", new { TableName = "A5M" }, 0, "name"));
-            Assert.Equal("true", Get("MasterTable/Delete", new { TableName = "A5M", keys = new { ColorId = "R" } }));
+            fixture.Sql("CREATE TABLE dbo.TestColors (ColorId text PRIMARY KEY, Name text); INSERT INTO dbo.MasterTables (TableName, KeyFields) VALUES ('TestColors', 'ColorId')");
+            Assert.Equal(2, Post("MasterTable/GetSettings", new { TableName = "TestColors" })["Columns"].AsArray().Count);
+            Assert.Equal("Red", Get("MasterTable/Insert", new { TableName = "TestColors", values = new { ColorId = "R", Name = "Red" } }, "name"));
+            Assert.Equal("Rose", Get("MasterTable/Update", new { TableName = "TestColors", keys = new { ColorId = "R" }, values = new { Name = "Rose" } }, "name"));
+            Assert.Equal("Rose", Get("MasterTable/GetTableData", new { TableName = "TestColors" }, 0, "name"));
+            Assert.Equal("true", Get("MasterTable/Delete", new { TableName = "TestColors", keys = new { ColorId = "R" } }));
         }
     }
 }

@@ -16,11 +16,11 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void MakesObjectsAndAnswersTheSchemaAndRelations()
         {
-            fixture.Sql("CREATE TABLE dbo.A10Things (ThingId serial PRIMARY KEY, Label text)");
-            Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "A10Thing", TableName = "dbo.A10Things", ConnStringId = (string)null } })["keyfields"].ToString());
-            Assert.Equal(2L, fixture.Sql("SELECT count(*) FROM dbo.ObjectProperties WHERE ObjectName = 'A10Thing'"));
-            Assert.Equal("Things", Post("updateObject", new { StoredParams = new { ObjectName = "A10Thing", Descrip = "Things" } })["descrip"].ToString());
-            Assert.Contains(Post("getDBSchema").AsArray(), t => t["TableName"].ToString() == "dbo.a10things");
+            fixture.Sql("CREATE TABLE dbo.TestThings (ThingId serial PRIMARY KEY, Label text)");
+            Assert.Equal("thingid", Post("createObject", new { StoredParams = new { ObjectName = "TestThing", TableName = "dbo.TestThings", ConnStringId = (string)null } })["keyfields"].ToString());
+            Assert.Equal(2L, fixture.Sql("SELECT count(*) FROM dbo.ObjectProperties WHERE ObjectName = 'TestThing'"));
+            Assert.Equal("Things", Post("updateObject", new { StoredParams = new { ObjectName = "TestThing", Descrip = "Things" } })["descrip"].ToString());
+            Assert.Contains(Post("getDBSchema").AsArray(), t => t["TableName"].ToString() == "dbo.testthings");
             Assert.Equal("[\"name\",\"city\"]", Post("getSubqueriesColumns", new { subqueries = new { q = "SELECT Name, City FROM dbo.Customers" } })["q"].ToJsonString());
             var related = Post("getRelatedObjetsAndProps", new { ObjectName = "Customer" }).AsArray().Single(r => r["relationname"].ToString() == "CustomerNotes");
             Assert.Equal("CustomerNote Customer", $"{related["objectname"]} {related["parentobjectname"]}");
@@ -32,8 +32,8 @@ namespace Obrivia.Backend.Tests
         public void SavesAndValidatesViews()
         {
             string sql = "SELECT Name, City FROM dbo.Customers";
-            Post("saveView", new { ObjectName = "Customer", ViewName = "A10Cities", SQL = sql });
-            Assert.Equal(sql, Post("getView", new { ObjectName = "Customer", ViewName = "A10Cities" })["sql"].ToString());
+            Post("saveView", new { ObjectName = "Customer", ViewName = "TestCities", SQL = sql });
+            Assert.Equal(sql, Post("getView", new { ObjectName = "Customer", ViewName = "TestCities" })["sql"].ToString());
             Assert.Contains("does not run", Post("validateView", new { ObjectName = "Customer", SQL = "SELECT Nope FROM dbo.Customers" })["Message"].ToString());
             Assert.True((bool)Post("testView", new { ObjectName = "Customer", SQL = sql }));
             var demo = fixture.ClientFor("demo", "/api/backend/Sys/");
@@ -44,8 +44,8 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void SavesGenericAndUserFilters()
         {
-            int generic = Post("saveFilter", new { ObjectName = "Customer", FilterName = "A10 Madrid", Generic = true, Properties = new { City = "Madrid" } }).GetValue<int>();
-            int mine = Post("saveFilter", new { ObjectName = "Customer", FilterName = "A10 Mine", Type = "sql", Properties = "City IS NULL" }).GetValue<int>();
+            int generic = Post("saveFilter", new { ObjectName = "Customer", FilterName = "Test Madrid", Generic = true, Properties = new { City = "Madrid" } }).GetValue<int>();
+            int mine = Post("saveFilter", new { ObjectName = "Customer", FilterName = "Test Mine", Type = "sql", Properties = "City IS NULL" }).GetValue<int>();
             var filters = Post("getFilters", new { ObjectName = "Customer" }).AsArray().ToDictionary(f => f["filterid"].GetValue<int>(), f => $"{f["filtersql"]} {f["generic"]}");
             Assert.Equal("city = 'Madrid' true", filters[generic]);
             Assert.Equal("City IS NULL false", filters[mine]);
@@ -66,9 +66,9 @@ namespace Obrivia.Backend.Tests
         [Fact]
         public void KeepsSkinVariables()
         {
-            Post("setSkinCacheVars", new { SkinId = "a10", VarValues = new { a10color = "#123456" } });
-            Assert.Equal(1, Post("saveSkinCacheVars", new { SkinId = "a10" }).GetValue<int>());
-            Assert.Equal("#123456", fixture.Sql("SELECT VarValue FROM dbo.SkinVars WHERE SkinId = 'a10'"));
+            Post("setSkinCacheVars", new { SkinId = "test", VarValues = new { testcolor = "#123456" } });
+            Assert.Equal(1, Post("saveSkinCacheVars", new { SkinId = "test" }).GetValue<int>());
+            Assert.Equal("#123456", fixture.Sql("SELECT VarValue FROM dbo.SkinVars WHERE SkinId = 'test'"));
             Assert.True(Post("resetSkinCacheVars").GetValue<bool>());
         }
 
@@ -77,8 +77,8 @@ namespace Obrivia.Backend.Tests
         {
             Assert.True(Post("IsConnectionAlive").GetValue<bool>());
             Assert.Equal("Running", Get("ApplicationStatus")["Status"].ToString());
-            Post("updateChanges", new { version = "1.0.0.1", changes = new[] { "INSERT INTO dbo.Settings VALUES ('A10Setting', 'x')" } });
-            Assert.Equal("1.0.0.1x", fixture.Sql("SELECT dbo.fNet_GetCurrentVersion() || SettingValue FROM dbo.Settings WHERE SettingName = 'A10Setting'"));
+            Post("updateChanges", new { version = "1.0.0.1", changes = new[] { "INSERT INTO dbo.Settings VALUES ('TestSetting', 'x')" } });
+            Assert.Equal("1.0.0.1x", fixture.Sql("SELECT dbo.fNet_GetCurrentVersion() || SettingValue FROM dbo.Settings WHERE SettingName = 'TestSetting'"));
             fixture.Sql("UPDATE dbo.Settings SET SettingValue = '1.0.0.0' WHERE SettingName = 'CurrentVersion'");
         }
 
