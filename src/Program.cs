@@ -329,7 +329,7 @@ namespace OBRIVIA.Backend
             if (!cronJobsExists) { Util.UpdateJson("DisableCronJobs", "false"); }
             else { status = builder.Configuration.GetSection("DisableCronJobs").Value?.ToString(); }
 
-            if (string.IsNullOrEmpty(status) || status.ToString().ToLower() != "true")
+            if (string.IsNullOrEmpty(status) || status.ToLower() != "true")
             {
                 var conf = new OBRIVIA.Data.DataManager("ConfConnectionString", false);
                 JobScheduler.Start(conf);

@@ -39,12 +39,12 @@ namespace OBRIVIA.Backend
 
             }
 
-            // Priority 2: Wishlist Check
-            BlackList wishlist = new BlackList("GreyList");
-            if (!wishlist.Check(Request.Method, ActionParameters))
+            // Priority 2: Greylist Check
+            BlackList greylist = new BlackList("GreyList");
+            if (!greylist.Check(Request.Method, ActionParameters))
             {
                 // Greylist error is detected
-                Sentinel.logBlackListErrors(Request.Method, ActionParameters, Sentinel.eErrorSeverity.ESWarning, GlobalVars.ConfToken.UserSecurity.UserName, GlobalVars.ConfToken.UserSecurity.UserId, wishlist.LastError);
+                Sentinel.logBlackListErrors(Request.Method, ActionParameters, Sentinel.eErrorSeverity.ESWarning, GlobalVars.ConfToken.UserSecurity.UserName, GlobalVars.ConfToken.UserSecurity.UserId, greylist.LastError);
             }
         }
 
@@ -55,10 +55,9 @@ namespace OBRIVIA.Backend
         /// <returns></returns>
         private IDictionary<string, object> GetActionParameters(ActionExecutingContext context)
         {
-            Dictionary<string, object> result = (context.ActionDescriptor as ControllerActionDescriptor)?.MethodInfo.GetParameters()
+            return (context.ActionDescriptor as ControllerActionDescriptor)?.MethodInfo.GetParameters()
                 .Where(pi => context.ActionArguments.ContainsKey(pi.Name))
                 .ToDictionary(k => k.Name, v => context.ActionArguments[v.Name]);
-            return result;
         }
 
 

@@ -5,7 +5,7 @@ using OBRIVIA.Utilities;
 
 namespace OBRIVIA.UI
 {
-    /// <summary>The files folder (setting FilesFolder) of the file, image, document and upload jobs.</summary>
+    /// <summary>The files folder (setting FilesFolder) of the file, image, document and upload classes.</summary>
     public static class FileStore
     {
         /// <summary>The full path of a path inside the files folder.</summary>

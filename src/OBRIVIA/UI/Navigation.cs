@@ -36,9 +36,9 @@ namespace OBRIVIA.UI
         {
             var nodes = Children(areaId, true).Where(n => n["TypeId"]?.ToString() == "process").ToList();
             var ids = nodes.Select(n => n["NodeId"].ToString()).ToList();
-            int a = ids.IndexOf(source), b = ids.IndexOf(target);
-            if (a < 0 || b < 0) throw new LocalizedException($"Process nodes {source}, {target} not found in area {areaId}");
-            return nodes.GetRange(Math.Min(a, b), Math.Abs(a - b) + 1);
+            int sourceIndex = ids.IndexOf(source), targetIndex = ids.IndexOf(target);
+            if (sourceIndex < 0 || targetIndex < 0) throw new LocalizedException($"Process nodes {source}, {target} not found in area {areaId}");
+            return nodes.GetRange(Math.Min(sourceIndex, targetIndex), Math.Abs(sourceIndex - targetIndex) + 1);
         }
 
         /// <summary>Deletes a node and the nodes under it.</summary>

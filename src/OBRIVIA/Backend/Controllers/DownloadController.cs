@@ -49,7 +49,7 @@ namespace OBRIVIA.Backend.Controllers
 
             string token = downloadParams.id;
             bool isMiniature = Convert.ToBoolean(
-                Util.IsBlank(downloadParams.onZoom) ? (object)false : downloadParams.onZoom
+                Util.IsBlank(downloadParams.onZoom) ? false : downloadParams.onZoom
             );
 
             string size = downloadParams.size;

@@ -295,7 +295,7 @@ namespace OBRIVIA.Backend.Controllers
                     if (webApiLog != null)
                     {
                         webApiLog["StatusCode"] = (actionExecutedContext.Result as Microsoft.AspNetCore.Mvc.Infrastructure.IStatusCodeActionResult)?.StatusCode ?? actionExecutedContext.HttpContext.Response?.StatusCode;
-                        webApiLog["Exception"] = actionExecutedContext.Exception?.Message.ToString() ?? string.Empty;
+                        webApiLog["Exception"] = actionExecutedContext.Exception?.Message ?? string.Empty;
                         webApiLog["EndTimeStamp"] = DateTime.Now;
                         WA_Entity.UpdateWebApiLog(webApiLog);
                     }

@@ -53,8 +53,7 @@ namespace OBRIVIA.Backend.Implementations
             {
                 lock (currentObriviaVersionLock)
                 {
-                    string currentVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString();
-                    return currentVersion ?? "1.0.0.0";
+                    return Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "1.0.0.0";
                 }
             }
         }

@@ -34,8 +34,7 @@ namespace OBRIVIA.Backend.Implementations
             // Convertir el JsonElement en un JsonDocument estable y clonado
             using (JsonDocument doc = JsonDocument.ParseValue(ref reader))
             {
-                JsonElement root = doc.RootElement;
-                return root.Clone(); // <-- CLONAR para que el JsonDocument antiguo no se invalide
+                return doc.RootElement.Clone(); // <-- CLONAR para que el JsonDocument antiguo no se invalide
             }
         }
 

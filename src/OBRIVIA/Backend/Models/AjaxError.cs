@@ -199,21 +199,21 @@ namespace OBRIVIA.Backend.Models
         {
             try
             {
-                string AjaxName = "Obrivia";
+                string projectName = "Obrivia";
                 try
                 {
-                    AjaxName = Config.AppSettings["ProjectName"].Value;
+                    projectName = Config.AppSettings["ProjectName"].Value;
 
                 }
                 catch { }
 
                 if (isError)
                 {
-                    Util.LogError(Exception.ToString(), AjaxName);
+                    Util.LogError(Exception.ToString(), projectName);
                 }
                 else
                 {
-                    Util.LogWarning(Exception.ToString(), AjaxName);
+                    Util.LogWarning(Exception.ToString(), projectName);
                 }
             }
             catch (Exception) { }

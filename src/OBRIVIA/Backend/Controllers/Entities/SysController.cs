@@ -27,7 +27,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.CreateObject(createObject.StoredParams));
+                return Json(Sys.CreateObject(createObject.StoredParams));
             }
             catch (Exception ex)
             {
@@ -78,7 +78,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.UpdateObject(updateObject.StoredParams));
+                return Json(Sys.UpdateObject(updateObject.StoredParams));
             }
             catch (Exception ex)
             {
@@ -95,7 +95,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.SetSkinCacheVars(setSkinCacheVars.VarValues, setSkinCacheVars.SkinId));
+                return Json(Sys.SetSkinCacheVars(setSkinCacheVars.VarValues, setSkinCacheVars.SkinId));
             }
             catch (Exception ex)
             {
@@ -112,7 +112,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.SaveSkinCacheVars(saveSkinCacheVars.SkinId));
+                return Json(Sys.SaveSkinCacheVars(saveSkinCacheVars.SkinId));
             }
             catch (Exception ex)
             {
@@ -129,7 +129,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.ResetSkinCacheVars());
+                return Json(Sys.ResetSkinCacheVars());
             }
             catch (Exception ex)
             {
@@ -146,7 +146,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.SearchObjects(searchObjects.FindString, searchObjects.EnableCount, searchObjects.ObjectName));
+                return Json(Sys.SearchObjects(searchObjects.FindString, searchObjects.EnableCount, searchObjects.ObjectName));
             }
             catch (Exception ex)
             {
@@ -161,7 +161,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.GetUserSearchSettings());
+                return Json(Sys.GetUserSearchSettings());
             }
             catch (Exception ex)
             {
@@ -176,7 +176,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.SaveUserSearchSettingsOrder(saveUserSearchSettingsOrder.OrderedObjects));
+                return Json(Sys.SaveUserSearchSettingsOrder(saveUserSearchSettingsOrder.OrderedObjects));
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.SaveUserSearchSettingsCheck(saveUserSearchSettingsCheck.SearchId, saveUserSearchSettingsCheck.Checked));
+                return Json(Sys.SaveUserSearchSettingsCheck(saveUserSearchSettingsCheck.SearchId, saveUserSearchSettingsCheck.Checked));
             }
             catch (Exception ex)
             {
@@ -206,7 +206,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.AreParents(areParents.ObjectName1, areParents.ObjectName2));
+                return Json(Sys.AreParents(areParents.ObjectName1, areParents.ObjectName2));
             }
             catch (Exception ex)
             {
@@ -221,7 +221,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.getRelatedObjetsAndProps(getRelatedObjetsAndProps.ObjectName));
+                return Json(Sys.getRelatedObjetsAndProps(getRelatedObjetsAndProps.ObjectName));
             }
             catch (Exception ex)
             {
@@ -298,7 +298,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.validateView(validateView.ObjectName, validateView.SQL));
+                return Json(Sys.validateView(validateView.ObjectName, validateView.SQL));
             }
             catch (Exception ex)
             {
@@ -321,7 +321,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.UpdateChanges(updateChanges.version, updateChanges.changes));
+                return Json(Sys.UpdateChanges(updateChanges.version, updateChanges.changes));
             }
             catch (Exception ex)
             {
@@ -338,7 +338,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                return Json((object)Sys.IsConnectionAlive());
+                return Json(Sys.IsConnectionAlive());
             }
             catch (Exception ex)
             {
@@ -368,8 +368,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                VersionHelper result = await Sys.GetVersion(force);
-                return Json(result);
+                return Json(await Sys.GetVersion(force));
             }
             catch (Exception ex)
             {
@@ -384,8 +383,7 @@ namespace OBRIVIA.Backend.Controllers.Entities
         {
             try
             {
-                List<VersionRecord> result = await Sys.GetApplicationVersions();
-                return Json(result);
+                return Json(await Sys.GetApplicationVersions());
             }
             catch (Exception ex)
             {

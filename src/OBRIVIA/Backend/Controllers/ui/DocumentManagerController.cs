@@ -20,8 +20,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.GetDocumentModel r = DocumentManager.GetDocument(getDocument.ObjectId.ToString(), getDocument.ObjectName, getDocument.DocGuid, getDocument.AdditionalWhere, getDocument.CategoryId);
-                return Json(r);
+                return Json(DocumentManager.GetDocument(getDocument.ObjectId.ToString(), getDocument.ObjectName, getDocument.DocGuid, getDocument.AdditionalWhere, getDocument.CategoryId));
             }
             catch (LocalizedException e)
             {
@@ -36,8 +35,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.AppendToDocumentModel r = DocumentManager.AppendToDocument(appendToDocument.ObjectName, appendToDocument.ObjectId.ToString(), appendToDocument.DocumentId, appendToDocument.Base64, appendToDocument.LastAppend);
-                return Json(r);
+                return Json(DocumentManager.AppendToDocument(appendToDocument.ObjectName, appendToDocument.ObjectId.ToString(), appendToDocument.DocumentId, appendToDocument.Base64, appendToDocument.LastAppend));
             }
             catch (LocalizedException e)
             {
@@ -52,7 +50,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.SetDocumentModel r =
+                return Json(
                     DocumentManager.SetDocument(setDocument.ObjectName, setDocument.ObjectId.ToString(),
 
                         setDocument.DocumentName, setDocument.DocumentType, setDocument.Base64, setDocument.CloudId, setDocument.CloudLink, setDocument.DownloadLink,
@@ -64,9 +62,7 @@ namespace OBRIVIA.Backend.Controllers.ui
                         setDocument.CategoryId,
 
                         setDocument.LastProcessName,
-                        setDocument.LastAfterProcessName);
-
-                return Json(r);
+                        setDocument.LastAfterProcessName));
             }
             catch (LocalizedException e)
             {
@@ -96,8 +92,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.RemoveDocumentModel r = DocumentManager.RemoveDocument(removeDocument.DocGuid, removeDocument.ObjectName, removeDocument.ObjectId.ToString(), removeDocument.LastProcessName, removeDocument.LastAfterProcessName);
-                return Json(r);
+                return Json(DocumentManager.RemoveDocument(removeDocument.DocGuid, removeDocument.ObjectName, removeDocument.ObjectId.ToString(), removeDocument.LastProcessName, removeDocument.LastAfterProcessName));
             }
             catch (LocalizedException e)
             {
@@ -112,14 +107,12 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.UpdateDocumentModel r =
+                return Json(
                     DocumentManager.UpdateDocument(updateDocument.DocGuid, updateDocument.ObjectName, updateDocument.ObjectId.ToString(),
                     updateDocument.Name, updateDocument.Description, updateDocument.CategoryId,
 
                     updateDocument.LastProcessName,
-                    updateDocument.LastAfterProcessName);
-
-                return Json(r);
+                    updateDocument.LastAfterProcessName));
             }
             catch (LocalizedException e)
             {
@@ -134,8 +127,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.GetCategoriesModel r = DocumentManager.GetCategories(getCategories.Mode, getCategories.ObjectName);
-                return Json(r);
+                return Json(DocumentManager.GetCategories(getCategories.Mode, getCategories.ObjectName));
             }
             catch (LocalizedException e)
             {
@@ -150,8 +142,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.GetConfigModel r = DocumentManager.GetConfig(getConfig.ObjectName);
-                return Json(r);
+                return Json(DocumentManager.GetConfig(getConfig.ObjectName));
             }
             catch (LocalizedException e)
             {
@@ -166,8 +157,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.GetDriveAccountModel r = DocumentManager.GetDriveAccount(getDriveAccount.Code);
-                return Json(r);
+                return Json(DocumentManager.GetDriveAccount(getDriveAccount.Code));
             }
             catch (LocalizedException e)
             {
@@ -182,8 +172,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.GetDriveTokenModel r = DocumentManager.GetDriveToken();
-                return Json(r);
+                return Json(DocumentManager.GetDriveToken());
             }
             catch (LocalizedException e)
             {
@@ -198,8 +187,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                DocumentManager.DownloadAllDocumentsModel r = DocumentManager.DownloadAllDocuments(downloadAllDocuments.ObjectName, downloadAllDocuments.ObjectId.ToString(), downloadAllDocuments.AdditionalWhere, downloadAllDocuments.CategoryId);
-                return Json(r);
+                return Json(DocumentManager.DownloadAllDocuments(downloadAllDocuments.ObjectName, downloadAllDocuments.ObjectId.ToString(), downloadAllDocuments.AdditionalWhere, downloadAllDocuments.CategoryId));
             }
             catch (LocalizedException e)
             {

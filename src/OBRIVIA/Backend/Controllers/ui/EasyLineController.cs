@@ -20,8 +20,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                EasyLine.GetHTMLModel r = EasyLine.GetHTML(getHTML.ObjectName, getHTML.ObjectWhere, getHTML.ModuleName, getHTML.PageName);
-                return Json(r);
+                return Json(EasyLine.GetHTML(getHTML.ObjectName, getHTML.ObjectWhere, getHTML.ModuleName, getHTML.PageName));
             }
             catch (LocalizedException e)
             {

@@ -20,8 +20,7 @@ namespace OBRIVIA.Backend.Controllers.ui
         {
             try
             {
-                EasyPie.GetHTMLModel r = EasyPie.GetHTML(getHTML.ObjectName, getHTML.ObjectWhere, getHTML.ModuleName, getHTML.PageName);
-                return Json(r);
+                return Json(EasyPie.GetHTML(getHTML.ObjectName, getHTML.ObjectWhere, getHTML.ModuleName, getHTML.PageName));
             }
             catch (LocalizedException e)
             {
