@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using OBRIVIA.Backend.Models;
 using OBRIVIA.Backend.Models.Entities;
 using OBRIVIA.UI;
-using OBRIVIA.Utilities.Updater.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
@@ -11,7 +10,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using System.Web;
-using static OBRIVIA.Utilities.Updater.Models.VersionHelper;
 
 namespace OBRIVIA.Backend.Controllers.Entities
 {
